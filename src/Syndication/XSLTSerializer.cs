@@ -1,0 +1,7 @@
+namespace Sage.Common.Syndication
+{
+    public class XSLTSerializer : TextSerializer, IXSLTSerializer
+    {
+        public XSLTSerializer() : base(MediaType.XSLT) { }
+    }
+}
