@@ -9,10 +9,7 @@
 using System;
 using System.Linq;
 using System.Xml;
-using Sage.Common.Data.Client;
-using Sage.Common.Messaging;
 using Sage.Common.Metadata.Model;
-using Sage.Common.Metadata;
 
 namespace Sage.Common.Actions
 {

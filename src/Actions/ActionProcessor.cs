@@ -7,6 +7,8 @@ using System.Text;
 using System.Xml;
 using Sage.Utilities.DynamicCode;
 using System.IO;
+using Sage.Common.Metadata;
+using Sage.Common.Metadata.Model;
 
 namespace Sage.Common.Actions
 {
@@ -226,7 +228,15 @@ namespace Sage.Common.Actions
         /// <returns>An <see cref="IActionProcessor"/>.</returns>
         private static IActionProcessor CreateActionProcessor(XmlReader reader, Type source, object target, IObjectActionBuilder targetActionBuilder)
         {
-            return ActionProcessor.CreateActionProcessor(ActionLoader.Load(reader).Array, source, target, targetActionBuilder);
+            Action[] actions = ActionLoader.Load(reader).Array;
+            // Parameters and expressions name source properties: resolve them against the source
+            // type's metadata before the actions emit any code.
+            ISMERuntimeObjectProperty metadata = MetadataManager.GetMetadata(source);
+            foreach (Action a in actions)
+            {
+                a.SetMetadata(metadata);
+            }
+            return ActionProcessor.CreateActionProcessor(actions, source, target, targetActionBuilder);
         }
 
         /// <summary>

@@ -10,7 +10,6 @@ using System.Xml.Serialization;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Collections.Generic;
-using Sage.Communications;
 using Properties = Sage.Common.Syndication.Properties;
 
 namespace Sage.Common.Actions

@@ -12,9 +12,7 @@ namespace Sage.Common.Actions
     using System.Reflection;
     using System.Reflection.Emit;
     using Sage.Utilities.DynamicCode;
-    using Sage.Common.Actions.Exceptions;
     using Sage.Common.Syndication.Properties;
-    using Sage.Common.Metadata;
 
     /// <summary>
     /// Action builder that has the initial object as the <see cref="IEntry.Source"/> object
@@ -131,7 +129,10 @@ namespace Sage.Common.Actions
             // A result whose type is not a class is boxed, so the value left on the stack is an
             // object reference.
             if (!info.ReturnType.IsClass)
+            {
                 il.Emit(OpCodes.Box, info.ReturnType);
+                return typeof(object);
+            }
 
             return info.ReturnType;
         }
@@ -171,7 +172,7 @@ namespace Sage.Common.Actions
                 // call the getter directly.
                 this.PushInstance(local, property);
                 MethodInfo info = property.LastGetMethod;
-                il.Emit(OpCodes.Call, info);
+                il.Emit(OpCodes.Callvirt, info);
             }
         }
 
@@ -225,7 +226,7 @@ namespace Sage.Common.Actions
                 else if (type == typeof(long))
                     il.Emit(OpCodes.Ldc_I8, (long)value);
                 else if (type == typeof(short) || type == typeof(byte))
-                    il.Emit(OpCodes.Ldc_I4, Convert.ToInt16(value));
+                    il.Emit(OpCodes.Ldc_I4, Convert.ToInt32(value));
                 else
                     throw new ArgumentException();
             }

@@ -30,7 +30,7 @@ namespace Sage.Common.Expressions {
 			if (_oOperatorMethod == null && OperatorName != null) {
 				type = lhsType;
 				while (_oOperatorMethod == null && type != typeof(object)) {
-					_oOperatorMethod = lhsType.GetMethod(OperatorName, BindingFlags.Static | BindingFlags.Public, CustomBinder.Current, new Type[] { lhsType, rhsType }, null);
+					_oOperatorMethod = type.GetMethod(OperatorName, BindingFlags.Static | BindingFlags.Public, CustomBinder.Current, new Type[] { lhsType, rhsType }, null);
 					type = type.BaseType;
 				}
 			}

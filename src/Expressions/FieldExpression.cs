@@ -15,7 +15,7 @@ namespace Sage.Common.Expressions
     /// <summary>
     /// Represents field expressions, or those which parse to <![CDATA[ [fieldName] ]]>.
     /// </summary>
-	public class FieldExpression : Expression, IFieldExpression
+	public class FieldExpression : Expression, IFieldExpression, IReadOnlyAssignableExpression
 	{
         #region private fields
 		private string _strQuotedName;

@@ -728,7 +728,7 @@ namespace Sage.Common.Metadata
         ILGenerator.Emit(OpCodes.Ldloc, settingsLocal);
         PushObject();
         PushTypeArg(_oType);
-        ILGenerator.Emit(OpCodes.Call, ObjectXmlWriter._oSerializationSettings_Push);
+        ILGenerator.Emit(OpCodes.Callvirt, ObjectXmlWriter._oSerializationSettings_Push);
 
         PushThis();
         PushReader();
@@ -756,7 +756,7 @@ namespace Sage.Common.Metadata
 
         // Pop the last given memento
         ILGenerator.Emit(OpCodes.Ldloc, settingsLocal);
-        ILGenerator.Emit(OpCodes.Call, ObjectXmlWriter._oSerializationSettings_Pop);
+        ILGenerator.Emit(OpCodes.Callvirt, ObjectXmlWriter._oSerializationSettings_Pop);
         ILGenerator.Emit(OpCodes.Pop);
       }
 
@@ -766,7 +766,7 @@ namespace Sage.Common.Metadata
     void GenerateConstructor(TypeHolder[] types, ISerializationSettings settings, Dictionary<PropertyDetails, int> attributes, Dictionary<PropertyDetails, int> elements)
     {
       PushThis();
-      ILGenerator.Emit(OpCodes.Callvirt, typeof(RuntimeObjectXmlReader).GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance, null, new Type[0], null));
+      ILGenerator.Emit(OpCodes.Call, BaseRuntimeReader.GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance, null, new Type[0], null));
 
       // see comments in ObjectXmlWriter.cs, inside of GenerateConstructor() to find out why 
       // this check is needed.

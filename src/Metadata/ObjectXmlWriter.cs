@@ -304,7 +304,7 @@ namespace Sage.Common.Metadata
             ilGenerator.Emit(OpCodes.Ldloc, settingsLocal);
             oWriter.PushObject();
             oWriter.PushTypeArg(type);
-            ilGenerator.Emit(OpCodes.Call, _oSerializationSettings_IsRecursiveInstance);
+            ilGenerator.Emit(OpCodes.Callvirt, _oSerializationSettings_IsRecursiveInstance);
             ilGenerator.Emit(OpCodes.Brtrue, skipWriting);            
             // ***************************
 
@@ -312,7 +312,7 @@ namespace Sage.Common.Metadata
             ilGenerator.Emit(OpCodes.Ldloc, settingsLocal);
             oWriter.PushObject();
             oWriter.PushTypeArg(type);
-            ilGenerator.Emit(OpCodes.Call, _oSerializationSettings_Push);            
+            ilGenerator.Emit(OpCodes.Callvirt, _oSerializationSettings_Push);            
 
             // Create the instance
             // NOTE: Ideally this should be done immediately before calling LoadOnSerialize.  But this instance is used in the switch statement that determines valid namespaces
@@ -321,7 +321,7 @@ namespace Sage.Common.Metadata
             
             // Restore the ISerializationSettings object
             ilGenerator.Emit(OpCodes.Ldloc, settingsLocal);
-            ilGenerator.Emit(OpCodes.Call, _oSerializationSettings_Pop);
+            ilGenerator.Emit(OpCodes.Callvirt, _oSerializationSettings_Pop);
             ilGenerator.Emit(OpCodes.Pop);            
 
             ilGenerator.MarkLabel(skipWriting);
@@ -547,7 +547,7 @@ namespace Sage.Common.Metadata
                 {
                     PushNamespace(property);
                     PushName(property);
-                    ILGenerator.Emit(OpCodes.Call, _oRuntimeObjectXmlWriter_WriteNilReference);
+                    ILGenerator.Emit(OpCodes.Callvirt, _oRuntimeObjectXmlWriter_WriteNilReference);
                 }
             }
         }
@@ -1678,7 +1678,7 @@ namespace Sage.Common.Metadata
                 this.ILGenerator.Emit(OpCodes.Ldstr, property.Name);
                 this.ILGenerator.Emit(includeByDefault ? OpCodes.Ldc_I4_1 : OpCodes.Ldc_I4_0);
                 this.ILGenerator.EmitCall(OpCodes.Callvirt, _oRuntimeObjectXmlWriter_IsIncluded, null);
-                this.ILGenerator.Emit(OpCodes.Brfalse_S, skipProperty);
+                this.ILGenerator.Emit(OpCodes.Brfalse, skipProperty);
 
                 if (settings == null || !settings.SkipModifiedCheck)
                 {
@@ -1687,8 +1687,8 @@ namespace Sage.Common.Metadata
                         this.PushObject();
                         this.ILGenerator.Emit(OpCodes.Castclass, typeof(IPropertyContainer));
                         this.ILGenerator.Emit(OpCodes.Ldstr, property.Name);
-                        this.ILGenerator.Emit(OpCodes.Call, ObjectXmlWriter._oIPropertyContainer_IsModified);
-                        this.ILGenerator.Emit(OpCodes.Brfalse_S, skipProperty);
+                        this.ILGenerator.Emit(OpCodes.Callvirt, ObjectXmlWriter._oIPropertyContainer_IsModified);
+                        this.ILGenerator.Emit(OpCodes.Brfalse, skipProperty);
                     }
                 }
             }

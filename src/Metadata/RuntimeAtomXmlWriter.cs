@@ -11,7 +11,6 @@ using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
 
-using Sage.Utilities;
 using Sage.Common.Metadata.Model;
 using Sage.Common.Syndication;
 

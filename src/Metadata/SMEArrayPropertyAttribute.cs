@@ -8,8 +8,6 @@ using System.Linq;
 using System.Text;
 using System.Xml;
 using System.Xml.Schema;
-using Sage.Utilities.Facets;
-using Sage.Common.Messaging;
 
 namespace Sage.Common.Metadata
 {

@@ -3,7 +3,6 @@
  */
 using System.Xml.Schema;
 
-using Sage.Utilities.Facets;
 
 namespace Sage.Common.Metadata
 {

@@ -4,7 +4,6 @@
  */
 using System.Xml.Schema;
 
-using Sage.Utilities.Facets;
 
 namespace Sage.Common.Metadata
 {

@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using System.Xml;
 using System.Xml.Schema;
 using Sage.Common.Syndication;
-using Sage.Utilities;
 
 namespace Sage.Common.Metadata
 {

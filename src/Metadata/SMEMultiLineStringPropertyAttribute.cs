@@ -5,7 +5,6 @@
  */
 using System.Xml.Schema;
 
-using Sage.Utilities.Facets;
 
 namespace Sage.Common.Metadata
 {

@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.Xml.Schema;
 using Sage.Common.Syndication;
 using Sage.Common.Metadata.Model;
-using Sage.Utilities;
 
 namespace Sage.Common.Metadata
 {

@@ -148,7 +148,7 @@ namespace Sage.Common.Metadata
             /// <summary>
             /// Represents the xml maxInclusive xsd tag
             /// </summary>
-            public const string MaxInclusive = "MaxInclusive";
+            public const string MaxInclusive = "maxInclusive";
             /// <summary>
             /// Represents the xml pattern xsd tag
             /// </summary>
@@ -223,7 +223,7 @@ namespace Sage.Common.Metadata
                 return;
             }
 
-            Clone(_oSource);
+            Clone(source);
         }
 
         /// <summary>
@@ -518,10 +518,18 @@ namespace Sage.Common.Metadata
                         {
                             oMetadata.Name = attributeAttributes[0].AttributeName;
                         }
+                        if (!string.IsNullOrEmpty(attributeAttributes[0].Namespace))
+                        {
+                            oMetadata.Namespace = attributeAttributes[0].Namespace;
+                        }
                     }
                     else
                     {
                         XmlElementAttribute[] elementAttributes = (XmlElementAttribute[])property.GetCustomAttributes(typeof(XmlElementAttribute), true);
+                        if (elementAttributes.Length > 0 && !string.IsNullOrEmpty(elementAttributes[0].Namespace))
+                        {
+                            oMetadata.Namespace = elementAttributes[0].Namespace;
+                        }
                         if (elementAttributes.Length > 0 && !string.IsNullOrEmpty(elementAttributes[0].ElementName))
                         {
                             oMetadata.Name = elementAttributes[0].ElementName;
@@ -1222,7 +1230,7 @@ namespace Sage.Common.Metadata
                 TypeInfoHelper.FormatXS(XmlConstants.Element), XmlConstants.Name, elementName, XmlConstants.Type, qualifiedTypeName, attributes
             );
 
-            if (ResourceInformation.Role == SMEResourceRole.Collection)
+            if (_oRelationshipInformation != null && _oRelationshipInformation.IsCollection)
             {
                 xsd.AppendFormat("<{0} {1}=\"{2}\">", TypeInfoHelper.FormatXS(XmlConstants.ComplexType), XmlConstants.Name, listTypeName);
                 xsd.AppendFormat("<{0}>", TypeInfoHelper.FormatXS(XmlConstants.Sequence));
@@ -1400,7 +1408,7 @@ namespace Sage.Common.Metadata
 
                 // Load Properties
                 generator.Emit(OpCodes.Ldarg_2);
-                generator.Emit(OpCodes.Call, _oISMERuntimeObjectproperty_Properties);
+                generator.Emit(OpCodes.Callvirt, _oISMERuntimeObjectproperty_Properties);
                 generator.Emit(OpCodes.Stloc, locMetadata);
 
                 // Load Typed Instance
@@ -1428,7 +1436,7 @@ namespace Sage.Common.Metadata
                             generator.Emit(OpCodes.Box, holder.PropertyType); // Box the value if its a value type
                         }
 
-                        generator.Emit(OpCodes.Call, _oISMEProperty_Validate);
+                        generator.Emit(OpCodes.Callvirt, _oISMEProperty_Validate);
                     }
                 }
 
@@ -1437,10 +1445,10 @@ namespace Sage.Common.Metadata
                 {
                     // call Validate on base
                     generator.Emit(OpCodes.Ldarg_2);
-                    generator.Emit(OpCodes.Call, _oISMERuntimeObjectProperty_BaseType);
+                    generator.Emit(OpCodes.Callvirt, _oISMERuntimeObjectProperty_BaseType);
                     generator.Emit(OpCodes.Castclass, typeof(ISMEProperty));
                     generator.Emit(OpCodes.Ldarg_1);
-                    generator.Emit(OpCodes.Call, _oISMEProperty_Validate);
+                    generator.Emit(OpCodes.Callvirt, _oISMEProperty_Validate);
                 }
 
                 generator.Emit(OpCodes.Ret);

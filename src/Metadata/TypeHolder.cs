@@ -14,7 +14,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Xml.Serialization;
 
-using Sage.Common.Base;
 using Sage.Common.Metadata.Model;
 
 namespace Sage.Common.Metadata

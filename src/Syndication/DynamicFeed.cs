@@ -1,7 +1,5 @@
-using Sage.Common.Syndication.Properties;
 using System.Xml.Serialization;
 
-using Sage.Common.Messaging;
 using Sage.Common.Metadata;
 
 namespace Sage.Common.Syndication

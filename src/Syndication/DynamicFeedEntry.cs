@@ -3,12 +3,8 @@
  * live in a private dictionary reached through the indexer, and every write also marks that
  * property as changed on the base entry.
  */
-using Sage.Common.Syndication.Properties;
 using System.Collections.Generic;
-using Sage.Common.Collections;
-using Sage.Common.Messaging;
 using Sage.Common.Metadata;
-using Sage.Common.Shared;
 
 namespace Sage.Common.Syndication
 {

@@ -12,8 +12,6 @@ using System.Xml.Schema;
 
 using Sage.Common.Syndication.Properties;
 
-using Link=Sage.Common.Syndication.FeedLink;
-
 namespace Sage.Common.Syndication
 {
    #region FeedLink

@@ -3,11 +3,8 @@
  * the first link that matches, or null when none does, so with duplicates the earliest one added
  * wins.
  */
-using Sage.Common.Syndication.Properties;
 using System;
-using Sage.Common.Messaging;
 using Sage.Common.Metadata;
-using Sage.Common.Serialization;
 using Sage.Utilities.Collections;
 
 namespace Sage.Common.Syndication

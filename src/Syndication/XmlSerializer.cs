@@ -10,7 +10,7 @@ using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
 using Sage.Common.Metadata;
-using Sage.Common.Utility;
+using Sage.Common.Metadata.Model;
 
 namespace Sage.Common.Syndication
 {

@@ -866,4 +866,37 @@ namespace Sage.Common.Metadata.Model
     /// </summary>
     string GetReadGroupName(out int internalCount);
   }
+
+  /// <summary>
+  /// Marker interfaces of the property kinds; they add no members.
+  /// </summary>
+  public interface ISMEObjectProperty : ISMEProperty { }
+
+  public interface ISMEByteProperty : ISMEStringProperty { }
+
+  public interface ISMECityProperty : ISMEStringProperty { }
+
+  public interface ISMECountryProperty : ISMEStringProperty { }
+
+  public interface ISMECountyProperty : ISMEStringProperty { }
+
+  public interface ISMEPostCodeProperty : ISMEStringProperty { }
+
+  public interface ISMEStreetProperty : ISMEStringProperty { }
+
+  public interface ISMEMultiLineStringProperty : ISMEStringProperty { }
+
+  public interface ISMENormalizedStringProperty : ISMEStringProperty { }
+
+  public interface ISMECurrencyProperty : ISMEDecimalProperty { }
+
+  public interface ISMEPercentageProperty : ISMEDecimalProperty { }
+
+  public interface ISMEHexBinaryProperty : ISMEArrayProperty { }
+
+  public interface ISMEEnumProperty : ISMEProperty { }
+
+  public interface ISMEGuidProperty : ISMEProperty { }
+
+  public interface ISMEYNProperty : ISMEProperty { }
 }

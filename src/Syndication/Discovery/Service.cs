@@ -17,6 +17,7 @@ namespace Sage.Common.Syndication.Discovery
    /// <summary>
    /// Represents metadata description of an AtomPub service document.
    /// </summary>
+   [XmlRoot("service", Namespace = "http://www.w3.org/2005/Atom")]
    [XmlSchemaProvider("_sf_GetSchema")]
    public class Service
    {

@@ -7,6 +7,7 @@ namespace Sage.Common.Syndication.Discovery
   /// <summary>
   /// Represents a service document sub container for web resource collections
   /// </summary>
+  [XmlType("workspaceType", Namespace = "http://www.w3.org/2005/Atom")]
   [XmlSchemaProvider("_sf_GetSchema")]
   public class Workspace
   {

@@ -1,0 +1,62 @@
+/*
+ * Implements the '<=' node of the expression tree, with the operator overloads of LessThanExpression;
+ * nulls sort below every value and two nulls are equal.
+ */
+using System;
+
+namespace Sage.Common.Expressions
+{
+	public class LessThanOrEqualExpression : ComparisonOperatorExpression
+	{
+		public LessThanOrEqualExpression(IExpression lhs, IExpression rhs, int startLine, int startChar, int endLine, int endChar) :
+			base(lhs, rhs, startLine, startChar, endLine, endChar)
+		{
+		}
+
+		protected override string OperatorName
+		{
+			get { return "op_LessThanOrEqual"; }
+		}
+
+		protected override string FriendlyOperatorName
+		{
+			get { return "'<='"; }
+		}
+
+		public static bool PrimitiveOperator(IComparable lhs, object rhs)
+		{
+			if ( lhs == null && rhs == null ) { return true; }
+			if ( lhs == null ) { return true; }
+			if ( rhs == null ) { return false; }
+			return lhs.CompareTo(rhs) <= 0;
+		}
+		public static bool PrimitiveOperator(int lhs, int rhs)
+		{
+			return lhs <= rhs;
+		}
+		public static bool PrimitiveOperator(double lhs, double rhs)
+		{
+			return lhs <= rhs;
+		}
+		public static bool PrimitiveOperator(TimeSpan lhs, double rhs)
+		{
+			return lhs.Days <= rhs;
+		}
+		public static bool PrimitiveOperator(TimeSpan lhs, int rhs)
+		{
+			return lhs.Days <= rhs;
+		}
+
+		protected override void AcceptCore(ExpressionVisitor visitor)
+		{
+			if (visitor.OnVisiting(this) && ChildrenCount > 0)
+				AcceptChildren(visitor, Children);
+			visitor.OnVisited(this);
+		}
+
+		public override string ToString()
+		{
+			return Lhs.ToString() + " <= " + Rhs.ToString();
+		}
+	}
+}

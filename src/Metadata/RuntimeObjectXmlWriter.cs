@@ -1,0 +1,423 @@
+/*
+ * Base class of the writers that ObjectXmlWriter generates. The generated Serialize and
+ * WriteNamespaces override the two abstract members; the protected helpers below are looked up by
+ * name and called from the generated code, one per kind of property value. Instances are cached and
+ * shared, so they hold no state.
+ */
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
+using System.Xml;
+using System.Xml.Serialization;
+
+using Sage.Common.Metadata.Model;
+using Sage.Common.Syndication;
+
+namespace Sage.Common.Metadata
+{
+    public abstract class RuntimeObjectXmlWriter : IObjectXmlWriter
+    {
+        private const string XsiNamespace = "http://www.w3.org/2001/XMLSchema-instance";
+        private const string DateFormat = "yyyy-MM-dd";
+
+        private static Dictionary<Type, Dictionary<string, string>> _oEnumNames = new Dictionary<Type, Dictionary<string, string>>();
+
+        protected RuntimeObjectXmlWriter()
+        {
+        }
+
+        #region IObjectXmlWriter
+        public abstract void Serialize(XmlWriter writer, object component, string xmlns, string prefix, string name, ISerializationSettings settings, InclusionNode inclusionTree);
+
+        public abstract void WriteNamespaces(XmlWriter writer);
+
+        public void Serialize(XmlWriter writer, object component)
+        {
+            Serialize(writer, component, null, null, null, null, null);
+        }
+
+        public void Serialize(XmlWriter writer, object component, InclusionNode inclusionTree)
+        {
+            Serialize(writer, component, null, null, null, null, inclusionTree);
+        }
+
+        public void Serialize(XmlWriter writer, object component, string xmlns, string prefix, string name)
+        {
+            Serialize(writer, component, xmlns, prefix, name, null, null);
+        }
+
+        public void Serialize(XmlWriter writer, object component, string xmlns, string prefix, string name, InclusionNode inclusionTree)
+        {
+            Serialize(writer, component, xmlns, prefix, name, null, inclusionTree);
+        }
+
+        public void Serialize(XmlWriter writer, object component, ISerializationSettings settings)
+        {
+            Serialize(writer, component, null, null, null, settings, null);
+        }
+
+        public void Serialize(XmlWriter writer, object component, ISerializationSettings settings, InclusionNode inclusionTree)
+        {
+            Serialize(writer, component, null, null, null, settings, inclusionTree);
+        }
+
+        public void Serialize(XmlWriter writer, object component, string xmlns, string prefix, string name, ISerializationSettings settings)
+        {
+            Serialize(writer, component, xmlns, prefix, name, settings, null);
+        }
+        #endregion
+
+        #region Element, namespaces and inclusion
+        protected bool IsProlog(XmlWriter writer)
+        {
+            return writer.WriteState == WriteState.Start || writer.WriteState == WriteState.Prolog;
+        }
+
+        protected void CheckWriteNamespaces(XmlWriter writer, bool isProlog)
+        {
+            if (isProlog)
+            {
+                WriteNamespaces(writer);
+            }
+        }
+
+        /// <summary>
+        /// Without a tree, the default decides. A member named by a child node is written; any other
+        /// member when it is included by default and within the node's precedence.
+        /// </summary>
+        protected virtual bool IsIncluded(InclusionNode parent, InclusionNode child, int precedence, string name, bool includeByDefault)
+        {
+            if (parent == null)
+            {
+                return includeByDefault;
+            }
+            return child != null || (includeByDefault && precedence <= parent.Precedence);
+        }
+
+        protected void WriteStartGroupForDetachedPayload(XmlWriter writer, object payload)
+        {
+            ISMERuntimeObjectProperty metadata = MetadataManager.GetMetadata(payload.GetType());
+            writer.WriteStartElement(writer.LookupPrefix(metadata.Namespace ?? string.Empty), metadata.Name, metadata.Namespace);
+        }
+        #endregion
+
+        #region Nil
+        protected virtual void WriteNilReference(XmlWriter writer, object value, string ns, string name)
+        {
+            if (value == null)
+            {
+                WriteNil(writer);
+            }
+        }
+
+        protected void WriteNilNullableValue<T>(XmlWriter writer, T? value) where T : struct
+        {
+            if (!value.HasValue)
+            {
+                WriteNil(writer);
+            }
+        }
+
+        private static void WriteNil(XmlWriter writer)
+        {
+            writer.WriteAttributeString("xsi", "nil", XsiNamespace, "true");
+        }
+        #endregion
+
+        #region Values
+        protected void WriteBlob(XmlWriter writer, byte[] value)
+        {
+            if (value != null)
+            {
+                writer.WriteBase64(value, 0, value.Length);
+            }
+        }
+
+        protected void WriteBlobCollection(XmlWriter writer, IEnumerable value, string prefix, string ns, string itemName)
+        {
+            if (value != null)
+            {
+                foreach (byte[] item in value)
+                {
+                    writer.WriteStartElement(prefix, itemName, ns);
+                    WriteBlob(writer, item);
+                    writer.WriteEndElement();
+                }
+            }
+        }
+
+        protected void WriteValue<T>(XmlWriter writer, T value)
+        {
+            writer.WriteString(ToText(value));
+        }
+
+        protected void WriteNullableValue<T>(XmlWriter writer, T? value) where T : struct
+        {
+            if (value.HasValue)
+            {
+                writer.WriteString(ToText(value.Value));
+            }
+        }
+
+        protected void WriteValueCollection<T>(XmlWriter writer, IEnumerable<T> value, string prefix, string ns, string itemName)
+        {
+            WriteItems(writer, value, prefix, ns, itemName, delegate(T item) { return ToText(item); });
+        }
+
+        protected void WriteNullableValueCollection<T>(XmlWriter writer, IEnumerable<T?> value, string prefix, string ns, string itemName) where T : struct
+        {
+            WriteItems(writer, value, prefix, ns, itemName, delegate(T? item) { return item.HasValue ? ToText(item.Value) : null; });
+        }
+
+        protected void WriteFormattedValue<T>(XmlWriter writer, T value, string format, ISerializationSettings settings)
+        {
+            writer.WriteString(Format(value, format, settings));
+        }
+
+        protected void WriteFormattedNullableValue<T>(XmlWriter writer, T? value, string format, ISerializationSettings settings) where T : struct
+        {
+            if (value.HasValue)
+            {
+                writer.WriteString(Format(value.Value, format, settings));
+            }
+        }
+
+        protected void WriteFormattedValueCollection<T>(XmlWriter writer, IEnumerable<T> value, string format, ISerializationSettings settings, string prefix, string ns, string itemName)
+        {
+            WriteItems(writer, value, prefix, ns, itemName, delegate(T item) { return Format(item, format, settings); });
+        }
+
+        protected void WriteFormattedNullableValueCollection<T>(XmlWriter writer, IEnumerable<T?> value, string format, ISerializationSettings settings, string prefix, string ns, string itemName) where T : struct
+        {
+            WriteItems(writer, value, prefix, ns, itemName, delegate(T? item) { return item.HasValue ? Format(item.Value, format, settings) : null; });
+        }
+
+        protected void WriteSimpleReference(XmlWriter writer, object value)
+        {
+            if (value != null)
+            {
+                writer.WriteString(value.ToString());
+            }
+        }
+
+        protected void WriteSimpleReferenceCollection(XmlWriter writer, IEnumerable value, string prefix, string ns, string itemName)
+        {
+            if (value != null)
+            {
+                foreach (object item in value)
+                {
+                    WriteItem(writer, prefix, ns, itemName, item == null ? null : item.ToString());
+                }
+            }
+        }
+        #endregion
+
+        #region References
+        protected void WriteReference<S>(XmlWriter writer, object value, string prefix, string ns, string name, ISerializationSettings settings, InclusionNode inclusionTree) where S : ObjectXmlWriter, new()
+        {
+            if (value != null)
+            {
+                IObjectXmlWriter child = settings != null ? settings.GetChildWriter<S>(value.GetType()) : ObjectXmlWriter.GetWriter<S>(value.GetType());
+                child.Serialize(writer, value, ns, prefix, name, settings, inclusionTree);
+            }
+        }
+
+        protected void WriteReferenceCollection<S>(XmlWriter writer, IEnumerable value, string prefix, string ns, string itemName, ISerializationSettings settings, InclusionNode inclusionTree) where S : ObjectXmlWriter, new()
+        {
+            if (value != null)
+            {
+                foreach (object item in value)
+                {
+                    WriteReference<S>(writer, item, prefix, ns, itemName, settings, inclusionTree);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Writes the payload's properties into the element already open.
+        /// </summary>
+        protected void WriteDetachedPayload<S>(XmlWriter writer, object payload, ISerializationSettings settings, InclusionNode inclusionTree) where S : ObjectXmlWriter, new()
+        {
+            if (payload != null)
+            {
+                SerializationSettings payloadSettings = new SerializationSettings(settings);
+                payloadSettings.PropertiesOnly = true;
+                payloadSettings.GetChildWriter<S>(payload.GetType()).Serialize(writer, payload, null, null, null, payloadSettings, inclusionTree);
+            }
+        }
+        #endregion
+
+        #region Dates
+        protected void WriteDate(XmlWriter writer, DateTime value)
+        {
+            writer.WriteString(value.ToString(DateFormat, CultureInfo.InvariantCulture));
+        }
+
+        protected void WriteNullableDate(XmlWriter writer, DateTime? value)
+        {
+            if (value.HasValue)
+            {
+                WriteDate(writer, value.Value);
+            }
+        }
+
+        protected void WriteDateCollection(XmlWriter writer, IEnumerable<DateTime> value, string prefix, string ns, string itemName)
+        {
+            WriteItems(writer, value, prefix, ns, itemName, delegate(DateTime item) { return item.ToString(DateFormat, CultureInfo.InvariantCulture); });
+        }
+
+        protected void WriteNullableDateCollection(XmlWriter writer, IEnumerable<DateTime?> value, string prefix, string ns, string itemName)
+        {
+            WriteItems(writer, value, prefix, ns, itemName, delegate(DateTime? item) { return item.HasValue ? item.Value.ToString(DateFormat, CultureInfo.InvariantCulture) : null; });
+        }
+
+        protected void WriteDateTime(XmlWriter writer, DateTime value)
+        {
+            writer.WriteString(FormatDateTime(value));
+        }
+
+        protected void WriteNullableDateTime(XmlWriter writer, DateTime? value)
+        {
+            if (value.HasValue)
+            {
+                WriteDateTime(writer, value.Value);
+            }
+        }
+
+        protected void WriteDateTimeCollection(XmlWriter writer, IEnumerable<DateTime> value, string prefix, string ns, string itemName)
+        {
+            WriteItems(writer, value, prefix, ns, itemName, delegate(DateTime item) { return FormatDateTime(item); });
+        }
+
+        protected void WriteNullableDateTimeCollection(XmlWriter writer, IEnumerable<DateTime?> value, string prefix, string ns, string itemName)
+        {
+            WriteItems(writer, value, prefix, ns, itemName, delegate(DateTime? item) { return item.HasValue ? FormatDateTime(item.Value) : null; });
+        }
+        #endregion
+
+        #region Enums and booleans
+        protected void WriteEnum<T>(XmlWriter writer, T value) where T : struct
+        {
+            writer.WriteString(GetEnumName(value));
+        }
+
+        protected void WriteNullableEnum<T>(XmlWriter writer, T? value) where T : struct
+        {
+            if (value.HasValue)
+            {
+                WriteEnum(writer, value.Value);
+            }
+        }
+
+        protected void WriteEnumCollection<T>(XmlWriter writer, IEnumerable<T> value, string prefix, string ns, string itemName) where T : struct
+        {
+            WriteItems(writer, value, prefix, ns, itemName, delegate(T item) { return GetEnumName(item); });
+        }
+
+        protected void WriteNullableEnumCollection<T>(XmlWriter writer, IEnumerable<T?> value, string prefix, string ns, string itemName) where T : struct
+        {
+            WriteItems(writer, value, prefix, ns, itemName, delegate(T? item) { return item.HasValue ? GetEnumName(item.Value) : null; });
+        }
+
+        protected void WriteBoolean(XmlWriter writer, bool value)
+        {
+            writer.WriteString(XmlConvert.ToString(value));
+        }
+
+        protected void WriteNullableBoolean(XmlWriter writer, bool? value)
+        {
+            if (value.HasValue)
+            {
+                WriteBoolean(writer, value.Value);
+            }
+        }
+
+        protected void WriteBooleanCollection(XmlWriter writer, IEnumerable<bool> value, string prefix, string ns, string itemName)
+        {
+            WriteItems(writer, value, prefix, ns, itemName, delegate(bool item) { return XmlConvert.ToString(item); });
+        }
+
+        protected void WriteNullableBooleanCollection(XmlWriter writer, IEnumerable<bool?> value, string prefix, string ns, string itemName)
+        {
+            WriteItems(writer, value, prefix, ns, itemName, delegate(bool? item) { return item.HasValue ? XmlConvert.ToString(item.Value) : null; });
+        }
+        #endregion
+
+        #region Private helpers
+        private static void WriteItems<T>(XmlWriter writer, IEnumerable<T> value, string prefix, string ns, string itemName, Converter<T, string> toText)
+        {
+            if (value != null)
+            {
+                foreach (T item in value)
+                {
+                    WriteItem(writer, prefix, ns, itemName, toText(item));
+                }
+            }
+        }
+
+        /// <summary>
+        /// One item element; a null text gives an element marked xsi:nil.
+        /// </summary>
+        private static void WriteItem(XmlWriter writer, string prefix, string ns, string itemName, string text)
+        {
+            writer.WriteStartElement(prefix, itemName, ns);
+            if (text == null)
+            {
+                WriteNil(writer);
+            }
+            else
+            {
+                writer.WriteString(text);
+            }
+            writer.WriteEndElement();
+        }
+
+        private static string ToText(object value)
+        {
+            IFormattable formattable = value as IFormattable;
+            return formattable != null ? formattable.ToString(null, CultureInfo.InvariantCulture) : value.ToString();
+        }
+
+        private static string Format(object value, string format, ISerializationSettings settings)
+        {
+            IFormattable formattable = value as IFormattable;
+            CultureInfo culture = settings != null ? settings.Culture : CultureInfo.InvariantCulture;
+            return formattable != null ? formattable.ToString(format, culture) : value.ToString();
+        }
+
+        private static string FormatDateTime(DateTime value)
+        {
+            return XmlConvert.ToString(value, XmlDateTimeSerializationMode.RoundtripKind);
+        }
+
+        /// <summary>
+        /// The [XmlEnum] name of a member if it has one, else its name (mirror of RuntimeObjectXmlReader.GetEnumValue).
+        /// </summary>
+        private static string GetEnumName<T>(T value) where T : struct
+        {
+            Dictionary<string, string> names;
+            lock (_oEnumNames)
+            {
+                if (!_oEnumNames.TryGetValue(typeof(T), out names))
+                {
+                    names = new Dictionary<string, string>();
+                    foreach (FieldInfo field in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Static))
+                    {
+                        XmlEnumAttribute att = (XmlEnumAttribute)Attribute.GetCustomAttribute(field, typeof(XmlEnumAttribute));
+                        if (att != null && att.Name != null)
+                        {
+                            names[field.Name] = att.Name;
+                        }
+                    }
+                    _oEnumNames[typeof(T)] = names;
+                }
+            }
+            string name = value.ToString();
+            string xmlName;
+            return names.TryGetValue(name, out xmlName) ? xmlName : name;
+        }
+        #endregion
+    }
+}

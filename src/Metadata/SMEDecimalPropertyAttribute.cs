@@ -1,0 +1,163 @@
+/*
+ * Describes a decimal property by its total digits (Length), decimal places and inclusive range.
+ * Values format with the given number of decimal places, and the settings are written to and
+ * read from the XSD totalDigits, fractionDigits, minInclusive and maxInclusive facets.
+ */
+using System;
+using System.Globalization;
+using System.Text;
+using System.Xml;
+using System.Xml.Schema;
+
+using Sage.Common.Metadata.Model;
+
+namespace Sage.Common.Metadata
+{
+    public class SMEDecimalPropertyAttribute : SMEPropertyAttribute, ISMEDecimalProperty
+    {
+        public const int DefaultDecimalPlaces = 2;
+        public const int DefaultAverageLength = 12;
+
+        private int _iLength;
+        private int _iDecimalPlaces = DefaultDecimalPlaces;
+        private decimal _dMinimum = decimal.MinValue;
+        private decimal _dMaximum = decimal.MaxValue;
+
+        public SMEDecimalPropertyAttribute()
+        {
+            DataType = "decimal";
+        }
+
+        public SMEDecimalPropertyAttribute(int length, int decimalPlaces)
+            : this(length, decimalPlaces, null)
+        {
+        }
+
+        public SMEDecimalPropertyAttribute(int length, int decimalPlaces, string label)
+            : base(label)
+        {
+            _iLength = length;
+            _iDecimalPlaces = decimalPlaces;
+            DataType = "decimal";
+        }
+
+        public int Length
+        {
+            get { return _iLength; }
+            set { _iLength = value; }
+        }
+
+        public int DecimalPlaces
+        {
+            get { return _iDecimalPlaces; }
+            set { _iDecimalPlaces = value; }
+        }
+
+        public decimal Minimum
+        {
+            get { return _dMinimum; }
+            set { _dMinimum = value; }
+        }
+
+        public decimal Maximum
+        {
+            get { return _dMaximum; }
+            set { _dMaximum = value; }
+        }
+
+        /// <summary>
+        /// The number with the given decimal places, as the data services expect it.
+        /// </summary>
+        protected string Format(int length, int decimalPlaces, decimal number, IFormatProvider formatProvider)
+        {
+            return number.ToString("F" + decimalPlaces.ToString(CultureInfo.InvariantCulture), formatProvider);
+        }
+
+        protected override string OnFormat(object value, IFormatProvider formatProvider)
+        {
+            if (value is decimal || value is double || value is float)
+            {
+                return Format(Length, DecimalPlaces, Convert.ToDecimal(value, CultureInfo.InvariantCulture), formatProvider);
+            }
+            return base.OnFormat(value, formatProvider);
+        }
+
+        protected override int GetDefaultAverageLength()
+        {
+            return DefaultAverageLength;
+        }
+
+        protected override bool HasFacets
+        {
+            get { return base.HasFacets || Length > 0 || DecimalPlaces > 0 || Minimum != decimal.MinValue || Maximum != decimal.MaxValue; }
+        }
+
+        protected override void OnGetSchemaFacets(StringBuilder builder)
+        {
+            base.OnGetSchemaFacets(builder);
+            if (Length > 0)
+            {
+                AppendFacet(builder, SMERuntimeObjectProperty.XmlConstants.TotalDigits, Length);
+            }
+            if (DecimalPlaces > 0)
+            {
+                AppendFacet(builder, SMERuntimeObjectProperty.XmlConstants.FractionDigits, DecimalPlaces);
+            }
+            if (Minimum != decimal.MinValue)
+            {
+                AppendFacet(builder, SMERuntimeObjectProperty.XmlConstants.MinInclusive, Minimum);
+            }
+            if (Maximum != decimal.MaxValue)
+            {
+                AppendFacet(builder, SMERuntimeObjectProperty.XmlConstants.MaxInclusive, Maximum);
+            }
+        }
+
+        protected override void OnLoadFacet(XmlSchemaFacet facet)
+        {
+            base.OnLoadFacet(facet);
+            if (facet is XmlSchemaTotalDigitsFacet)
+            {
+                Length = XmlConvert.ToInt32(facet.Value);
+            }
+            else if (facet is XmlSchemaFractionDigitsFacet)
+            {
+                DecimalPlaces = XmlConvert.ToInt32(facet.Value);
+            }
+            else if (facet is XmlSchemaMinInclusiveFacet)
+            {
+                Minimum = XmlConvert.ToDecimal(facet.Value);
+            }
+            else if (facet is XmlSchemaMaxInclusiveFacet)
+            {
+                Maximum = XmlConvert.ToDecimal(facet.Value);
+            }
+        }
+
+        protected override void OnValidate(object value)
+        {
+            base.OnValidate(value);
+            if (value != null)
+            {
+                decimal number;
+                try
+                {
+                    number = Convert.ToDecimal(value, CultureInfo.InvariantCulture);
+                }
+                catch (Exception)
+                {
+                    ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.Type);
+                    return;
+                }
+                if (number < Minimum)
+                {
+                    ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.MinInclusive);
+                }
+                if (number > Maximum)
+                {
+                    ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.MaxInclusive);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,497 @@
+/*
+ * Root of every property metadata attribute and of SMERuntimeObjectProperty. It holds the settings
+ * every property shares, and each public ISMEProperty method hands over to a protected virtual
+ * that subclasses override: formatting, validation, XSD output and loading from schema facets and
+ * SME attributes.
+ */
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
+using System.Security;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Xml;
+using System.Xml.Schema;
+
+using Sage.Common.Metadata.Model;
+using Sage.Common.Syndication.Properties;
+
+namespace Sage.Common.Metadata
+{
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false, Inherited = true)]
+    public abstract class SMEPropertyAttribute : Attribute, ISMEProperty
+    {
+        /// <summary>
+        /// The namespace of the SME attributes in XML schemas.
+        /// </summary>
+        internal const string SMENamespace = "http://schemas.sage.com/sdata/sme/2007";
+
+        /// <summary>
+        /// The facet reported when a value does not match the format mask.
+        /// </summary>
+        protected const string FormatMaskName = "formatMask";
+
+        private string _strLabel;
+        private object _oDefault;
+        private bool _bNillable;
+        private string _strPattern;
+        private int _iAverageLength = -1;
+        private bool _bIsAttribute;
+        private string _strName;
+        private string _strNamespace;
+        private string _strDataType;
+        private bool _bCanSort;
+        private bool _bCanFilter;
+        private bool _bCanGroup;
+        private string _strGroupName;
+        private int _iPrecedence;
+        private bool _bIsMandatory;
+        private bool _bIsUniqueKey;
+        private bool _bIsGlobalId;
+        private bool _bIsLocalized;
+        private bool _bIsIdentifier;
+        private bool _bIsDescriptor;
+        private bool _bIsReadOnly;
+        private string _strCopiedFrom;
+        private bool _bUnsupported;
+        private string _strFormatMask;
+
+        #region Constructors
+
+        protected SMEPropertyAttribute()
+        {
+        }
+
+        protected SMEPropertyAttribute(string label)
+        {
+            _strLabel = label;
+        }
+
+        protected SMEPropertyAttribute(ISMEProperty source)
+        {
+            _strLabel = source.Label;
+            _oDefault = source.Default;
+            _bNillable = source.Nillable;
+            _strPattern = source.Pattern;
+            _iAverageLength = source.AverageLength;
+            _bIsAttribute = source.IsAttribute;
+            _strName = source.Name;
+            _strNamespace = source.Namespace;
+            _strDataType = source.DataType;
+            _bCanSort = source.CanSort;
+            _bCanFilter = source.CanFilter;
+            _bCanGroup = source.CanGroup;
+            _strGroupName = source.GroupName;
+            _iPrecedence = source.Precedence;
+            _bIsMandatory = source.IsMandatory;
+            _bIsUniqueKey = source.IsUniqueKey;
+            _bIsGlobalId = source.IsGlobalId;
+            _bIsLocalized = source.IsLocalized;
+            _bIsIdentifier = source.IsIdentifier;
+            _bIsDescriptor = source.IsDescriptor;
+            _bIsReadOnly = source.IsReadOnly;
+            _strCopiedFrom = source.CopiedFrom;
+            _bUnsupported = source.Unsupported;
+            _strFormatMask = source.FormatMask;
+        }
+
+        #endregion
+
+        #region ISMEProperty properties
+
+        public string Label
+        {
+            get { return _strLabel; }
+            set { _strLabel = value; }
+        }
+
+        public object Default
+        {
+            get { return _oDefault; }
+            set { _oDefault = value; }
+        }
+
+        public bool Nillable
+        {
+            get { return _bNillable; }
+            set { _bNillable = value; }
+        }
+
+        public string Pattern
+        {
+            get { return _strPattern; }
+            set { _strPattern = value; }
+        }
+
+        /// <summary>
+        /// The value set explicitly, else the default average length of the subclass.
+        /// </summary>
+        public int AverageLength
+        {
+            get { return _iAverageLength < 0 ? GetDefaultAverageLength() : _iAverageLength; }
+            set { _iAverageLength = value; }
+        }
+
+        public bool IsAttribute
+        {
+            get { return _bIsAttribute; }
+            set { _bIsAttribute = value; }
+        }
+
+        public string Name
+        {
+            get { return _strName; }
+            set { _strName = value; }
+        }
+
+        public string Namespace
+        {
+            get { return _strNamespace; }
+            set { _strNamespace = value; }
+        }
+
+        public string DataType
+        {
+            get { return _strDataType; }
+            set { _strDataType = value; }
+        }
+
+        public bool CanSort
+        {
+            get { return _bCanSort; }
+            set { _bCanSort = value; }
+        }
+
+        public bool CanFilter
+        {
+            get { return _bCanFilter; }
+            set { _bCanFilter = value; }
+        }
+
+        public bool CanGroup
+        {
+            get { return _bCanGroup; }
+            set { _bCanGroup = value; }
+        }
+
+        public string GroupName
+        {
+            get { return _strGroupName; }
+            set { _strGroupName = value; }
+        }
+
+        public int Precedence
+        {
+            get { return _iPrecedence; }
+            set { _iPrecedence = value; }
+        }
+
+        public bool IsMandatory
+        {
+            get { return _bIsMandatory; }
+            set { _bIsMandatory = value; }
+        }
+
+        public bool IsUniqueKey
+        {
+            get { return _bIsUniqueKey; }
+            set { _bIsUniqueKey = value; }
+        }
+
+        public bool IsGlobalId
+        {
+            get { return _bIsGlobalId; }
+            set { _bIsGlobalId = value; }
+        }
+
+        public bool IsLocalized
+        {
+            get { return _bIsLocalized; }
+            set { _bIsLocalized = value; }
+        }
+
+        public bool IsIdentifier
+        {
+            get { return _bIsIdentifier; }
+            set { _bIsIdentifier = value; }
+        }
+
+        public bool IsDescriptor
+        {
+            get { return _bIsDescriptor; }
+            set { _bIsDescriptor = value; }
+        }
+
+        public bool IsReadOnly
+        {
+            get { return _bIsReadOnly; }
+            set { _bIsReadOnly = value; }
+        }
+
+        public string CopiedFrom
+        {
+            get { return _strCopiedFrom; }
+            set { _strCopiedFrom = value; }
+        }
+
+        public bool Unsupported
+        {
+            get { return _bUnsupported; }
+            set { _bUnsupported = value; }
+        }
+
+        public string FormatMask
+        {
+            get { return _strFormatMask; }
+            set { _strFormatMask = value; }
+        }
+
+        #endregion
+
+        #region ISMEProperty methods
+
+        public string Format(object value)
+        {
+            return Format(value, CultureInfo.CurrentCulture);
+        }
+
+        /// <summary>
+        /// A subclass that returns null from OnFormat (the enum attribute) leaves the value to the
+        /// default text.
+        /// </summary>
+        public string Format(object value, IFormatProvider formatProvider)
+        {
+            return OnFormat(value, formatProvider) ?? FormatValue(value, formatProvider);
+        }
+
+        public void Validate(object value)
+        {
+            OnValidate(value);
+        }
+
+        public string GetSchema(IDictionary<string, string> relatedTypes)
+        {
+            return OnGetSchema(relatedTypes);
+        }
+
+        public void LoadFacet(XmlSchemaFacet facet)
+        {
+            OnLoadFacet(facet);
+        }
+
+        public void LoadUnhandledAttribute(XmlAttribute attribute)
+        {
+            OnLoadUnhandledAttribute(attribute);
+        }
+
+        internal void LoadProperty(PropertyInfo property)
+        {
+            OnLoadProperty(property);
+        }
+
+        #endregion
+
+        #region Overridables
+
+        protected abstract int GetDefaultAverageLength();
+
+        protected virtual string OnFormat(object value, IFormatProvider formatProvider)
+        {
+            return FormatValue(value, formatProvider);
+        }
+
+        private string FormatValue(object value, IFormatProvider formatProvider)
+        {
+            if (value == null)
+            {
+                return string.Empty;
+            }
+            if (value is IFormattable)
+            {
+                return ((IFormattable)value).ToString(FormatMask, formatProvider);
+            }
+            return value.ToString();
+        }
+
+        protected virtual void OnValidate(object value)
+        {
+            OnValidate(value, null);
+        }
+
+        /// <summary>
+        /// Checks the mandatory flag, the expected CLR type (when given) and the pattern.
+        /// </summary>
+        protected void OnValidate(object value, Type expectedType)
+        {
+            if (value == null)
+            {
+                if (IsMandatory && !Nillable)
+                {
+                    ThrowValidationFailed("isMandatory");
+                }
+                return;
+            }
+
+            if (expectedType != null && !(Nullable.GetUnderlyingType(expectedType) ?? expectedType).IsInstanceOfType(value))
+            {
+                ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.Type);
+            }
+
+            if (!string.IsNullOrEmpty(Pattern) && !Regex.IsMatch(Convert.ToString(value, CultureInfo.InvariantCulture), "^(?:" + Pattern + ")$"))
+            {
+                ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.Pattern);
+            }
+        }
+
+        protected void ThrowValidationFailed(string facetName)
+        {
+            throw new ArgumentException(string.Format(Resources.ErrorValidationFailed, facetName, Name));
+        }
+
+        protected virtual bool HasFacets
+        {
+            get { return !string.IsNullOrEmpty(Pattern); }
+        }
+
+        protected virtual string Suffix
+        {
+            get { return SMERuntimeObjectProperty.XmlConstants.SingleSuffix; }
+        }
+
+        protected virtual string GetXSDType()
+        {
+            return HasFacets ? SMERuntimeObjectProperty.FormatSingleType(Name, Suffix) : TypeInfoHelper.FormatXS(DataType);
+        }
+
+        protected virtual string GetSchemaXSDType(IDictionary<string, string> relatedTypes)
+        {
+            return GetXSDType();
+        }
+
+        protected virtual string OnGetSchema(IDictionary<string, string> relatedTypes)
+        {
+            string xsdType = GetSchemaXSDType(relatedTypes);
+            StringBuilder xsd = new StringBuilder();
+            xsd.AppendFormat("<{0} name=\"{1}\" type=\"{2}\"", TypeInfoHelper.FormatXS("element"), Name, xsdType);
+            AppendSME(xsd, "label", Label);
+            AppendSME(xsd, "averageLength", AverageLength);
+            AppendSME(xsd, "isMandatory", IsMandatory);
+            AppendSME(xsd, "canSort", CanSort);
+            AppendSME(xsd, "canFilter", CanFilter);
+            AppendSME(xsd, "canGroup", CanGroup);
+            AppendSME(xsd, "groupName", GroupName);
+            AppendSME(xsd, "precedence", Precedence);
+            AppendSME(xsd, "isUniqueKey", IsUniqueKey);
+            AppendSME(xsd, "isGlobalId", IsGlobalId);
+            AppendSME(xsd, "isLocalized", IsLocalized);
+            AppendSME(xsd, "isIdentifier", IsIdentifier);
+            AppendSME(xsd, "isDescriptor", IsDescriptor);
+            AppendSME(xsd, "isReadOnly", IsReadOnly);
+            AppendSME(xsd, "copiedFrom", CopiedFrom);
+            AppendSME(xsd, "unsupported", Unsupported);
+            AppendSME(xsd, "formatMask", FormatMask);
+            if (Nillable)
+            {
+                xsd.Append(" nillable=\"true\"");
+            }
+            if (!IsMandatory)
+            {
+                xsd.Append(" minOccurs=\"0\"");
+            }
+            xsd.Append("/>");
+
+            OnGetRelatedSchemaTypes(xsdType, relatedTypes);
+            return xsd.ToString();
+        }
+
+        /// <summary>
+        /// Appends sme:name="value" unless the value is null, empty, false or zero.
+        /// </summary>
+        internal static void AppendSME(StringBuilder xsd, string name, object value)
+        {
+            if (value == null || value.Equals(string.Empty) || value.Equals(false) || value.Equals(0))
+            {
+                return;
+            }
+            string text = value is bool ? XmlConvert.ToString((bool)value) : Convert.ToString(value, CultureInfo.InvariantCulture);
+            xsd.AppendFormat(" {0}=\"{1}\"", SMERuntimeObjectProperty.FormatSME(name), SecurityElement.Escape(text));
+        }
+
+        protected virtual void OnGetRelatedSchemaTypes(string xsdType, IDictionary<string, string> relatedTypes)
+        {
+            if (!HasFacets)
+            {
+                return;
+            }
+
+            StringBuilder xsd = new StringBuilder();
+            xsd.AppendFormat("<{0} name=\"{1}\">", TypeInfoHelper.FormatXS("simpleType"), xsdType);
+            xsd.AppendFormat("<{0} base=\"{1}\">", TypeInfoHelper.FormatXS("restriction"), TypeInfoHelper.FormatXS(DataType));
+            OnGetSchemaFacets(xsd);
+            xsd.AppendFormat("</{0}>", TypeInfoHelper.FormatXS("restriction"));
+            xsd.AppendFormat("</{0}>", TypeInfoHelper.FormatXS("simpleType"));
+            relatedTypes[xsdType] = xsd.ToString();
+        }
+
+        protected virtual void OnGetSchemaFacets(StringBuilder builder)
+        {
+            if (!string.IsNullOrEmpty(Pattern))
+            {
+                AppendFacet(builder, SMERuntimeObjectProperty.XmlConstants.Pattern, SecurityElement.Escape(Pattern));
+            }
+        }
+
+        internal static void AppendFacet(StringBuilder builder, string facet, object value)
+        {
+            builder.AppendFormat(CultureInfo.InvariantCulture, "<{0} value=\"{1}\"/>", TypeInfoHelper.FormatXS(facet), value);
+        }
+
+        protected virtual void OnLoadFacet(XmlSchemaFacet facet)
+        {
+            if (facet is XmlSchemaPatternFacet)
+            {
+                Pattern = facet.Value;
+            }
+        }
+
+        /// <summary>
+        /// Reads the SME attributes that set the shared settings; other attributes are ignored.
+        /// </summary>
+        protected virtual void OnLoadUnhandledAttribute(XmlAttribute attribute)
+        {
+            if (attribute.NamespaceURI != SMENamespace)
+            {
+                return;
+            }
+
+            string value = attribute.Value;
+            switch (attribute.LocalName)
+            {
+                case "label": Label = value; break;
+                case "averageLength": AverageLength = XmlConvert.ToInt32(value); break;
+                case "isMandatory": IsMandatory = XmlConvert.ToBoolean(value); break;
+                case "canSort": CanSort = XmlConvert.ToBoolean(value); break;
+                case "canFilter": CanFilter = XmlConvert.ToBoolean(value); break;
+                case "canGroup": CanGroup = XmlConvert.ToBoolean(value); break;
+                case "groupName": GroupName = value; break;
+                case "precedence": Precedence = XmlConvert.ToInt32(value); break;
+                case "isUniqueKey": IsUniqueKey = XmlConvert.ToBoolean(value); break;
+                case "isGlobalId": IsGlobalId = XmlConvert.ToBoolean(value); break;
+                case "isLocalized": IsLocalized = XmlConvert.ToBoolean(value); break;
+                case "isIdentifier": IsIdentifier = XmlConvert.ToBoolean(value); break;
+                case "isDescriptor": IsDescriptor = XmlConvert.ToBoolean(value); break;
+                case "isReadOnly": IsReadOnly = XmlConvert.ToBoolean(value); break;
+                case "copiedFrom": CopiedFrom = value; break;
+                case "unsupported": Unsupported = XmlConvert.ToBoolean(value); break;
+                case "formatMask": FormatMask = value; break;
+            }
+        }
+
+        protected virtual void OnLoadProperty(PropertyInfo property)
+        {
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,31 @@
+/*
+ * A synchronisation digest: the endpoint it comes from and, per known endpoint, the tick reached.
+ */
+using System.Xml.Serialization;
+
+namespace Sage.Common.Syndication
+{
+    /// <summary>
+    /// A synchronisation digest.
+    /// </summary>
+    [XmlType(TypeName = "digest", Namespace = NamespaceStrings.SDataDigestNamespace)]
+    public class Digest
+    {
+        private string _strOrigin;
+        private DigestEntry[] _oEntries;
+
+        [XmlElement("origin")]
+        public string Origin
+        {
+            get { return _strOrigin; }
+            set { _strOrigin = value; }
+        }
+
+        [XmlElement("digestEntry")]
+        public DigestEntry[] Entries
+        {
+            get { return _oEntries; }
+            set { _oEntries = value; }
+        }
+    }
+}

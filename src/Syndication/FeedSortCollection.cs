@@ -1,0 +1,8 @@
+using System.Collections.ObjectModel;
+
+namespace Sage.Common.Syndication
+{
+    public class FeedSortCollection : Collection<FeedSort>
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Sage.Common.Syndication
+{
+    public class HtmlSerializer : TextSerializer
+    {
+        public HtmlSerializer() : base(MediaType.Html) { }
+    }
+}

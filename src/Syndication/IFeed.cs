@@ -1,0 +1,12 @@
+using System.Collections;
+
+namespace Sage.Common.Syndication
+{
+    /// <summary>
+    /// A feed of entries whose entry type is not known to the caller.
+    /// </summary>
+    public interface IFeed
+    {
+        IList Entries { get; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Sage.Common.Syndication
+{
+    public interface IJsonSerializer : ITextSerializer
+    {
+    }
+}

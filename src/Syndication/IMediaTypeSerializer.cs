@@ -1,0 +1,10 @@
+namespace Sage.Common.Syndication
+{
+    /// <summary>
+    /// A serializer for one media type.
+    /// </summary>
+    public interface IMediaTypeSerializer
+    {
+        MediaType MediaType { get; set; }
+    }
+}

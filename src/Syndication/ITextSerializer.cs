@@ -1,0 +1,11 @@
+using System.IO;
+
+namespace Sage.Common.Syndication
+{
+    public interface ITextSerializer : IMediaTypeSerializer
+    {
+        void SaveToStream(string text, Stream stream, TextEncoding encoding);
+
+        string LoadFromStream(Stream stream, TextEncoding encoding);
+    }
+}

@@ -1,0 +1,6 @@
+namespace Sage.Common.Syndication
+{
+    public interface IXSLTSerializer : ITextSerializer
+    {
+    }
+}

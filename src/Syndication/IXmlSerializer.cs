@@ -1,0 +1,11 @@
+using System.IO;
+
+namespace Sage.Common.Syndication
+{
+    public interface IXmlSerializer : ITextSerializer
+    {
+        void SaveToStream<T>(T component, string styleSheet, Stream stream, TextEncoding encoding);
+
+        void LoadFromStream<T>(T component, Stream stream, TextEncoding encoding);
+    }
+}

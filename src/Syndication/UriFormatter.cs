@@ -1,0 +1,155 @@
+/*
+ * Holds an http or https address as scheme, host, port, server (the first path segment, the virtual
+ * directory) and the path segments below the server. The path below the server is kept as text and
+ * split into segments only when they are first needed (OnParsePath). Changing the segments sets
+ * RequiresRebuildPath, and the text is rebuilt from them (OnBuildPath) when the address is read.
+ */
+using System;
+
+namespace Sage.Common.Syndication {
+	public class UriFormatter {
+		protected const string LocalHost = "localhost";
+
+		string _strPath;
+		string _strQuery;
+		UriPathSegment[] _segments;
+		bool _bRequiresParsePath;
+		bool _bRequiresRebuildPath;
+
+		public UriFormatter(Uri uri) {
+			Empty();
+			if (uri == null)
+				return;
+			UseSSL = uri.Scheme == Uri.UriSchemeHttps;
+			Host = uri.Host;
+			Port = uri.Port;
+			_strQuery = uri.Query;
+			string strPath = uri.AbsolutePath.Trim('/');
+			int index = strPath.IndexOf('/');
+			Server = (index < 0) ? strPath : strPath.Substring(0, index);
+			_strPath = (index < 0) ? String.Empty : strPath.Substring(index + 1);
+			_bRequiresParsePath = true;
+		}
+
+		public UriFormatter(UriFormatter uri) {
+			UseSSL = uri.UseSSL;
+			Host = uri.Host;
+			Port = uri.Port;
+			Server = uri.Server;
+			_strPath = uri._strPath;
+			_strQuery = uri._strQuery;
+			_segments = new UriPathSegment[uri._segments.Length];
+			for (int i=0;i<_segments.Length;i++)
+				_segments[i] = new UriPathSegment(uri._segments[i].Segment);
+			_bRequiresParsePath = uri._bRequiresParsePath;
+			_bRequiresRebuildPath = uri._bRequiresRebuildPath;
+		}
+
+		public bool UseSSL { get; set; }
+
+		public string Host { get; set; }
+
+		public int Port { get; set; }
+
+		public string Server { get; set; }
+
+		public bool RequiresParsePath {
+			get { return _bRequiresParsePath; }
+		}
+
+		public bool RequiresRebuildPath {
+			get { return _bRequiresRebuildPath; }
+			protected set {
+				if (_bRequiresRebuildPath != value) {
+					_bRequiresRebuildPath = value;
+					OnRequiresRebuildPathChanged();
+				}
+			}
+		}
+
+		public UriPathSegment[] PathSegments {
+			get {
+				CheckParsePath();
+				return _segments;
+			}
+		}
+
+		protected UriPathSegment[] PathSegmentsInternal {
+			set { _segments = value; }
+		}
+
+		protected string PathInternal {
+			get { return _strPath; }
+			set { _strPath = value; }
+		}
+
+		// The segment is handed out to be changed, so the path is rebuilt when next read.
+		protected UriPathSegment GetPathSegment(int index) {
+			CheckParsePath();
+			if (index >= _segments.Length) {
+				var segments = new UriPathSegment[index + 1];
+				_segments.CopyTo(segments, 0);
+				for (int i=_segments.Length;i<=index;i++)
+					segments[i] = new UriPathSegment(String.Empty);
+				_segments = segments;
+			}
+			RequiresRebuildPath = true;
+			return _segments[index];
+		}
+
+		protected void CheckParsePath() {
+			if (_bRequiresParsePath) {
+				_bRequiresParsePath = false;
+				OnParsePath();
+			}
+		}
+
+		protected virtual void OnParsePath() {
+			_segments = UriPathSegment.FromArray(_strPath.Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries));
+		}
+
+		internal virtual void OnRequiresRebuildPathChanged() {
+		}
+
+		protected virtual void OnBuildPath() {
+			string strPath = String.Empty;
+			foreach (var segment in _segments)
+				strPath = UriPathSegment.AppendPath(strPath, segment.Segment);
+			_strPath = strPath;
+		}
+
+		public void Empty() {
+			UseSSL = false;
+			Host = null;
+			Port = -1;
+			Server = null;
+			_strPath = String.Empty;
+			_strQuery = null;
+			_segments = new UriPathSegment[0];
+			_bRequiresParsePath = false;
+			RequiresRebuildPath = false;
+		}
+
+		public void AppendPath(UriPathSegment[] segments) {
+			CheckParsePath();
+			var result = new UriPathSegment[_segments.Length + segments.Length];
+			_segments.CopyTo(result, 0);
+			segments.CopyTo(result, _segments.Length);
+			_segments = result;
+			RequiresRebuildPath = true;
+		}
+
+		public override string ToString() {
+			CheckParsePath();
+			if (RequiresRebuildPath) {
+				OnBuildPath();
+				RequiresRebuildPath = false;
+			}
+			string strUri = (UseSSL ? "https://" : "http://") + Host;
+			if (Port > 0 && Port != (UseSSL ? 443 : 80))
+				strUri += ":" + Port;
+			string strPath = String.IsNullOrEmpty(_strPath) ? Server : UriPathSegment.AppendPath(Server, _strPath);
+			return UriPathSegment.AppendPath(strUri + "/", strPath) + _strQuery;
+		}
+	}
+}

@@ -1,0 +1,8 @@
+// Stands in for the ANTLR 2 C# runtime: only the members the generated parsers call.
+namespace antlr
+{
+	public interface TokenStream
+	{
+		IToken nextToken();
+	}
+}

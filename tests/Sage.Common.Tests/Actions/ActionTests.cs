@@ -1,0 +1,210 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Resources;
+using System.Xml;
+using Sage.Common.Actions;
+using Sage.Common.Actions.Libraries;
+using Xunit;
+using Action = Sage.Common.Actions.Action;
+
+namespace Sage.Common.Tests.Actions
+{
+    public class ActPerson { public string FullName { get; set; } }
+    public class ActSource
+    {
+        public int Number { get; set; }
+        public ActPerson Person { get; set; }
+    }
+    public class ActContact
+    {
+        public string Last { get; set; }
+        public int Count { get; set; }
+    }
+    public class ActTarget
+    {
+        public string First { get; set; }
+        public string Title { get; set; }
+        public ActContact Contact { get; set; }
+    }
+    // The processor cache is keyed by types only, so each processor gets its own target type.
+    public class ActTarget2 : ActTarget { }
+    public class ActTarget3 : ActTarget { }
+    public class ActTarget4 : ActTarget { }
+
+    [MethodLibrary]
+    public static class ActLibrary
+    {
+        public static int Scale(short factor, int value) { return factor * value; }
+    }
+
+    public class ActEnvironment : Dictionary<string, object>, IActionBuilderEnvironment
+    {
+        public bool Contains(string name) { return ContainsKey(name); }
+    }
+
+    public class ActionTests
+    {
+        private const string Document = @"<?xml version='1.0'?>
+<actions>
+  <method name='GetFirstName' target='First'><parameter>Ann Marie Lee</parameter></method>
+  <method name='Sage.Common.Actions.Libraries.Name.GetLastName' target='Contact/Last'>
+    <parameter source='Person/FullName'/>
+  </method>
+  <method name='GetMiddleName'><parameter source='Person/FullName'/></method>
+  <assign source='Number' target='Title'/>
+</actions>";
+
+        private static ActSource Source(string name, int number)
+        {
+            return new ActSource { Number = number, Person = new ActPerson { FullName = name } };
+        }
+
+        private static XmlReader Reader(string xml)
+        {
+            return XmlReader.Create(new StringReader(xml));
+        }
+
+        private static void AssertTarget(ActTarget target)
+        {
+            Assert.Equal("Ann", target.First);
+            Assert.Equal("Smith", target.Contact.Last);
+            Assert.Equal("7", target.Title);
+        }
+
+        [Fact]
+        public void LoadBuildsActionsFromXml()
+        {
+            Sage.Common.Actions.Actions actions = ActionLoader.Load(Reader(Document));
+
+            Assert.Equal(4, actions.Length);
+            MethodAction method = Assert.IsType<MethodAction>(actions[1]);
+            Assert.Equal("Contact/Last", method.Target);
+            Assert.Equal(new[] { "{Person/FullName}" }, method.Args);
+            Assert.Equal(new[] { true }, method.ArgIsProperty);
+            Assert.Equal(new[] { false }, ((MethodAction)actions[0]).ArgIsProperty);
+            Assert.Equal("Number", Assert.IsType<AssignAction>(actions[3]).Source);
+            Assert.Same(actions[3], actions.FindAction(actions[3].Id));
+            Assert.Null(actions.FindAction(-1));
+        }
+
+        [Fact]
+        public void RegisterActionAddsAnElementName()
+        {
+            ActionLoader.RegisterAction("copy", typeof(AssignAction));
+
+            Sage.Common.Actions.Actions actions = ActionLoader.Load(Reader("<actions><copy source='a' target='b'/></actions>"));
+
+            Assert.Equal("b", Assert.IsType<AssignAction>(Assert.Single(actions.Array)).Target);
+        }
+
+        [Fact]
+        public void ProcessRunsMethodsAndAssignsOnTheTarget()
+        {
+            ActTarget target = new ActTarget();
+
+            ActionProcessor.Process(Reader(Document), Source("John Smith", 7), target, typeof(TargetObjectActionBuilder));
+
+            AssertTarget(target);
+        }
+
+        private class StringResources : ResourceManager
+        {
+            public override string GetString(string name) { return name == "Actions" ? Document : null; }
+        }
+
+        [Fact]
+        public void ProcessRunsActionsFromAResource()
+        {
+            ActTarget2 target = new ActTarget2();
+
+            ActionProcessor.Process(new StringResources(), "Actions", Source("John Smith", 7), target);
+
+            AssertTarget(target);
+        }
+
+        [Fact]
+        public void ProcessorFormatsExpressionsWithVariablesFromTheContext()
+        {
+            const string xml = @"<actions>
+  <method name='GetFirstName' target='First'><parameter source='{$User} {Person/FullName}'/></method>
+  <assign source='{Person/FullName} ({$User}, {Number})' target='Contact/Last'/>
+</actions>";
+            ActTarget3 target = new ActTarget3();
+            IActionProcessor processor = ActionProcessor.GetProcessor(Reader(xml), typeof(ActSource), target);
+
+            processor.Process(Source("Ann Lee", 3), target, new ActEnvironment { ["User"] = "bob" });
+            Assert.Equal("bob", target.First);
+            Assert.Equal("Ann Lee (bob, 3)", target.Contact.Last);
+
+            processor.Process(Source("Tom", 4), target, new ActEnvironment { ["User"] = "sue" });
+            Assert.Equal("Tom (sue, 4)", target.Contact.Last);
+        }
+
+        [Fact]
+        public void MethodActionBuiltInCodeConvertsLiterals()
+        {
+            MethodRegistration.Register(typeof(ActLibrary));
+            MethodAction method = new MethodAction { Name = "Scale", Target = "Contact/Count", Args = new[] { "3", "Number" }, ArgIsProperty = new[] { false, true } };
+            ActTarget target = new ActTarget();
+
+            ActionProcessor.GetProcessor(new Action[] { method }, typeof(ActSource), target).Process(Source("x", 7), target, null);
+
+            Assert.Equal(21, target.Contact.Count);
+        }
+
+        [Fact]
+        public void MethodsAreFoundByBareOrFullName()
+        {
+            MethodRegistration.Register(typeof(ActLibrary).Assembly);
+
+            Assert.Same(typeof(ActLibrary).GetMethod("Scale"), MethodRegistration.GetMethod("sage.common.tests.actions.ActLibrary.SCALE"));
+            Assert.Same(typeof(Name).GetMethod("GetFirstName"), MethodRegistration.GetMethod("getfirstname"));
+            Assert.Throws<ArgumentException>(() => MethodRegistration.GetMethod("Nope"));
+        }
+
+        [Theory]
+        [InlineData("Ann Marie Lee", "Ann", "Marie", "Lee")]
+        [InlineData("A B C D", "A", "BC", "D")]
+        [InlineData("Ann", "Ann", null, null)]
+        public void NameSplitsAFullName(string name, string first, string middle, string last)
+        {
+            Assert.Equal(first, Name.GetFirstName(name));
+            Assert.Equal(middle, Name.GetMiddleName(name));
+            Assert.Equal(last, Name.GetLastName(name));
+        }
+
+        [Theory]
+        [InlineData("Order {Id} for {$User}", "Order {0} for {1}", new[] { "Id", "$User" })]
+        [InlineData("a{x", "a{0}", new[] { "x" })]
+        [InlineData("plain", "plain", null)]
+        public void ParseNumbersTheArguments(string expression, string formatted, string[] args)
+        {
+            string[] parsed;
+            Assert.Equal(formatted, ActionExpression.Parse(expression, out parsed));
+            Assert.Equal(args, parsed);
+        }
+
+        [Theory]
+        [InlineData("<method name='Nope'><parameter>x</parameter></method>", "The method 'Nope' is not registered.")]
+        [InlineData("<method target='First'><parameter>x</parameter></method>", "No method name was given for a method action.")]
+        [InlineData("<method name='GetFirstName'><parameter source='Person/Nope'/></method>", "The property 'Person/Nope' was not found.")]
+        [InlineData("<assign source='Nope' target='First'/>", "The property 'Nope' was not found on type 'Sage.Common.Tests.Actions.ActSource'.")]
+        public void BadActionsFailWhenCompiled(string xml, string message)
+        {
+            ArgumentException e = Assert.Throws<ArgumentException>(
+                () => ActionProcessor.GetProcessor(Reader(xml), typeof(ActSource), new ActTarget4()));
+            Assert.Equal(message, e.Message);
+        }
+
+        [Fact]
+        public void WrongArgumentCountFails()
+        {
+            MethodAction method = new MethodAction { Name = "GetFirstName", Args = new[] { "a", "b" }, ArgIsProperty = new[] { false, false } };
+
+            ArgumentException e = Assert.Throws<ArgumentException>(
+                () => ActionProcessor.GetProcessor(new Action[] { method }, typeof(ActSource), null));
+            Assert.Equal("2 argument(s) were given for method 'GetFirstName', which takes 1.", e.Message);
+        }
+    }
+}

@@ -1,0 +1,177 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using System.Xml.Schema;
+using Sage.Common.Metadata;
+using Sage.Common.Metadata.Model;
+using Xunit;
+
+namespace Sage.Common.Tests.Metadata
+{
+    public class ModelMetadataTests
+    {
+        private const string Sme = "http://schemas.sage.com/sdata/sme/2007";
+
+        [Fact]
+        public void MetadataOfAClassHasItsNamesPropertiesAndBase()
+        {
+            ISMERuntimeObjectProperty vip = MetadataManager.GetMetadata(typeof(Vip));
+            ISMERuntimeObjectProperty customer = (ISMERuntimeObjectProperty)vip.BaseType;
+
+            Assert.Same(vip, MetadataManager.GetMetadata(typeof(Vip)));
+            Assert.Equal(new[] { "vip", ModelTypes.Ns }, new[] { vip.Name, vip.Namespace });
+            Assert.Equal(new[] { "level", "urn:other" }, new[] { Assert.Single(vip.Properties).Name, vip["level"].Namespace });
+            Assert.Equal(new[] { "Code", "Balance", "Count", "Created", "Colour", "Address", "Lines" }, customer.Properties.Select(p => p.Name));
+            Assert.IsType<SMEIntegerPropertyAttribute>(customer["count"]);
+            Assert.Equal(5, ((ISMEStringProperty)vip["CODE"]).MaximumLength);
+            Assert.Equal("City", vip["address/city"].Label);
+            Assert.Null(vip["address/zip"]);
+            Assert.True(customer.ResourceInformation.CanGet);
+            Assert.True(((ISMERuntimeObjectProperty)customer["Lines"]).RelationshipInformation.IsCollection);
+        }
+
+        [Theory]
+        [InlineData("abcdef", "code", "maxLength")]
+        [InlineData(null, "code", "isMandatory")]
+        [InlineData("no dashes", "id", "formatMask")]
+        [InlineData("not-a-guid", "id", "formatMask")]
+        [InlineData(3, "blob", "length")]
+        [InlineData("12345", "zip", "pattern")]
+        public void ValidatingABadValueThrowsTheFacet(object value, string name, string facet)
+        {
+            ISMEProperty property = Property(name);
+            if (value is int)
+            {
+                value = new byte[(int)value];
+            }
+
+            ArgumentException error = Assert.Throws<ArgumentException>(() => property.Validate(value));
+            Assert.Equal(string.Format("Validation of '{0}' failed on facet '{1}'.", name, facet), error.Message);
+        }
+
+        [Theory]
+        [InlineData("ab", "code")]
+        [InlineData("6f9619ff-8b86-d011-b42d-00cf4fc964ff", "id")]
+        [InlineData(2, "blob")]
+        [InlineData("SW1A 1AA", "zip")]
+        public void ValidatingAGoodValuePasses(object value, string name)
+        {
+            Property(name).Validate(value is int ? new byte[(int)value] : value);
+        }
+
+        private static ISMEProperty Property(string name)
+        {
+            switch (name)
+            {
+                case "code": return new SMEStringPropertyAttribute(5) { Name = name, IsMandatory = true };
+                case "id": return new SMEGuidPropertyAttribute { Name = name };
+                case "blob": return new SMEByteArrayPropertyAttribute { Name = name, MaximumLength = 2 };
+                default: return new SMEPostCodePropertyAttribute { Name = name };
+            }
+        }
+
+        [Theory]
+        [InlineData("ok", 1, null)]
+        [InlineData("toolong", 1, "Validation of 'Code' failed on facet 'maxLength'.")]
+        [InlineData("ok", 0, "Validation of 'Lines' failed on facet 'minOccurs'.")]
+        [InlineData("ok", 3, "Validation of 'Lines' failed on facet 'maxOccurs'.")]
+        public void ValidatingAnObjectChecksItsPropertiesAndBase(string code, int lines, string message)
+        {
+            Vip vip = new Vip { Code = code, Lines = Enumerable.Range(0, lines).Select(i => new Line()).ToList() };
+            ISMEProperty metadata = MetadataManager.GetMetadata(typeof(Vip));
+
+            if (message == null)
+            {
+                metadata.Validate(vip);
+            }
+            else
+            {
+                Assert.Equal(message, Assert.Throws<ArgumentException>(() => metadata.Validate(vip)).Message);
+            }
+        }
+
+        public static IEnumerable<object[]> Formats()
+        {
+            yield return new object[] { new SMECurrencyPropertyAttribute(), 12.345m, "12.35" };
+            yield return new object[] { new SMECurrencyPropertyAttribute(), null, "" };
+            yield return new object[] { new SMEDecimalPropertyAttribute(10, 3), 1.5, "1.500" };
+            yield return new object[] { new SMEPercentagePropertyAttribute("Rate"), 12.5m, "12.50%" };
+            yield return new object[] { new SMEYNPropertyAttribute(), true, "Yes" };
+            yield return new object[] { new SMEYNPropertyAttribute(), false, "No" };
+            yield return new object[] { new SMEBoolPropertyAttribute(), false, "False" };
+            yield return new object[] { new SMEGuidPropertyAttribute(), Guid.Empty, "00000000-0000-0000-0000-000000000000" };
+            yield return new object[] { new SMEEnumPropertyAttribute(), Colour.Green, "Green" };
+        }
+
+        [Theory]
+        [MemberData(nameof(Formats))]
+        public void FormatGivesTheDisplayText(ISMEProperty property, object value, string expected)
+        {
+            Assert.Equal(expected, property.Format(value, CultureInfo.InvariantCulture));
+        }
+
+        [Fact]
+        public void SchemaOfAClassCompilesWithItsRelatedTypes()
+        {
+            Dictionary<string, string> related = new Dictionary<string, string>();
+            string element = MetadataManager.GetMetadata(typeof(Customer)).GetSchema(related);
+
+            Assert.Equal("<xs:element name=\"customer\" type=\"customer--type\"/>", element);
+            Assert.Contains("<xs:element name=\"Code\" type=\"Code--type\" sme:label=\"Code\"", related["customer"]);
+            Assert.Contains("<xs:maxLength value=\"5\"/>", related["Code--type"]);
+            Assert.Contains("<xs:fractionDigits value=\"2\"/>", related["Balance--type"]);
+            Assert.Contains("<xs:enumeration value=\"Green\" />", related["Colour--enum"]);
+            Assert.Contains("<xs:maxLength value=\"20\"/>", related["city--type"]);
+            Assert.Contains("<xs:complexType name=\"Line--list\">", related["Line"]);
+
+            XmlSchemaSet set = Compile(string.Concat(related.Values));
+            Assert.True(set.GlobalTypes.Contains(new XmlQualifiedName("customer--type", ModelTypes.Ns)));
+        }
+
+        [Fact]
+        public void MetadataLoadsFromASchemaWithFacetsAndSmeAttributes()
+        {
+            XmlSchemaSet set = Compile(
+                "<xs:complexType name='product'><xs:sequence>" +
+                "<xs:element name='code' type='code' sme:label='Code' sme:isMandatory='true' sme:averageLength='3'/>" +
+                "<xs:element name='price' type='price' sme:canSort='true'/>" +
+                "<xs:element name='supplier' type='supplier' sme:relationship='reference' sme:canGet='true'/>" +
+                "</xs:sequence><xs:attribute name='id' type='xs:int'/></xs:complexType>" +
+                "<xs:complexType name='special'><xs:complexContent><xs:extension base='product'><xs:sequence>" +
+                "<xs:element name='yn' type='xs:boolean'/></xs:sequence></xs:extension></xs:complexContent></xs:complexType>" +
+                "<xs:complexType name='supplier'><xs:sequence><xs:element name='name' type='xs:string'/></xs:sequence></xs:complexType>" +
+                "<xs:simpleType name='code'><xs:restriction base='xs:string'><xs:maxLength value='4'/><xs:pattern value='[A-Z]+'/></xs:restriction></xs:simpleType>" +
+                "<xs:simpleType name='price'><xs:restriction base='xs:decimal'><xs:totalDigits value='8'/><xs:fractionDigits value='3'/><xs:maxInclusive value='100'/></xs:restriction></xs:simpleType>");
+
+            ISMERuntimeObjectProperty special = MetadataManager.GetMetadata(new XmlQualifiedName("special", ModelTypes.Ns), set);
+            ISMERuntimeObjectProperty product = (ISMERuntimeObjectProperty)special.BaseType;
+            ISMEStringProperty code = (ISMEStringProperty)special["CODE"];
+            ISMEDecimalProperty price = (ISMEDecimalProperty)product["price"];
+            ISMERuntimeObjectProperty supplier = (ISMERuntimeObjectProperty)product["supplier"];
+
+            Assert.Equal(new[] { "yn" }, special.Properties.Select(p => p.Name));
+            Assert.Equal(new[] { "id", "code", "price", "supplier" }, product.Properties.Select(p => p.Name));
+            Assert.True(product["id"].IsAttribute);
+            Assert.Equal(new object[] { 4, "[A-Z]+", "Code", true, 3 }, new object[] { code.MaximumLength, code.Pattern, code.Label, code.IsMandatory, code.AverageLength });
+            Assert.Equal(new object[] { 8, 3, 100m, true }, new object[] { price.Length, price.DecimalPlaces, price.Maximum, price.CanSort });
+            Assert.Equal(RelationshipType.Reference, supplier.RelationshipInformation.Relationship);
+            Assert.True(supplier.RelationshipInformation.CanGet);
+            Assert.IsType<SMEStringPropertyAttribute>(supplier["name"]);
+            Assert.Equal("Validation of 'code' failed on facet 'pattern'.", Assert.Throws<ArgumentException>(() => code.Validate("ab")).Message);
+            Assert.Equal("Validation of 'price' failed on facet 'maxInclusive'.", Assert.Throws<ArgumentException>(() => price.Validate(101m)).Message);
+        }
+
+        private static XmlSchemaSet Compile(string body)
+        {
+            XmlSchemaSet set = new XmlSchemaSet();
+            set.Add(XmlSchema.Read(new StringReader(
+                "<xs:schema xmlns:xs='http://www.w3.org/2001/XMLSchema' xmlns:sme='" + Sme + "' xmlns='" + ModelTypes.Ns +
+                "' targetNamespace='" + ModelTypes.Ns + "' elementFormDefault='qualified'>" + body + "</xs:schema>"), null));
+            set.Compile();
+            return set;
+        }
+    }
+}

@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.Xml.Serialization;
+using Sage.Common.Metadata;
+using Sage.Common.Syndication;
+
+namespace Sage.Common.Tests.Metadata
+{
+    public enum XmlColour { Red, [XmlEnum("dark-green")] Green }
+
+    [XmlRoot("part", Namespace = XmlSample.Ns)]
+    public class XmlPart
+    {
+        public string Code { get; set; }
+    }
+
+    [XmlRoot("sample", Namespace = Ns)]
+    public class XmlSample
+    {
+        public const string Ns = "urn:test:xml";
+
+        [XmlAttribute("id")] public int Id { get; set; }
+        [XmlAttribute("tint")] public XmlColour AttrColour { get; set; }
+        public string Name { get; set; }
+        public int? Count { get; set; }
+        public XmlColour Colour { get; set; }
+        public XmlColour? MaybeColour { get; set; }
+        [SMEDateTimeProperty(DataType = "date")] public DateTime Born { get; set; }
+        public DateTime Stamp { get; set; }
+        public bool Flag { get; set; }
+        [SMEDecimalProperty(12, 3)] public decimal Amount { get; set; }
+        public byte[] Data { get; set; }
+        public Uri Link { get; set; }
+        [XmlArray("tags"), XmlArrayItem("tag")] public List<string> Tags { get; set; } = new List<string>();
+        [XmlArray("numbers"), XmlArrayItem("n")] public int[] Numbers { get; set; }
+        [SMERelationshipProperty(IncludeByDefault = true)] public XmlPart Part { get; set; }
+        [SMERelationshipProperty(IncludeByDefault = true), XmlArray("parts"), XmlArrayItem("piece")] public List<XmlPart> Parts { get; set; } = new List<XmlPart>();
+    }
+
+    [XmlRoot("base", Namespace = XmlSample.Ns)]
+    [XmlGroupDerived("payload", XmlSample.Ns, typeof(XmlGroupBase))]
+    public class XmlGroupBase
+    {
+        public string Name { get; set; }
+    }
+
+    [XmlRoot("derived", Namespace = XmlSample.Ns)]
+    public class XmlGrouped : XmlGroupBase
+    {
+        public string Extra { get; set; }
+    }
+
+    [XmlRoot("note", Namespace = XmlSample.Ns)]
+    [XmlValue("Text")]
+    public class XmlNote
+    {
+        [XmlAttribute("lang")] public string Lang { get; set; }
+        public string Text { get; set; }
+    }
+
+    [XmlRoot("node", Namespace = XmlSample.Ns)]
+    [XmlNested(typeof(XmlNode))]
+    public class XmlNode
+    {
+        public string Label { get; set; }
+        [SMERelationshipProperty(IncludeByDefault = true)] public XmlNode Next { get; set; }
+    }
+
+    [XmlRoot("holder", Namespace = XmlSample.Ns)]
+    public class XmlHolder
+    {
+        public string Name { get; set; }
+        public XmlPart Extra { get; set; }
+    }
+
+    [XmlRoot("tracked", Namespace = XmlSample.Ns)]
+    public class XmlTracked : IPropertyContainer
+    {
+        public string Kept { get; set; }
+        public string Dropped { get; set; }
+        public bool IsModified(string name) { return name == "Kept"; }
+    }
+
+    // A type of its own, so its writer is generated with SkipModifiedCheck.
+    [XmlRoot("unchecked", Namespace = XmlSample.Ns)]
+    public class XmlUnchecked : XmlTracked
+    {
+    }
+
+    [XmlRoot("entry", Namespace = "http://www.w3.org/2005/Atom")]
+    public class XmlAtomEntry
+    {
+        [XmlElement("title")] public string Title { get; set; }
+        [XmlElement("content")] public Contents Content { get; set; }
+    }
+
+    [XmlRoot("item", Namespace = XmlSample.Ns)]
+    public class XmlFeedEntry : FeedEntry
+    {
+    }
+}
