@@ -51,6 +51,20 @@ namespace Sage.Common.Tests.Metadata
         }
 
         [Fact]
+        public void ElementNameAndPrefixCanBeGivenAtTheCall()
+        {
+            StringWriter text = new StringWriter();
+            XmlTextWriter writer = new XmlTextWriter(text);
+            IObjectXmlWriter partWriter = ObjectXmlWriter.GetWriter(typeof(XmlPart));
+            writer.WriteStartElement("root");
+            partWriter.WriteNamespaces(writer);
+            partWriter.Serialize(writer, new XmlPart { Code = "c" }, "urn:other", "o", "piece");
+            writer.WriteEndElement();
+
+            Assert.Equal("<root xmlns=\"urn:test:xml\"><o:piece xmlns:o=\"urn:other\"><Code>c</Code></o:piece></root>", text.ToString());
+        }
+
+        [Fact]
         public void NullMembersAreWrittenAndReadAsNil()
         {
             string xml = Write<ObjectXmlWriter>(new XmlSample());
