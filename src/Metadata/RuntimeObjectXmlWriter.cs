@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
 using System.Xml;
+using System.Xml.Schema;
 using System.Xml.Serialization;
 
 using Sage.Common.Metadata.Model;
@@ -19,7 +20,6 @@ namespace Sage.Common.Metadata
 {
     public abstract class RuntimeObjectXmlWriter : IObjectXmlWriter
     {
-        private const string XsiNamespace = "http://www.w3.org/2001/XMLSchema-instance";
         private const string DateFormat = "yyyy-MM-dd";
 
         private static Dictionary<Type, Dictionary<string, string>> _oEnumNames = new Dictionary<Type, Dictionary<string, string>>();
@@ -122,7 +122,7 @@ namespace Sage.Common.Metadata
 
         private static void WriteNil(XmlWriter writer)
         {
-            writer.WriteAttributeString("xsi", "nil", XsiNamespace, "true");
+            writer.WriteAttributeString("xsi", "nil", XmlSchema.InstanceNamespace, "true");
         }
         #endregion
 
@@ -252,7 +252,7 @@ namespace Sage.Common.Metadata
         #region Dates
         protected void WriteDate(XmlWriter writer, DateTime value)
         {
-            writer.WriteString(value.ToString(DateFormat, CultureInfo.InvariantCulture));
+            writer.WriteString(FormatDate(value));
         }
 
         protected void WriteNullableDate(XmlWriter writer, DateTime? value)
@@ -265,12 +265,12 @@ namespace Sage.Common.Metadata
 
         protected void WriteDateCollection(XmlWriter writer, IEnumerable<DateTime> value, string prefix, string ns, string itemName)
         {
-            WriteItems(writer, value, prefix, ns, itemName, delegate(DateTime item) { return item.ToString(DateFormat, CultureInfo.InvariantCulture); });
+            WriteItems(writer, value, prefix, ns, itemName, delegate(DateTime item) { return FormatDate(item); });
         }
 
         protected void WriteNullableDateCollection(XmlWriter writer, IEnumerable<DateTime?> value, string prefix, string ns, string itemName)
         {
-            WriteItems(writer, value, prefix, ns, itemName, delegate(DateTime? item) { return item.HasValue ? item.Value.ToString(DateFormat, CultureInfo.InvariantCulture) : null; });
+            WriteItems(writer, value, prefix, ns, itemName, delegate(DateTime? item) { return item.HasValue ? FormatDate(item.Value) : null; });
         }
 
         protected void WriteDateTime(XmlWriter writer, DateTime value)
@@ -385,6 +385,11 @@ namespace Sage.Common.Metadata
             IFormattable formattable = value as IFormattable;
             CultureInfo culture = settings != null ? settings.Culture : CultureInfo.InvariantCulture;
             return formattable != null ? formattable.ToString(format, culture) : value.ToString();
+        }
+
+        private static string FormatDate(DateTime value)
+        {
+            return value.ToString(DateFormat, CultureInfo.InvariantCulture);
         }
 
         private static string FormatDateTime(DateTime value)

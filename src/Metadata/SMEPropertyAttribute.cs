@@ -373,7 +373,7 @@ namespace Sage.Common.Metadata
         {
             string xsdType = GetSchemaXSDType(relatedTypes);
             StringBuilder xsd = new StringBuilder();
-            xsd.AppendFormat("<{0} name=\"{1}\" type=\"{2}\"", TypeInfoHelper.FormatXS("element"), Name, xsdType);
+            xsd.AppendFormat("<{0} name=\"{1}\" type=\"{2}\"", TypeInfoHelper.FormatXS(SMERuntimeObjectProperty.XmlConstants.Element), Name, xsdType);
             AppendSME(xsd, "label", Label);
             AppendSME(xsd, "averageLength", AverageLength);
             AppendSME(xsd, "isMandatory", IsMandatory);
@@ -426,11 +426,11 @@ namespace Sage.Common.Metadata
             }
 
             StringBuilder xsd = new StringBuilder();
-            xsd.AppendFormat("<{0} name=\"{1}\">", TypeInfoHelper.FormatXS("simpleType"), xsdType);
-            xsd.AppendFormat("<{0} base=\"{1}\">", TypeInfoHelper.FormatXS("restriction"), TypeInfoHelper.FormatXS(DataType));
+            xsd.AppendFormat("<{0} name=\"{1}\">", TypeInfoHelper.FormatXS(SMERuntimeObjectProperty.XmlConstants.SimpleType), xsdType);
+            xsd.AppendFormat("<{0} base=\"{1}\">", TypeInfoHelper.FormatXS(SMERuntimeObjectProperty.XmlConstants.Restriction), TypeInfoHelper.FormatXS(DataType));
             OnGetSchemaFacets(xsd);
-            xsd.AppendFormat("</{0}>", TypeInfoHelper.FormatXS("restriction"));
-            xsd.AppendFormat("</{0}>", TypeInfoHelper.FormatXS("simpleType"));
+            xsd.AppendFormat("</{0}>", TypeInfoHelper.FormatXS(SMERuntimeObjectProperty.XmlConstants.Restriction));
+            xsd.AppendFormat("</{0}>", TypeInfoHelper.FormatXS(SMERuntimeObjectProperty.XmlConstants.SimpleType));
             relatedTypes[xsdType] = xsd.ToString();
         }
 

@@ -15,8 +15,6 @@ namespace Sage.Common.Metadata
 {
     public static class TypeInfoHelper
     {
-        private const int DefaultDecimalPlaces = 2;
-
         private static readonly Dictionary<Type, Type> _oMetadataTypes = new Dictionary<Type, Type>
         {
             { typeof(string), typeof(SMEStringPropertyAttribute) },
@@ -341,7 +339,7 @@ namespace Sage.Common.Metadata
             {
                 type = GetUnderlyingType(GetItemType(type));
             }
-            return type == typeof(decimal) || type == typeof(double) || type == typeof(float) ? DefaultDecimalPlaces : 0;
+            return type == typeof(decimal) || type == typeof(double) || type == typeof(float) ? SMEDecimalPropertyAttribute.DefaultDecimalPlaces : 0;
         }
         #endregion
     }

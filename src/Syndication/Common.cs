@@ -17,11 +17,11 @@ namespace Sage.Common.Syndication
             NamespaceStrings.SDataNamespace,
             NamespaceStrings.SDataHttpNamespace,
             NamespaceStrings.SDataSyncNamespace,
-            "http://schemas.sage.com/sdata/sme/2007",
+            Sage.Common.Metadata.SMEPropertyAttribute.SMENamespace,
             "http://schemas.vendor.example/sdata/2008/1",
-            "http://www.w3.org/2007/app",
+            Discovery.Service.AppNamespace,
             "http://www.w3.org/XML/1998/namespace",
-            "http://www.w3.org/2001/XMLSchema-instance"
+            XmlSchema.InstanceNamespace
         };
 
         /// <summary>
