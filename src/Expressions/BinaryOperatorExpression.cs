@@ -29,7 +29,7 @@ namespace Sage.Common.Expressions {
 			}
 			if (_oOperatorMethod == null && OperatorName != null) {
 				type = lhsType;
-				while (_oOperatorMethod == null && type != typeof(object)) {
+				while (_oOperatorMethod == null && type != null && type != typeof(object)) {
 					_oOperatorMethod = type.GetMethod(OperatorName, BindingFlags.Static | BindingFlags.Public, CustomBinder.Current, new Type[] { lhsType, rhsType }, null);
 					type = type.BaseType;
 				}

@@ -142,6 +142,7 @@ namespace Sage.Common.Tests.Expressions
         [InlineData("[Code] := 'x'", "field is read only")]
         [InlineData("Address->City->Length := 1", "property is read only")]
         [InlineData("Age + 'x'", "'+' is not defined")]
+        [InlineData("Lib + 1", "'+' is not defined")]
         [InlineData("-Name", "'-' is not defined")]
         [InlineData("Name like 1", "'LIKE' is not defined")]
         [InlineData("Age between 'a' and 'b'", "Type mismatch")]

@@ -25,6 +25,7 @@ namespace Sage.Common.Tests.Expressions
         public ExprAddress Address { get; set; }
         public ExprCustomer Boss { get; set; }
         public Euro Price { get; set; }
+        public IDisposable Lib { get; set; }
         public string Code { get { return "C1"; } }
 
         public static ExprCustomer Create()
