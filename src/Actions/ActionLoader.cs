@@ -72,8 +72,12 @@ namespace Sage.Common.Actions
             // deeper end tags belong to nested content.
             int start = reader.Depth;
             bool actionsFound = false;
-            while (reader.Read())
+            // Skip has already moved to the next node, so the loop reads on only when nothing was
+            // skipped.
+            bool skipped = false;
+            while (skipped ? !reader.EOF : reader.Read())
             {
+                skipped = false;
                 if (reader.NodeType == XmlNodeType.Whitespace) continue;
 
                 if (reader.NodeType == XmlNodeType.EndElement)
@@ -94,6 +98,7 @@ namespace Sage.Common.Actions
                 else if (actionsFound)
                 {
                     reader.Skip();
+                    skipped = true;
                 }
                 else if (String.Compare(name, XmlConstants.Actions, true) == 0)
                 {

@@ -72,6 +72,8 @@ namespace Sage.Common.Actions
             ITargetObjectActionBuilder targetobject = target as ITargetObjectActionBuilder;
             if (targetobject == null) return;
 
+            if (String.IsNullOrEmpty(_strTarget))
+                throw new ArgumentException(global::Sage.Common.Syndication.Properties.Resources.ErrorTargetNotSpecified);
             targetobject.CheckIfNull(_strTarget);
 
             Type type;

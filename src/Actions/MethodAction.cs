@@ -28,7 +28,8 @@ namespace Sage.Common.Actions
     {
         #region XML Constants
         /// <summary>
-        /// Element and attribute names read by Load; matching is by exact local name.
+        /// Element and attribute names read by Load; the closing method element matches in any
+        /// letter case, as the loader's action names do, the others by exact local name.
         /// </summary>
         private class XmlConstants
         {
@@ -132,17 +133,19 @@ namespace Sage.Common.Actions
             }
 
             _strTarget = reader.GetAttribute(XmlConstants.Target);
+            // A self-closing method has neither parameters nor an end tag to read up to.
+            bool isEmptyElement = reader.IsEmptyElement;
 
             List<string> args = new List<string>();
             List<bool> argIsPropertyFlags = new List<bool>();
             // Reads forward until the closing method element; end tags of nested elements are
             // passed over, and any element other than parameter is ignored.
-            while (reader.Read())
+            while (!isEmptyElement && reader.Read())
             {
                 string name = reader.LocalName;
                 if (reader.NodeType == XmlNodeType.EndElement)
                 {
-                    if (name == XmlConstants.Method)
+                    if (String.Compare(name, XmlConstants.Method, true) == 0)
                         break;
                     continue;
                 }

@@ -35,27 +35,32 @@ namespace Sage.Common.Actions
 
         /// <summary>
         /// Stores the value of <paramref name="type"/> on the stack into <paramref name="property"/>;
-        /// a value of another type goes through <see cref="Convert.ChangeType(object, Type)"/>.
+        /// a value of another type goes through <see cref="Convert.ChangeType(object, Type)"/>. Into a
+        /// <see cref="Nullable{T}"/> property a value of another type is stored as T, then wrapped.
         /// </summary>
         public void SetValue(Action action, Type type, string property)
         {
             IILGenerator il = IL;
             PropertyDetails details = new PropertyDetails(this.Type, property);
             Type propertyType = details.LastInfo.PropertyType;
+            Type underlyingType = (type != propertyType) ? Nullable.GetUnderlyingType(propertyType) : null;
+            Type valueType = underlyingType ?? propertyType;
 
-            if (!propertyType.IsAssignableFrom(type))
+            if (!valueType.IsAssignableFrom(type))
             {
                 if (type.IsValueType)
                     il.Emit(OpCodes.Box, type);
-                il.Emit(OpCodes.Ldtoken, propertyType);
+                il.Emit(OpCodes.Ldtoken, valueType);
                 il.Emit(OpCodes.Call, _oType_GetTypeFromHandle);
                 il.Emit(OpCodes.Call, _oConvert_ChangeType);
-                il.Emit(OpCodes.Unbox_Any, propertyType);
+                il.Emit(OpCodes.Unbox_Any, valueType);
             }
             else if (type.IsValueType && !propertyType.IsValueType)
             {
                 il.Emit(OpCodes.Box, type);
             }
+            if (underlyingType != null)
+                il.Emit(OpCodes.Newobj, propertyType.GetConstructor(new Type[] { underlyingType }));
 
             LocalBuilder value = GetTempLocal("value", propertyType);
             il.Emit(OpCodes.Stloc, value);

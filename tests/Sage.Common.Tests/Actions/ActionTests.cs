@@ -25,6 +25,7 @@ namespace Sage.Common.Tests.Actions
     {
         public string First { get; set; }
         public string Title { get; set; }
+        public int? Maybe { get; set; }
         public ActContact Contact { get; set; }
     }
     // The processor cache is keyed by types only, so each processor gets its own target type.
@@ -36,6 +37,7 @@ namespace Sage.Common.Tests.Actions
     public static class ActLibrary
     {
         public static int Scale(short factor, int value) { return factor * value; }
+        public static string Stamp() { return "stamped"; }
     }
 
     public class ActEnvironment : Dictionary<string, object>, IActionBuilderEnvironment
@@ -47,7 +49,7 @@ namespace Sage.Common.Tests.Actions
     {
         private const string Document = @"<?xml version='1.0'?>
 <actions>
-  <method name='GetFirstName' target='First'><parameter>Ann Marie Lee</parameter></method>
+  <!-- note --><method name='GetFirstName' target='First'><parameter>Ann Marie Lee</parameter></method>
   <method name='Sage.Common.Actions.Libraries.Name.GetLastName' target='Contact/Last'>
     <parameter source='Person/FullName'/>
   </method>
@@ -153,6 +155,32 @@ namespace Sage.Common.Tests.Actions
             Assert.Equal(21, target.Contact.Count);
         }
 
+        [Theory]
+        [InlineData("<actions><method name='Stamp' target='Title'/><method name='GetFirstName' target='First'><parameter>Ann Lee</parameter></method></actions>")]
+        [InlineData("<actions><Method name='GetFirstName' target='First'><parameter>Ann Lee</parameter></Method><method name='Stamp' target='Title'/></actions>")]
+        public void LoadEndsEachMethodAtItsOwnEnd(string xml)
+        {
+            MethodRegistration.Register(typeof(ActLibrary));
+            ActTarget target = new ActTarget();
+
+            ActionProcessor.GetProcessor(ActionLoader.Load(Reader(xml)).Array, typeof(ActSource), target).Process(Source("x", 7), target, null);
+
+            Assert.Equal("stamped", target.Title);
+            Assert.Equal("Ann", target.First);
+        }
+
+        [Theory]
+        [InlineData("<assign source='Number' target='Maybe'/>", 7)]
+        [InlineData("<method name='GetFirstName' target='Maybe'><parameter>12 May</parameter></method>", 12)]
+        public void ValuesAreStoredIntoNullableProperties(string xml, int expected)
+        {
+            ActTarget target = new ActTarget();
+
+            ActionProcessor.GetProcessor(ActionLoader.Load(Reader(xml)).Array, typeof(ActSource), target).Process(Source("x", 7), target, null);
+
+            Assert.Equal(expected, target.Maybe);
+        }
+
         [Fact]
         public void MethodsAreFoundByBareOrFullName()
         {
@@ -190,6 +218,7 @@ namespace Sage.Common.Tests.Actions
         [InlineData("<method target='First'><parameter>x</parameter></method>", "No method name was given for a method action.")]
         [InlineData("<method name='GetFirstName'><parameter source='Person/Nope'/></method>", "The property 'Person/Nope' was not found.")]
         [InlineData("<assign source='Nope' target='First'/>", "The property 'Nope' was not found on type 'Sage.Common.Tests.Actions.ActSource'.")]
+        [InlineData("<assign source='Number'/>", "No target was given for an assign action.")]
         public void BadActionsFailWhenCompiled(string xml, string message)
         {
             ArgumentException e = Assert.Throws<ArgumentException>(
