@@ -429,7 +429,15 @@ namespace Sage.Common.Metadata
     {
       PushThis();
       PushReader();
-      ILGenerator.Emit(OpCodes.Callvirt, _oRuntimeObjectXmlReader_ReadEnumAttribute.MakeGenericMethod(property.PropertyType));
+      if (property.IsNullableType())
+      {
+        ILGenerator.Emit(OpCodes.Callvirt, _oRuntimeObjectXmlReader_ReadEnumAttribute.MakeGenericMethod(property.GetUnderlyingType()));
+        ILGenerator.Emit(OpCodes.Newobj, property.PropertyType.GetConstructor(new Type[] { property.GetUnderlyingType() }));
+      }
+      else
+      {
+        ILGenerator.Emit(OpCodes.Callvirt, _oRuntimeObjectXmlReader_ReadEnumAttribute.MakeGenericMethod(property.PropertyType));
+      }
     }
 
     protected virtual void ReadEnumElement(PropertyHolder property)
@@ -454,7 +462,7 @@ namespace Sage.Common.Metadata
       PushItemName(property, settings);
       Type type = property.GetItemType();
 
-      if (property.IsNullableType())
+      if (type.IsNullableType())
       {
         ILGenerator.Emit(OpCodes.Callvirt, _oRuntimeObjectXmlReader_ReadNullableEnumList.MakeGenericMethod(type.GetUnderlyingType()));
       }
@@ -505,6 +513,11 @@ namespace Sage.Common.Metadata
       else if (property.IsUriType())
       {
         ILGenerator.Emit(OpCodes.Callvirt, _oRuntimeObjectXmlReader_ReadUriAttribute);
+      }
+      else if (property.IsNullableType())
+      {
+        ILGenerator.Emit(OpCodes.Callvirt, _oRuntimeObjectXmlReader_ReadValueAttribute.MakeGenericMethod(property.GetUnderlyingType()));
+        ILGenerator.Emit(OpCodes.Newobj, property.PropertyType.GetConstructor(new Type[] { property.GetUnderlyingType() }));
       }
       else
       {

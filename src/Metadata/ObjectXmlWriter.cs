@@ -881,7 +881,10 @@ namespace Sage.Common.Metadata
         {
             if (WriteStartCollection(property))
             {
-                WriteNil(property);
+                if (ObjectXmlWriter.GetCollectionContainerName(property) != null)
+                {
+                    WriteNil(property);
+                }
                 PushThis();
                 PushWriter();
                 PushValue(property);
@@ -951,7 +954,10 @@ namespace Sage.Common.Metadata
         {
             if (WriteStartCollection(property))
             {
-                WriteNil(property);
+                if (ObjectXmlWriter.GetCollectionContainerName(property) != null)
+                {
+                    WriteNil(property);
+                }
                 PushThis();
                 PushWriter();
                 PushValue(property);
@@ -1022,7 +1028,10 @@ namespace Sage.Common.Metadata
         {
             if (WriteStartCollection(property))
             {
-                WriteNil(property);
+                if (ObjectXmlWriter.GetCollectionContainerName(property) != null)
+                {
+                    WriteNil(property);
+                }
                 PushThis();
                 PushWriter();
                 PushValue(property);
@@ -1093,7 +1102,10 @@ namespace Sage.Common.Metadata
         {
             if (WriteStartCollection(property))
             {
-                WriteNil(property);
+                if (ObjectXmlWriter.GetCollectionContainerName(property) != null)
+                {
+                    WriteNil(property);
+                }
                 PushThis();
                 PushWriter();
                 PushValue(property);
@@ -1349,6 +1361,18 @@ namespace Sage.Common.Metadata
                 else
                 {
                     PushNamespace();
+                    if (metaData.Namespace != null)
+                    {
+                        // The root element is started in the type's namespace, which WriteNamespaces declares
+                        Label namespaceProcessed = ILGenerator.DefineLabel("NamespaceProcessed");
+                        ILGenerator.Emit(OpCodes.Dup);
+                        ILGenerator.Emit(OpCodes.Brtrue_S, namespaceProcessed);
+                        ILGenerator.Emit(OpCodes.Ldloc, canWriteNameSpaces);
+                        ILGenerator.Emit(OpCodes.Brfalse_S, namespaceProcessed);
+                        ILGenerator.Emit(OpCodes.Pop);
+                        ILGenerator.Emit(OpCodes.Ldstr, metaData.Namespace);
+                        ILGenerator.MarkLabel(namespaceProcessed);
+                    }
                 }
 
                 // Write the element
@@ -1424,6 +1448,10 @@ namespace Sage.Common.Metadata
                     PushWriter();
                     PushObject();
                     ILGenerator.Emit(OpCodes.Call, valueProperty.GetGetMethod());
+                    if (valueProperty.PropertyType.IsValueType)
+                    {
+                        ILGenerator.Emit(OpCodes.Box, valueProperty.PropertyType);
+                    }
                     ILGenerator.Emit(OpCodes.Call, _oRuntimeObjectXmlWriter_WriteSimpleReference);
                     return;
                 }

@@ -690,6 +690,11 @@ namespace Sage.Common.Metadata
 
 			if ((state & ElementState.IsNil) > 0 && (state & ElementState.IsEmpty) == 0)
 				reader.Read();  // Read now into items ...
+			else if ((state & ElementState.IsEmpty) == 0 && reader.NodeType == XmlNodeType.EndElement)
+			{
+				state |= ElementState.IsEmpty;
+				reader.Read();  // A start and an end tag with nothing between; read past the end tag ...
+			}
 
 			return state;
 		}

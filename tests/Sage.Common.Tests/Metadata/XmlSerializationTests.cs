@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Xml;
@@ -23,6 +24,16 @@ namespace Sage.Common.Tests.Metadata
         private static T Read<R, T>(string xml, T component) where R : ObjectXmlReader, new()
         {
             return (T)ObjectXmlReader.GetReader<R>(typeof(T)).Deserialize(new XmlTextReader(new StringReader(xml)), component);
+        }
+
+        private static string WriteWithXmlWriter(object component)
+        {
+            StringWriter text = new StringWriter();
+            using (XmlWriter writer = XmlWriter.Create(text, new XmlWriterSettings { OmitXmlDeclaration = true }))
+            {
+                ObjectXmlWriter.GetWriter(component.GetType()).Serialize(writer, component);
+            }
+            return text.ToString();
         }
 
         [Fact]
@@ -175,6 +186,57 @@ namespace Sage.Common.Tests.Metadata
             string xml = Write<RSSXmlWriter>(new XmlPart { Code = "c" });
 
             Assert.Equal("c", Read<RSSXmlReader, XmlPart>(xml, new XmlPart()).Code);
+        }
+
+        [Fact]
+        public void NullCollectionWithoutContainerIsLeftOut()
+        {
+            Assert.EndsWith("<Name>n</Name></tones>", Write<ObjectXmlWriter>(new XmlTones { Name = "n" }));
+        }
+
+        [Fact]
+        public void ValueTypeValuePropertyIsWrittenAsText()
+        {
+            Assert.EndsWith(">5</count>", Write<ObjectXmlWriter>(new XmlCount { Value = 5 }));
+        }
+
+        [Fact]
+        public void RootIsWrittenByAWriterFromXmlWriterCreate()
+        {
+            Assert.Equal("<part xmlns=\"urn:test:xml\"><Code>c</Code></part>", WriteWithXmlWriter(new XmlPart { Code = "c" }));
+        }
+
+        [Fact]
+        public void NullableAttributesRoundTrip()
+        {
+            XmlOptional optional = new XmlOptional { N = 4, Tint = XmlColour.Green, At = new DateTime(2001, 2, 3, 4, 5, 6, DateTimeKind.Utc) };
+
+            XmlOptional copy = Read<ObjectXmlReader, XmlOptional>(Write<ObjectXmlWriter>(optional), new XmlOptional());
+
+            Assert.Equal(4, copy.N);
+            Assert.Equal(XmlColour.Green, copy.Tint);
+            Assert.Equal(optional.At, copy.At);
+        }
+
+        [Fact]
+        public void NullableEnumListRoundTrips()
+        {
+            XmlMaybeTones tones = new XmlMaybeTones { Tones = new List<XmlColour?> { XmlColour.Green, null } };
+
+            XmlMaybeTones copy = Read<ObjectXmlReader, XmlMaybeTones>(Write<ObjectXmlWriter>(tones), new XmlMaybeTones());
+
+            Assert.Equal(tones.Tones, copy.Tones);
+        }
+
+        [Fact]
+        public void EmptyStringWrittenAsStartAndEndTagRoundTrips()
+        {
+            string xml = WriteWithXmlWriter(new XmlSample { Name = "", Count = 5 });
+            XmlSample copy = Read<ObjectXmlReader, XmlSample>(xml, new XmlSample());
+
+            Assert.Contains("<Name></Name><Count>5</Count>", xml);
+            Assert.Equal("", copy.Name);
+            Assert.Equal(5, copy.Count);
         }
     }
 }

@@ -98,4 +98,32 @@ namespace Sage.Common.Tests.Metadata
     public class XmlFeedEntry : FeedEntry
     {
     }
+
+    [XmlRoot("tones", Namespace = XmlSample.Ns)]
+    public class XmlTones
+    {
+        public string Name { get; set; }
+        [XmlElement("tone")] public List<XmlColour> Tones { get; set; }
+    }
+
+    [XmlRoot("count", Namespace = XmlSample.Ns)]
+    [XmlValue("Value")]
+    public class XmlCount
+    {
+        public int Value { get; set; }
+    }
+
+    [XmlRoot("optional", Namespace = XmlSample.Ns)]
+    public class XmlOptional
+    {
+        [XmlAttribute("n")] public int? N { get; set; }
+        [XmlAttribute("tint")] public XmlColour? Tint { get; set; }
+        [XmlAttribute("at")] public DateTime? At { get; set; }
+    }
+
+    [XmlRoot("maybe", Namespace = XmlSample.Ns)]
+    public class XmlMaybeTones
+    {
+        [XmlArray("tones"), XmlArrayItem("tone")] public List<XmlColour?> Tones { get; set; }
+    }
 }
