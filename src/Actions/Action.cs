@@ -10,6 +10,7 @@ using System;
 using System.Linq;
 using System.Xml;
 using Sage.Common.Metadata.Model;
+using Sage.Common.Metadata;
 
 namespace Sage.Common.Actions
 {

@@ -13,6 +13,7 @@ namespace Sage.Common.Actions
     using System.Reflection.Emit;
     using Sage.Utilities.DynamicCode;
     using Sage.Common.Syndication.Properties;
+    using Sage.Common.Metadata;
 
     /// <summary>
     /// Action builder that has the initial object as the <see cref="IEntry.Source"/> object

@@ -11,6 +11,7 @@ using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
 
+using Sage.Utilities;
 using Sage.Common.Metadata.Model;
 using Sage.Common.Syndication;
 

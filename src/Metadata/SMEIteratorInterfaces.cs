@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Xml;
 using System.Xml.Schema;
 using Sage.Common.Syndication;
+using Sage.Utilities;
 
 namespace Sage.Common.Metadata
 {

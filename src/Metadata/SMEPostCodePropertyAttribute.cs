@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Xml.Schema;
 using Sage.Common.Syndication;
 using Sage.Common.Metadata.Model;
+using Sage.Utilities;
 
 namespace Sage.Common.Metadata
 {

@@ -15,6 +15,7 @@ using System.Reflection.Emit;
 using Sage.Common.Syndication;
 using Properties = Sage.Common.Syndication.Properties;
 using Sage.Common.Metadata.Model;
+using Sage.Utilities;
 using Sage.Utilities.DynamicCode;
 
 namespace Sage.Common.Metadata

@@ -518,10 +518,6 @@ namespace Sage.Common.Metadata
                         {
                             oMetadata.Name = attributeAttributes[0].AttributeName;
                         }
-                        if (!string.IsNullOrEmpty(attributeAttributes[0].Namespace))
-                        {
-                            oMetadata.Namespace = attributeAttributes[0].Namespace;
-                        }
                     }
                     else
                     {

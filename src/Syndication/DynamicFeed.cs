@@ -1,3 +1,4 @@
+using Sage.Common.Syndication.Properties;
 using System.Xml.Serialization;
 
 using Sage.Common.Metadata;

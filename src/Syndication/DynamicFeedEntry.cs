@@ -3,6 +3,7 @@
  * live in a private dictionary reached through the indexer, and every write also marks that
  * property as changed on the base entry.
  */
+using Sage.Common.Syndication.Properties;
 using System.Collections.Generic;
 using Sage.Common.Metadata;
 

@@ -176,7 +176,7 @@ namespace Sage.Common.Syndication
         /// Key, descriptor, url, uuid, isDeleted and deleteMissing are attributes, each marked to
         /// be included only under the payload condition.
         /// </summary>
-        [XmlAttribute("key", Namespace = "http://schemas.sage.com/sdata/2008/1")]
+        [XmlAttribute("key")]
         [XmlConditionalInclude(ConditionType.Payload)]
         public string Key
         {
@@ -184,7 +184,7 @@ namespace Sage.Common.Syndication
             set { _strKey = value; }
         }
 
-        [XmlAttribute("descriptor", Namespace = "http://schemas.sage.com/sdata/2008/1")]
+        [XmlAttribute("descriptor")]
         [XmlConditionalInclude(ConditionType.Payload)]
         public string Descriptor
         {
@@ -197,7 +197,7 @@ namespace Sage.Common.Syndication
         /// field.
         /// </summary>
         [XmlConditionalInclude(ConditionType.Payload)]
-        [XmlAttribute("url", Namespace = "http://schemas.sage.com/sdata/2008/1")]
+        [XmlAttribute("url")]
         public string Uri
         {
             get
@@ -211,14 +211,14 @@ namespace Sage.Common.Syndication
         }
 
         [XmlConditionalInclude(ConditionType.Payload)]
-        [XmlAttribute("uuid", Namespace = "http://schemas.sage.com/sdata/2008/1")]
+        [XmlAttribute("uuid")]
         public Guid UUID
         {
             get { return _oUUID; }
             set { _oUUID = value; }
         }
 
-        [XmlAttribute("isDeleted", Namespace = "http://schemas.sage.com/sdata/2008/1")]
+        [XmlAttribute("isDeleted")]
         [XmlConditionalInclude(ConditionType.Payload)]
         public bool IsDeleted
         {
@@ -226,7 +226,7 @@ namespace Sage.Common.Syndication
             set { _isDeleted = value; }
         }
 
-        [XmlAttribute("deleteMissing", Namespace = "http://schemas.sage.com/sdata/2008/1")]
+        [XmlAttribute("deleteMissing")]
         [XmlConditionalInclude(ConditionType.Payload)]
         public bool DeleteMissing
         {

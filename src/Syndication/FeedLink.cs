@@ -12,6 +12,8 @@ using System.Xml.Schema;
 
 using Sage.Common.Syndication.Properties;
 
+using Link=Sage.Common.Syndication.FeedLink;
+
 namespace Sage.Common.Syndication
 {
    #region FeedLink

@@ -3,6 +3,7 @@
  * the first link that matches, or null when none does, so with duplicates the earliest one added
  * wins.
  */
+using Sage.Common.Syndication.Properties;
 using System;
 using Sage.Common.Metadata;
 using Sage.Utilities.Collections;
