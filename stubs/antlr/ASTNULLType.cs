@@ -21,7 +21,6 @@ namespace antlr
 		public void setNextSibling(AST n) { }
 		public void addChild(AST node) { }
 		public void initialize(IToken tok) { }
-		public void initialize(AST t) { }
 
 		public override string ToString()
 		{

@@ -8,7 +8,7 @@ namespace Sage.Utilities.Collections
     /// <summary>
     /// A list that is passed by reference across application domains.
     /// </summary>
-    public class MarshalByRefList<T> : MarshalByRefObject, IList<T>, IList
+    public class MarshalByRefList<T> : MarshalByRefObject, IEnumerable<T>, IList
     {
         private readonly List<T> _items = new List<T>();
 
@@ -38,34 +38,9 @@ namespace Sage.Utilities.Collections
             _items.Clear();
         }
 
-        public bool Contains(T item)
-        {
-            return _items.Contains(item);
-        }
-
-        public void CopyTo(T[] array, int arrayIndex)
-        {
-            _items.CopyTo(array, arrayIndex);
-        }
-
         public IEnumerator<T> GetEnumerator()
         {
             return _items.GetEnumerator();
-        }
-
-        public int IndexOf(T item)
-        {
-            return _items.IndexOf(item);
-        }
-
-        public void Insert(int index, T item)
-        {
-            _items.Insert(index, item);
-        }
-
-        public bool Remove(T item)
-        {
-            return _items.Remove(item);
         }
 
         public void RemoveAt(int index)

@@ -13,6 +13,5 @@ namespace antlr.collections
 		void setNextSibling(AST n);
 		void addChild(AST node);
 		void initialize(antlr.IToken tok);
-		void initialize(AST t);
 	}
 }
