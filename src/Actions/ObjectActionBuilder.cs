@@ -28,21 +28,25 @@ namespace Sage.Common.Actions
             _oLoadInstance = loadInstance;
         }
 
+        /// <summary>Gets the type the object is cast to.</summary>
         public Type Type
         {
             get { return _oType; }
         }
 
+        /// <summary>Gets the generator the code is emitted with.</summary>
         public IILGenerator IL
         {
             get { return _oIL; }
         }
 
+        /// <summary>Initialises the builder with no object type.</summary>
         public void Initialise(IILGenerator il)
         {
             Initialise(il, null);
         }
 
+        /// <summary>Initialises the builder with the generator and the object's type.</summary>
         public virtual void Initialise(IILGenerator il, Type type)
         {
             _oIL = il;
@@ -50,6 +54,7 @@ namespace Sage.Common.Actions
             _oTempLocals = new Dictionary<string, LocalBuilder>();
         }
 
+        /// <summary>Called once all actions have been emitted.</summary>
         public virtual void Finalise()
         {
         }
@@ -79,6 +84,7 @@ namespace Sage.Common.Actions
             return GetLocal(new PropertyDetails(_oType, property), true);
         }
 
+        /// <summary>Emits code that pushes the object cast to <see cref="Type"/>.</summary>
         public void PushInstance()
         {
             _oIL.Emit(_oLoadInstance);

@@ -7,6 +7,7 @@ using System.Globalization;
 
 namespace Sage.Common.Expressions
 {
+	/// <summary>Represents date-time literal expressions.</summary>
 	public class DateTimeLiteralExpression : LiteralExpression
 	{
 		public DateTimeLiteralExpression(string value, int startLine, int startChar, int endLine, int endChar)
@@ -15,6 +16,7 @@ namespace Sage.Common.Expressions
 			_oValue = DateTime.Parse(value.Substring(1, value.Length - 2), CultureInfo.InvariantCulture);
 		}
 
+		/// <summary>Accepts a visitor and calls its method for visiting a date-time literal and its children.</summary>
 		protected override void AcceptCore(ExpressionVisitor visitor)
 		{
 			if (visitor.OnVisiting(this) && ChildrenCount > 0)

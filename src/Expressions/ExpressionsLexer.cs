@@ -25,9 +25,9 @@ namespace Sage.Common.Expressions
 			{ "false", ExpressionsParser.FALSE }, { "null", ExpressionsParser.NULL } };
 
 		/// <summary>Operators, longest first so that ":=" wins over ":" and so on.</summary>
-		private static readonly string[] _aOperators = { ":=", "||", "&&", "!=", "<>", "<=", ">=", "->",
+		private static readonly string[] _oOperators = { ":=", "||", "&&", "!=", "<>", "<=", ">=", "->",
 			",", ";", "?", ":", "=", "!", "<", ">", "+", "-", "*", "/", "%", "^", "(", ")", "$", "{", "}" };
-		private static readonly int[] _aOperatorTypes = { ExpressionsParser.ASSIGN, ExpressionsParser.OR1,
+		private static readonly int[] _oOperatorTypes = { ExpressionsParser.ASSIGN, ExpressionsParser.OR1,
 			ExpressionsParser.AND1, ExpressionsParser.NE1, ExpressionsParser.NE2, ExpressionsParser.LE1, ExpressionsParser.GE1,
 			ExpressionsParser.ARROW, ExpressionsParser.COMMA, ExpressionsParser.SEMICOLON, ExpressionsParser.QUESTION,
 			ExpressionsParser.COLON, ExpressionsParser.EQ1, ExpressionsParser.NOT1, ExpressionsParser.LESS1,
@@ -125,13 +125,13 @@ namespace Sage.Common.Expressions
 				return new Token(type, text, line, column);
 			}
 
-			for (int i = 0; i < _aOperators.Length; i++)
+			for (int i = 0; i < _oOperators.Length; i++)
 			{
-				if (String.CompareOrdinal(_strText, _iPos, _aOperators[i], 0, _aOperators[i].Length) == 0)
+				if (String.CompareOrdinal(_strText, _iPos, _oOperators[i], 0, _oOperators[i].Length) == 0)
 				{
-					for (int j = 0; j < _aOperators[i].Length; j++)
+					for (int j = 0; j < _oOperators[i].Length; j++)
 						Consume();
-					return new Token(_aOperatorTypes[i], _aOperators[i], line, column);
+					return new Token(_oOperatorTypes[i], _oOperators[i], line, column);
 				}
 			}
 			throw new NoViableAltForCharException(c, null, line, column);

@@ -17,19 +17,19 @@ namespace Sage.Common.Expressions
 		private class MethodInvoker : IFastMethodInvoker
 		{
 			private MethodInfo _oMethod;
-			private ParameterInfo[] _aParameters;
+			private ParameterInfo[] _oParameters;
 
 			public MethodInvoker(MethodInfo method)
 			{
 				_oMethod = method;
-				_aParameters = method.GetParameters();
+				_oParameters = method.GetParameters();
 			}
 
 			public object Invoke(object target, object[] parameters)
 			{
 				object[] args = new object[parameters.Length];
 				for (int i = 0; i < args.Length; i++)
-					args[i] = CustomBinder.Current.ChangeType(parameters[i], _aParameters[i].ParameterType, null);
+					args[i] = CustomBinder.Current.ChangeType(parameters[i], _oParameters[i].ParameterType, null);
 				return _oMethod.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args, null);
 			}
 		}

@@ -8,11 +8,17 @@ namespace Sage.Common.Expressions
 {
 	public class GreaterThanOrEqualExpression : ComparisonOperatorExpression
 	{
+		#region Constructors
+
 		public GreaterThanOrEqualExpression(IExpression lhs, IExpression rhs, int startLine, int startChar, int endLine, int endChar) :
 			base(lhs, rhs, startLine, startChar, endLine, endChar)
 		{
 		}
 
+		#endregion // Constructors
+		#region Overrides
+
+		/// <summary>op_GreaterThanOrEqual is the method name C# gives a user-defined &gt;= operator.</summary>
 		protected override string OperatorName
 		{
 			get { return "op_GreaterThanOrEqual"; }
@@ -22,6 +28,9 @@ namespace Sage.Common.Expressions
 		{
 			get { return "'>='"; }
 		}
+
+		#endregion // Overrides
+		#region Operators
 
 		public static bool PrimitiveOperator(IComparable lhs, object rhs)
 		{
@@ -47,6 +56,10 @@ namespace Sage.Common.Expressions
 			return lhs.Days >= rhs;
 		}
 
+		#endregion // Operators
+
+		#region Accept Overrides
+
 		protected override void AcceptCore(ExpressionVisitor visitor)
 		{
 			if (visitor.OnVisiting(this) && ChildrenCount > 0)
@@ -54,9 +67,13 @@ namespace Sage.Common.Expressions
 			visitor.OnVisited(this);
 		}
 
+		#endregion
+
+		#region ToString Override
 		public override string ToString()
 		{
 			return Lhs.ToString() + " >= " + Rhs.ToString();
 		}
+		#endregion
 	}
 }

@@ -8,10 +8,15 @@ namespace Sage.Common.Expressions
 {
 	public class LessThanOrEqualExpression : ComparisonOperatorExpression
 	{
+		#region Constructors
+
 		public LessThanOrEqualExpression(IExpression lhs, IExpression rhs, int startLine, int startChar, int endLine, int endChar) :
 			base(lhs, rhs, startLine, startChar, endLine, endChar)
 		{
 		}
+
+		#endregion // Constructors
+		#region Overrides
 
 		protected override string OperatorName
 		{
@@ -23,6 +28,10 @@ namespace Sage.Common.Expressions
 			get { return "'<='"; }
 		}
 
+		#endregion // Overrides
+		#region Operators
+
+		/// <summary>Null sorts below every value: a null left side gives true, a null right side false.</summary>
 		public static bool PrimitiveOperator(IComparable lhs, object rhs)
 		{
 			if ( lhs == null && rhs == null ) { return true; }
@@ -47,6 +56,10 @@ namespace Sage.Common.Expressions
 			return lhs.Days <= rhs;
 		}
 
+		#endregion // Operators
+
+		#region Accept Overrides
+
 		protected override void AcceptCore(ExpressionVisitor visitor)
 		{
 			if (visitor.OnVisiting(this) && ChildrenCount > 0)
@@ -54,9 +67,13 @@ namespace Sage.Common.Expressions
 			visitor.OnVisited(this);
 		}
 
+		#endregion
+
+		#region ToString Override
 		public override string ToString()
 		{
 			return Lhs.ToString() + " <= " + Rhs.ToString();
 		}
+		#endregion
 	}
 }

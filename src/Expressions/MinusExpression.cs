@@ -9,16 +9,19 @@ namespace Sage.Common.Expressions
 {
 	public class MinusExpression : BinaryOperatorExpression
 	{
+		/// <summary>Initializes a new instance of the <see cref="MinusExpression"/> class.</summary>
 		public MinusExpression(IExpression lhs, IExpression rhs, int startLine, int startChar, int endLine, int endChar)
 			: base(lhs, rhs, startLine, startChar, endLine, endChar)
 		{
 		}
 
+		/// <summary>Gets the CLR name of the operator method.</summary>
 		protected override string OperatorName
 		{
 			get { return "op_Subtraction"; }
 		}
 
+		/// <summary>Gets the friendly operator name.</summary>
 		protected override string FriendlyOperatorName
 		{
 			get { return "'-'"; }

@@ -8,11 +8,16 @@ namespace Sage.Common.Expressions
 {
 	public class NegationExpression : UnaryOperatorExpression
 	{
+		#region Constructors
+		/// <summary>Initializes a new instance of the <see cref="NegationExpression"/> class.</summary>
 		public NegationExpression(IExpression operand, int startLine, int startChar, int endLine, int endChar)
 			: base(operand, startLine, startChar, endLine, endChar)
 		{
 		}
+		#endregion
+		#region Standard Expression Methods
 
+		/// <summary>Evaluates this expression using the supplied <see cref="IExpressionEnvironment"/>.</summary>
 		public override object Evaluate(IExpressionEnvironment env)
 		{
 			object value = Operand.Evaluate(env);
@@ -27,6 +32,7 @@ namespace Sage.Common.Expressions
 			return -(TimeSpan)value;
 		}
 
+		/// <summary>Checks the operand and returns the type of this expression.</summary>
 		public override Type CheckTypes(IExpressionEnvironment env)
 		{
 			Type type = Operand.CheckTypes(env);
@@ -34,6 +40,9 @@ namespace Sage.Common.Expressions
 				throw new ExpressionTypeException("'-' is not defined for objects of type " + type.FullName, this);
 			return type;
 		}
+		#endregion
+
+		#region Visitor Pattern
 
 		protected override void AcceptCore(ExpressionVisitor visitor)
 		{
@@ -41,10 +50,14 @@ namespace Sage.Common.Expressions
 				AcceptChildren(visitor, Children);
 			visitor.OnVisited(this);
 		}
+		#endregion
 
+		#region Miscellaneous
+		/// <summary>Returns the text of this expression, which parses back to an identical expression.</summary>
 		public override string ToString()
 		{
 			return "-" + Operand.ToString();
 		}
+		#endregion
 	}
 }

@@ -8,11 +8,15 @@ namespace Sage.Common.Expressions
 {
 	public class NotEqualExpression : ComparisonOperatorExpression
 	{
+		#region Constructors
+		/// <summary>Initializes a new instance of the <see cref="NotEqualExpression"/> class.</summary>
 		public NotEqualExpression(IExpression lhs, IExpression rhs, int startLine, int startChar, int endLine, int endChar)
 			: base(lhs, rhs, startLine, startChar, endLine, endChar)
 		{
 		}
-
+		#endregion
+		#region Standard Methods
+		/// <summary>Evaluates this expression using the supplied <see cref="IExpressionEnvironment"/>.</summary>
 		public override object Evaluate(IExpressionEnvironment env)
 		{
 			if (_oOperatorMethod == null)
@@ -40,20 +44,26 @@ namespace Sage.Common.Expressions
 			return lhs != rhs;
 		}
 
+		/// <summary>Evaluates the int.</summary>
 		public static bool PrimitiveOperator(int lhs, int rhs)
 		{
 			return lhs != rhs;
 		}
 
+		/// <summary>Evaluates the double.</summary>
 		public static bool PrimitiveOperator(double lhs, double rhs)
 		{
 			return !(Math.Abs(lhs - rhs) < _dSmallValue);
 		}
 
+		/// <summary>Evaluates the enum.</summary>
 		public static bool PrimitiveOperator(Enum lhs, Enum rhs)
 		{
 			return !lhs.Equals(rhs);
 		}
+		#endregion
+
+		#region Visitor Pattern
 
 		protected override void AcceptCore(ExpressionVisitor visitor)
 		{
@@ -61,10 +71,15 @@ namespace Sage.Common.Expressions
 				AcceptChildren(visitor, Children);
 			visitor.OnVisited(this);
 		}
+		#endregion
 
+		#region Miscellaneous
+
+		/// <summary>Returns the text of this expression, which parses back to an identical expression.</summary>
 		public override string ToString()
 		{
 			return Lhs.ToString() + " <> " + Rhs.ToString();
 		}
+		#endregion
 	}
 }

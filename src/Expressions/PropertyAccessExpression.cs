@@ -9,14 +9,18 @@ using System.Text.RegularExpressions;
 
 namespace Sage.Common.Expressions
 {
+	/// <summary>Property access expression, e.g. A-&gt;B</summary>
 	public class PropertyAccessExpression : Expression, IPropertyExpression, IReadOnlyAssignableExpression
 	{
+		#region private fields
 		private static Regex _nameRegEx = new Regex(@"\[([^\]]+)\]");
 
 		private string _strQuotedName;
 		private string _strProperty;
 		private PropertyInfo _oProperty;
+		#endregion
 
+		#region ctor
 		public PropertyAccessExpression(IExpression target, string name, int startLine, int startChar, int endLine, int endChar)
 			: base(startLine, startChar, endLine, endChar)
 		{
@@ -24,7 +28,10 @@ namespace Sage.Common.Expressions
 			_strQuotedName = name;
 			_strProperty = _nameRegEx.Replace(name, "$1");
 		}
+		#endregion
 
+		#region Expression Members
+		/// <summary>Gets the name of the property, without brackets.</summary>
 		public string PropertyName
 		{
 			get { return _strProperty; }
@@ -52,6 +59,7 @@ namespace Sage.Common.Expressions
 			return _oProperty.PropertyType;
 		}
 
+		/// <summary>Sets the property on the evaluated target, converting the value to its type.</summary>
 		public void SetValue(object value, IExpressionEnvironment environment)
 		{
 			if (_oProperty == null)
@@ -59,6 +67,7 @@ namespace Sage.Common.Expressions
 			_oProperty.SetValue(Children[0].Evaluate(environment), CustomBinder.Current.ChangeType(value, _oProperty.PropertyType, null), null);
 		}
 
+		/// <summary>Checks whether the property has no setter.</summary>
 		public bool CheckReadOnly(IExpressionEnvironment env)
 		{
 			if (_oProperty == null)
@@ -77,5 +86,6 @@ namespace Sage.Common.Expressions
 		{
 			return Children[0].ToString() + "->" + _strQuotedName;
 		}
+		#endregion
 	}
 }

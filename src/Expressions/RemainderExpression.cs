@@ -6,16 +6,19 @@ namespace Sage.Common.Expressions
 {
 	public class RemainderExpression : BinaryOperatorExpression
 	{
+		/// <summary>Initializes a new instance of the <see cref="RemainderExpression"/> class.</summary>
 		public RemainderExpression(IExpression lhs, IExpression rhs, int startLine, int startChar, int endLine, int endChar)
 			: base(lhs, rhs, startLine, startChar, endLine, endChar)
 		{
 		}
 
+		/// <summary>Gets the CLR name of the operator method.</summary>
 		protected override string OperatorName
 		{
 			get { return "op_Modulus"; }
 		}
 
+		/// <summary>Gets the friendly operator name.</summary>
 		protected override string FriendlyOperatorName
 		{
 			get { return "'%'"; }

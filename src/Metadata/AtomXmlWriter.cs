@@ -1,3 +1,6 @@
+/*
+ * Generates Atom writers: contents, the embedded schema and the list information after a feed's links.
+ */
 using System;
 using System.Reflection;
 using System.Reflection.Emit;

@@ -1,3 +1,6 @@
+/*
+ * The metadata interface of byte-array properties written as base64Binary.
+ */
 using Sage.Common.Metadata.Model;
 
 namespace Sage.Common.Metadata

@@ -1,3 +1,6 @@
+/*
+ * The base class of generated RSS writers; RSS has no list information to write.
+ */
 using System.Xml;
 using Sage.Common.Syndication;
 

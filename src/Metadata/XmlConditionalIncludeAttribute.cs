@@ -1,3 +1,6 @@
+/*
+ * Marks a property that is written and read only under a condition (nested type or payload).
+ */
 using System;
 
 namespace Sage.Common.Metadata

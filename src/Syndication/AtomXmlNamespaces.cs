@@ -1,3 +1,6 @@
+/*
+ * Namespaces of the attributes used inside Atom elements.
+ */
 namespace Sage.Common.Syndication
 {
     /// <summary>
@@ -5,6 +8,7 @@ namespace Sage.Common.Syndication
     /// </summary>
     public static class AtomXmlNamespaces
     {
+        /// <summary>The XLink namespace.</summary>
         public const string XLink = "http://www.w3.org/1999/xlink";
     }
 }

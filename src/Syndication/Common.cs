@@ -1,3 +1,6 @@
+/*
+ * Helpers shared by the syndication and metadata parts: the framework namespaces and schemas.
+ */
 using System;
 using System.IO;
 using System.Xml.Schema;

@@ -3,8 +3,11 @@
  */
 namespace Sage.Common.Syndication {
 	public static class Configuration {
+		/// <summary>Whether local URIs use https.</summary>
 		public const bool EnableSSL = false;
+		/// <summary>The port of local URIs.</summary>
 		public const int Port = 80;
+		/// <summary>The virtual directory of local URIs.</summary>
 		public const string Server = "sdata";
 	}
 }

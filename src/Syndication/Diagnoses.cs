@@ -13,6 +13,7 @@ namespace Sage.Common.Syndication
     {
         private Diagnosis[] _oItems;
 
+        /// <summary>Gets or sets the diagnoses.</summary>
         [XmlElement("diagnosis")]
         public Diagnosis[] Items
         {

@@ -17,6 +17,7 @@ namespace Sage.Common.Syndication
         private string _strMessage;
         private string _strPayloadPath;
 
+        /// <summary>Gets or sets the severity.</summary>
         [XmlElement("severity")]
         public string Severity
         {
@@ -24,6 +25,7 @@ namespace Sage.Common.Syndication
             set { _strSeverity = value; }
         }
 
+        /// <summary>Gets or sets the SData error code.</summary>
         [XmlElement("sdataCode")]
         public string SDataCode
         {
@@ -31,6 +33,7 @@ namespace Sage.Common.Syndication
             set { _strSDataCode = value; }
         }
 
+        /// <summary>Gets or sets the application's error code.</summary>
         [XmlElement("applicationCode")]
         public string ApplicationCode
         {
@@ -38,6 +41,7 @@ namespace Sage.Common.Syndication
             set { _strApplicationCode = value; }
         }
 
+        /// <summary>Gets or sets the message.</summary>
         [XmlElement("message")]
         public string Message
         {
@@ -45,6 +49,7 @@ namespace Sage.Common.Syndication
             set { _strMessage = value; }
         }
 
+        /// <summary>Gets or sets the path of the payload element concerned.</summary>
         [XmlElement("payloadPath")]
         public string PayloadPath
         {

@@ -14,6 +14,7 @@ namespace Sage.Common.Syndication
         private string _strOrigin;
         private DigestEntry[] _oEntries;
 
+        /// <summary>Gets or sets the endpoint the digest comes from.</summary>
         [XmlElement("origin")]
         public string Origin
         {
@@ -21,6 +22,7 @@ namespace Sage.Common.Syndication
             set { _strOrigin = value; }
         }
 
+        /// <summary>Gets or sets the state of each known endpoint.</summary>
         [XmlElement("digestEntry")]
         public DigestEntry[] Entries
         {

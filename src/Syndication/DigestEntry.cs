@@ -13,10 +13,11 @@ namespace Sage.Common.Syndication
     public class DigestEntry
     {
         private string _strEndpoint;
-        private long _tick;
-        private DateTime _stamp;
-        private int _conflictPriority;
+        private long _iTick;
+        private DateTime _dtStamp;
+        private int _iConflictPriority;
 
+        /// <summary>Gets or sets the endpoint.</summary>
         [XmlElement("endpoint")]
         public string Endpoint
         {
@@ -24,25 +25,28 @@ namespace Sage.Common.Syndication
             set { _strEndpoint = value; }
         }
 
+        /// <summary>Gets or sets the tick the endpoint has reached.</summary>
         [XmlElement("tick")]
         public long Tick
         {
-            get { return _tick; }
-            set { _tick = value; }
+            get { return _iTick; }
+            set { _iTick = value; }
         }
 
+        /// <summary>Gets or sets when the tick was reached.</summary>
         [XmlElement("stamp")]
         public DateTime Stamp
         {
-            get { return _stamp; }
-            set { _stamp = value; }
+            get { return _dtStamp; }
+            set { _dtStamp = value; }
         }
 
+        /// <summary>Gets or sets the endpoint's priority in conflicts.</summary>
         [XmlElement("conflictPriority")]
         public int ConflictPriority
         {
-            get { return _conflictPriority; }
-            set { _conflictPriority = value; }
+            get { return _iConflictPriority; }
+            set { _iConflictPriority = value; }
         }
     }
 }

@@ -16,9 +16,9 @@ namespace Sage.Common.Syndication
     [XmlRoot("feed", Namespace = NamespaceStrings.AtomNamespace)]
     public class Feed<T> : IFeed where T : FeedEntry, new()
     {
-        private string _id;
+        private string _strId;
         private string _strTitle;
-        private DateTime _updated;
+        private DateTime _dtUpdated;
         private FeedAuthor _oAuthor;
         private FeedLinkCollection _oLinks;
         private List<T> _oEntries;
@@ -36,8 +36,8 @@ namespace Sage.Common.Syndication
         [XmlElement("id")]
         public string Id
         {
-            get { return _id; }
-            set { _id = value; }
+            get { return _strId; }
+            set { _strId = value; }
         }
 
         [XmlElement("title")]
@@ -50,8 +50,8 @@ namespace Sage.Common.Syndication
         [XmlElement("updated")]
         public DateTime Updated
         {
-            get { return _updated; }
-            set { _updated = value; }
+            get { return _dtUpdated; }
+            set { _dtUpdated = value; }
         }
 
         [XmlElement("author")]

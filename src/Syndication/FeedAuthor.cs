@@ -15,6 +15,7 @@ namespace Sage.Common.Syndication
         private string _strUri;
         private string _strEmail;
 
+        /// <summary>Gets or sets the name.</summary>
         [XmlElement("name")]
         public string Name
         {
@@ -22,6 +23,7 @@ namespace Sage.Common.Syndication
             set { _strName = value; }
         }
 
+        /// <summary>Gets or sets the IRI.</summary>
         [XmlElement("uri")]
         public string Uri
         {
@@ -29,6 +31,7 @@ namespace Sage.Common.Syndication
             set { _strUri = value; }
         }
 
+        /// <summary>Gets or sets the e-mail address.</summary>
         [XmlElement("email")]
         public string Email
         {

@@ -1,3 +1,6 @@
+/*
+ * The grouping hints of a feed.
+ */
 using System.Collections.ObjectModel;
 
 namespace Sage.Common.Syndication

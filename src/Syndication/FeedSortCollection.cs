@@ -1,3 +1,6 @@
+/*
+ * The sort hints of a feed.
+ */
 using System.Collections.ObjectModel;
 
 namespace Sage.Common.Syndication

@@ -1,7 +1,11 @@
+/*
+ * A text serializer for the HTML media type.
+ */
 namespace Sage.Common.Syndication
 {
     public class HtmlSerializer : TextSerializer
     {
+        /// <summary>Creates a serializer for the HTML media type.</summary>
         public HtmlSerializer() : base(MediaType.Html) { }
     }
 }

@@ -1,3 +1,6 @@
+/*
+ * The text serializer interface for style sheets.
+ */
 namespace Sage.Common.Syndication
 {
     public interface ICSSSerializer : ITextSerializer

@@ -1,3 +1,6 @@
+/*
+ * A feed seen without its entry type.
+ */
 using System.Collections;
 
 namespace Sage.Common.Syndication

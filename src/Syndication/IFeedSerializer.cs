@@ -1,3 +1,6 @@
+/*
+ * The interface of the serializers that write and read feeds and entries.
+ */
 using System.IO;
 
 namespace Sage.Common.Syndication

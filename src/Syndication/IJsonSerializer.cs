@@ -1,3 +1,6 @@
+/*
+ * The text serializer interface for JSON.
+ */
 namespace Sage.Common.Syndication
 {
     public interface IJsonSerializer : ITextSerializer

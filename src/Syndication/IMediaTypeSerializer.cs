@@ -1,3 +1,6 @@
+/*
+ * The base interface of the serializers: the media type each serves.
+ */
 namespace Sage.Common.Syndication
 {
     /// <summary>

@@ -1,3 +1,6 @@
+/*
+ * The settings and context that the generated writers and readers carry while serializing.
+ */
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,3 +1,6 @@
+/*
+ * The interface of the serializers that write and read plain text in a given encoding.
+ */
 using System.IO;
 
 namespace Sage.Common.Syndication

@@ -1,3 +1,6 @@
+/*
+ * The progress record of an asynchronous request.
+ */
 namespace Sage.Common.Syndication
 {
     /// <summary>

@@ -1,3 +1,6 @@
+/*
+ * The interface of the serializers of tracking records.
+ */
 using System.IO;
 
 namespace Sage.Common.Syndication

@@ -1,3 +1,6 @@
+/*
+ * A tree of element names that selects which members the writers include.
+ */
 using System;
 using System.Collections.Generic;
 
@@ -10,22 +13,25 @@ namespace Sage.Common.Syndication
     /// </summary>
     public class InclusionNode
     {
-        private readonly string _sName;
+        private readonly string _strName;
         private readonly Dictionary<string, InclusionNode> _oChildren = new Dictionary<string, InclusionNode>();
         private int _iPrecedence = int.MaxValue;
 
+        /// <summary>Creates a root node.</summary>
         public InclusionNode() : this(null)
         {
         }
 
+        /// <summary>Creates a node for the named element.</summary>
         public InclusionNode(string name)
         {
-            _sName = name;
+            _strName = name;
         }
 
+        /// <summary>Gets the element name.</summary>
         public string Name
         {
-            get { return _sName; }
+            get { return _strName; }
         }
 
         /// <summary>
@@ -51,6 +57,7 @@ namespace Sage.Common.Syndication
             return child;
         }
 
+        /// <summary>Returns the child node of that name, or null.</summary>
         public InclusionNode GetChild(string name)
         {
             InclusionNode child;

@@ -1,3 +1,6 @@
+/*
+ * The relations of Atom links, as written in their rel attribute.
+ */
 using System.Xml.Serialization;
 
 namespace Sage.Common.Syndication

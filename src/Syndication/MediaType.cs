@@ -1,3 +1,6 @@
+/*
+ * The media types the serializers serve, as written by their MIME names.
+ */
 using System.Xml.Serialization;
 
 namespace Sage.Common.Syndication

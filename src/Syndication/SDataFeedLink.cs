@@ -12,8 +12,10 @@ namespace Sage.Common.Syndication
     {
         private string _strPayloadPath;
 
+        /// <summary>Creates a link with no address or payload path.</summary>
         public SDataFeedLink() : this(null, null) { }
 
+        /// <summary>Creates a related link to the address for the payload path.</summary>
         public SDataFeedLink(string uri, string payloadPath)
             : base(uri, LinkType.Related)
         {

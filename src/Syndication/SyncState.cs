@@ -14,9 +14,10 @@ namespace Sage.Common.Syndication
     public class SyncState
     {
         private string _strEndpoint;
-        private long _tick;
-        private DateTime _stamp;
+        private long _iTick;
+        private DateTime _dtStamp;
 
+        /// <summary>Gets or sets the endpoint.</summary>
         [XmlElement("endpoint")]
         public string Endpoint
         {
@@ -24,18 +25,20 @@ namespace Sage.Common.Syndication
             set { _strEndpoint = value; }
         }
 
+        /// <summary>Gets or sets the tick the endpoint has reached.</summary>
         [XmlElement("tick")]
         public long Tick
         {
-            get { return _tick; }
-            set { _tick = value; }
+            get { return _iTick; }
+            set { _iTick = value; }
         }
 
+        /// <summary>Gets or sets when the tick was reached.</summary>
         [XmlElement("stamp")]
         public DateTime Stamp
         {
-            get { return _stamp; }
-            set { _stamp = value; }
+            get { return _dtStamp; }
+            set { _dtStamp = value; }
         }
     }
 }

@@ -1,3 +1,6 @@
+/*
+ * The text encodings the serializers write and read.
+ */
 namespace Sage.Common.Syndication
 {
     /// <summary>

@@ -1,3 +1,6 @@
+/*
+ * The operations an entry stands for in an update.
+ */
 namespace Sage.Common.Syndication
 {
     /// <summary>

@@ -12,7 +12,7 @@ namespace Sage.Common.Syndication {
 
 		string _strPath;
 		string _strQuery;
-		UriPathSegment[] _segments;
+		UriPathSegment[] _oSegments;
 		bool _bRequiresParsePath;
 		bool _bRequiresRebuildPath;
 
@@ -38,9 +38,9 @@ namespace Sage.Common.Syndication {
 			Server = uri.Server;
 			_strPath = uri._strPath;
 			_strQuery = uri._strQuery;
-			_segments = new UriPathSegment[uri._segments.Length];
-			for (int i=0;i<_segments.Length;i++)
-				_segments[i] = new UriPathSegment(uri._segments[i].Segment);
+			_oSegments = new UriPathSegment[uri._oSegments.Length];
+			for (int i=0;i<_oSegments.Length;i++)
+				_oSegments[i] = new UriPathSegment(uri._oSegments[i].Segment);
 			_bRequiresParsePath = uri._bRequiresParsePath;
 			_bRequiresRebuildPath = uri._bRequiresRebuildPath;
 		}
@@ -70,12 +70,12 @@ namespace Sage.Common.Syndication {
 		public UriPathSegment[] PathSegments {
 			get {
 				CheckParsePath();
-				return _segments;
+				return _oSegments;
 			}
 		}
 
 		protected UriPathSegment[] PathSegmentsInternal {
-			set { _segments = value; }
+			set { _oSegments = value; }
 		}
 
 		protected string PathInternal {
@@ -86,15 +86,15 @@ namespace Sage.Common.Syndication {
 		// The segment is handed out to be changed, so the path is rebuilt when next read.
 		protected UriPathSegment GetPathSegment(int index) {
 			CheckParsePath();
-			if (index >= _segments.Length) {
+			if (index >= _oSegments.Length) {
 				var segments = new UriPathSegment[index + 1];
-				_segments.CopyTo(segments, 0);
-				for (int i=_segments.Length;i<=index;i++)
+				_oSegments.CopyTo(segments, 0);
+				for (int i=_oSegments.Length;i<=index;i++)
 					segments[i] = new UriPathSegment(String.Empty);
-				_segments = segments;
+				_oSegments = segments;
 			}
 			RequiresRebuildPath = true;
-			return _segments[index];
+			return _oSegments[index];
 		}
 
 		protected void CheckParsePath() {
@@ -105,7 +105,7 @@ namespace Sage.Common.Syndication {
 		}
 
 		protected virtual void OnParsePath() {
-			_segments = UriPathSegment.FromArray(_strPath.Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries));
+			_oSegments = UriPathSegment.FromArray(_strPath.Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries));
 		}
 
 		internal virtual void OnRequiresRebuildPathChanged() {
@@ -113,7 +113,7 @@ namespace Sage.Common.Syndication {
 
 		protected virtual void OnBuildPath() {
 			string strPath = String.Empty;
-			foreach (var segment in _segments)
+			foreach (var segment in _oSegments)
 				strPath = UriPathSegment.AppendPath(strPath, segment.Segment);
 			_strPath = strPath;
 		}
@@ -125,17 +125,17 @@ namespace Sage.Common.Syndication {
 			Server = null;
 			_strPath = String.Empty;
 			_strQuery = null;
-			_segments = new UriPathSegment[0];
+			_oSegments = new UriPathSegment[0];
 			_bRequiresParsePath = false;
 			RequiresRebuildPath = false;
 		}
 
 		public void AppendPath(UriPathSegment[] segments) {
 			CheckParsePath();
-			var result = new UriPathSegment[_segments.Length + segments.Length];
-			_segments.CopyTo(result, 0);
-			segments.CopyTo(result, _segments.Length);
-			_segments = result;
+			var result = new UriPathSegment[_oSegments.Length + segments.Length];
+			_oSegments.CopyTo(result, 0);
+			segments.CopyTo(result, _oSegments.Length);
+			_oSegments = result;
 			RequiresRebuildPath = true;
 		}
 

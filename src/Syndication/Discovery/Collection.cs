@@ -1,3 +1,6 @@
+/*
+ * A collection of a discovery workspace: its title and href.
+ */
 using System.Xml.Serialization;
 using Sage.Common.Metadata;
 

@@ -15,6 +15,7 @@ namespace Sage.Common.Syndication.Services
         private string _strApplicationName;
         private string _strDataSetName;
 
+        /// <summary>Gets or sets the kind of endpoint.</summary>
         [XmlElement("endPointType")]
         public string EndPointType
         {
@@ -22,6 +23,7 @@ namespace Sage.Common.Syndication.Services
             set { SetProperty("endPointType", ref _strEndPointType, value); }
         }
 
+        /// <summary>Gets or sets the application the endpoint serves.</summary>
         [XmlElement("applicationName")]
         public string ApplicationName
         {
@@ -29,6 +31,7 @@ namespace Sage.Common.Syndication.Services
             set { SetProperty("applicationName", ref _strApplicationName, value); }
         }
 
+        /// <summary>Gets or sets the data set the endpoint serves.</summary>
         [XmlElement("dataSetName")]
         public string DataSetName
         {
