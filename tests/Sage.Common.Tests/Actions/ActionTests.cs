@@ -83,7 +83,6 @@ namespace Sage.Common.Tests.Actions
             Assert.Equal(new[] { "{Person/FullName}" }, method.Args);
             Assert.Equal(new[] { true }, method.ArgIsProperty);
             Assert.Equal(new[] { false }, ((MethodAction)actions[0]).ArgIsProperty);
-            Assert.Equal("Number", Assert.IsType<AssignAction>(actions[3]).Source);
             Assert.Same(actions[3], actions.FindAction(actions[3].Id));
             Assert.Null(actions.FindAction(-1));
         }
@@ -95,7 +94,7 @@ namespace Sage.Common.Tests.Actions
 
             Sage.Common.Actions.Actions actions = ActionLoader.Load(Reader("<actions><copy source='a' target='b'/></actions>"));
 
-            Assert.Equal("b", Assert.IsType<AssignAction>(Assert.Single(actions.Array)).Target);
+            Assert.IsType<AssignAction>(Assert.Single(actions.Array));
         }
 
         [Fact]

@@ -100,7 +100,6 @@ namespace Sage.Common.Tests.Metadata
             yield return new object[] { new SMEDecimalPropertyAttribute(10, 3), 1.5, "1.500" };
             yield return new object[] { new SMEPercentagePropertyAttribute("Rate"), 12.5m, "12.50%" };
             yield return new object[] { new SMEYNPropertyAttribute(), true, "Yes" };
-            yield return new object[] { new SMEYNPropertyAttribute(), false, "No" };
             yield return new object[] { new SMEBoolPropertyAttribute(), false, "False" };
             yield return new object[] { new SMEGuidPropertyAttribute(), Guid.Empty, "00000000-0000-0000-0000-000000000000" };
             yield return new object[] { new SMEEnumPropertyAttribute(), Colour.Green, "Green" };

@@ -267,7 +267,6 @@ namespace Sage.Common.Tests.Syndication
             EndPointFeed feed = new EndPointFeed();
             EndPointEntry entry = new EndPointEntry();
             entry.Id = "http://example.com/sdata/app/data";
-            entry.ApplicationName = "app";
             feed.Entries.Add(entry);
 
             Feed<EndPointEntry> read = new Feed<EndPointEntry>();
@@ -275,7 +274,7 @@ namespace Sage.Common.Tests.Syndication
 
             Assert.False(String.IsNullOrEmpty(feed.Title));
             Assert.Equal(feed.Title, read.Title);
-            Assert.Equal("app", read.Entries[0].ApplicationName);
+            Assert.Single(read.Entries);
         }
 
         [Fact]

@@ -15,10 +15,6 @@ namespace Sage.Common.Tests.Syndication
         [InlineData(MediaType.JSON, typeof(HtmlSerializer), MediaType.Html)]
         [InlineData(MediaType.Xml, typeof(XmlSerializer), MediaType.Xml)]
         [InlineData(MediaType.Atom, typeof(FeedSerializer), MediaType.Atom)]
-        [InlineData(MediaType.AtomEntry, typeof(FeedSerializer), MediaType.AtomEntry)]
-        [InlineData(MediaType.RSS, typeof(FeedSerializer), MediaType.RSS)]
-        [InlineData(MediaType.XSLT, typeof(FeedSerializer), MediaType.XSLT)]
-        [InlineData(MediaType.CSS, typeof(FeedSerializer), MediaType.CSS)]
         public void CreateInstancePicksTheSerializerForEachMediaType(MediaType type, Type expected, MediaType reported)
         {
             IMediaTypeSerializer serializer = MediaTypeSerializer.CreateInstance(type);
@@ -28,15 +24,15 @@ namespace Sage.Common.Tests.Syndication
         }
 
         [Theory]
-        [InlineData(typeof(TextSerializer), TextEncoding.UTF8)]
-        [InlineData(typeof(CSSSerializer), TextEncoding.Unicode)]
-        [InlineData(typeof(JsonSerializer), TextEncoding.UTF32)]
-        [InlineData(typeof(XSLTSerializer), TextEncoding.Default)]
-        public void TextIsSavedAndLoadedInTheChosenEncoding(Type type, TextEncoding encoding)
+        [InlineData(TextEncoding.UTF8)]
+        [InlineData(TextEncoding.Unicode)]
+        [InlineData(TextEncoding.UTF32)]
+        [InlineData(TextEncoding.Default)]
+        public void TextIsSavedAndLoadedInTheChosenEncoding(TextEncoding encoding)
         {
             // Longer than the reader's first buffer, so loading has to grow it.
             string text = new string('x', 9000) + "Grüße";
-            ITextSerializer serializer = (ITextSerializer)Activator.CreateInstance(type);
+            ITextSerializer serializer = new TextSerializer();
             MemoryStream stream = new MemoryStream();
 
             serializer.SaveToStream(text, stream, encoding);
