@@ -1,7 +1,8 @@
 /*
  * Describes a decimal property by its total digits (Length), decimal places and inclusive range.
- * Values format with the given number of decimal places, and the settings are written to and
- * read from the XSD totalDigits, fractionDigits, minInclusive and maxInclusive facets.
+ * Values format with the given number of decimal places, or with all their digits when none are
+ * given, and validation checks the settings, which are written to and read from the XSD
+ * totalDigits, fractionDigits, minInclusive and maxInclusive facets.
  */
 using System;
 using System.Globalization;
@@ -15,7 +16,7 @@ namespace Sage.Common.Metadata
 {
     public class SMEDecimalPropertyAttribute : SMEPropertyAttribute, ISMEDecimalProperty
     {
-        public const int DefaultDecimalPlaces = 2;
+        public const int DefaultDecimalPlaces = 0;
         public const int DefaultAverageLength = 12;
 
         private int _iLength;
@@ -66,11 +67,12 @@ namespace Sage.Common.Metadata
         }
 
         /// <summary>
-        /// The number with the given decimal places, as the data services expect it.
+        /// The number with the given decimal places, as the data services expect it; with all its
+        /// digits when no places are given.
         /// </summary>
         protected string Format(int length, int decimalPlaces, decimal number, IFormatProvider formatProvider)
         {
-            return number.ToString("F" + decimalPlaces.ToString(CultureInfo.InvariantCulture), formatProvider);
+            return number.ToString(decimalPlaces > 0 ? "F" + decimalPlaces.ToString(CultureInfo.InvariantCulture) : null, formatProvider);
         }
 
         protected override string OnFormat(object value, IFormatProvider formatProvider)
@@ -156,6 +158,23 @@ namespace Sage.Common.Metadata
                 if (number > Maximum)
                 {
                     ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.MaxInclusive);
+                }
+
+                // The significant digits, as the facets count them: no sign, no leading zeros and
+                // no trailing zeros after the point.
+                string digits = Math.Abs(number).ToString(CultureInfo.InvariantCulture);
+                if (digits.IndexOf('.') >= 0)
+                {
+                    digits = digits.TrimEnd('0').TrimEnd('.');
+                }
+                int fraction = digits.IndexOf('.') < 0 ? 0 : digits.Length - digits.IndexOf('.') - 1;
+                if (DecimalPlaces > 0 && fraction > DecimalPlaces)
+                {
+                    ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.FractionDigits);
+                }
+                if (Length > 0 && digits.Replace(".", string.Empty).TrimStart('0').Length > Length)
+                {
+                    ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.TotalDigits);
                 }
             }
         }

@@ -1,41 +1,135 @@
 /*
- * Default metadata of double properties: the XSD type double and the type's range.
+ * Default metadata of double properties: the XSD type double and an inclusive range, which validation
+ * checks and which is written to and read from the XSD minInclusive and maxInclusive facets.
  */
+using System.Text;
+using System.Xml;
+using System.Xml.Schema;
+
 using Sage.Common.Metadata.Model;
 
 namespace Sage.Common.Metadata
 {
+    /// <summary>
+    /// Describes a double property.
+    /// </summary>
     public class SMEDoublePropertyAttribute : SMEPropertyAttribute, ISMEDoubleProperty
     {
+        /// <summary>
+        /// The default average length of the property.
+        /// </summary>
         public const int DefaultAverageLength = 12;
 
+        private int _iLength;
+        private int _iDecimalPlaces;
+        private double _dMinimum = double.MinValue;
+        private double _dMaximum = double.MaxValue;
+
+        /// <summary>
+        /// Creates a double property attribute.
+        /// </summary>
         public SMEDoublePropertyAttribute()
             : this(null)
         {
         }
 
+        /// <summary>
+        /// Creates a double property attribute with a label.
+        /// </summary>
+        /// <param name="label">The label of the property.</param>
         public SMEDoublePropertyAttribute(string label)
             : base(label)
         {
             DataType = "double";
         }
 
-        public int Length { get; set; }
+        /// <summary>
+        /// The length of the property; zero when not set.
+        /// </summary>
+        public int Length
+        {
+            get { return _iLength; }
+            set { _iLength = value; }
+        }
 
-        public int DecimalPlaces { get; set; } = SMEDecimalPropertyAttribute.DefaultDecimalPlaces;
+        /// <summary>
+        /// The number of decimal places the value is written with; zero when not set, and then it is
+        /// written with all its digits.
+        /// </summary>
+        public int DecimalPlaces
+        {
+            get { return _iDecimalPlaces; }
+            set { _iDecimalPlaces = value; }
+        }
 
-        public double Minimum { get; set; } = double.MinValue;
+        /// <summary>
+        /// The lowest value allowed, written as the minInclusive facet.
+        /// </summary>
+        public double Minimum
+        {
+            get { return _dMinimum; }
+            set { _dMinimum = value; }
+        }
 
-        public double Maximum { get; set; } = double.MaxValue;
+        /// <summary>
+        /// The highest value allowed, written as the maxInclusive facet.
+        /// </summary>
+        public double Maximum
+        {
+            get { return _dMaximum; }
+            set { _dMaximum = value; }
+        }
 
         protected override int GetDefaultAverageLength()
         {
             return DefaultAverageLength;
         }
 
+        protected override bool HasFacets
+        {
+            get { return base.HasFacets || Minimum != double.MinValue || Maximum != double.MaxValue; }
+        }
+
+        protected override void OnGetSchemaFacets(StringBuilder builder)
+        {
+            base.OnGetSchemaFacets(builder);
+            if (Minimum != double.MinValue)
+            {
+                AppendFacet(builder, SMERuntimeObjectProperty.XmlConstants.MinInclusive, XmlConvert.ToString(Minimum));
+            }
+            if (Maximum != double.MaxValue)
+            {
+                AppendFacet(builder, SMERuntimeObjectProperty.XmlConstants.MaxInclusive, XmlConvert.ToString(Maximum));
+            }
+        }
+
+        protected override void OnLoadFacet(XmlSchemaFacet facet)
+        {
+            base.OnLoadFacet(facet);
+            if (facet is XmlSchemaMinInclusiveFacet)
+            {
+                Minimum = XmlConvert.ToDouble(facet.Value);
+            }
+            else if (facet is XmlSchemaMaxInclusiveFacet)
+            {
+                Maximum = XmlConvert.ToDouble(facet.Value);
+            }
+        }
+
         protected override void OnValidate(object value)
         {
             OnValidate(value, typeof(double));
+            if (value != null)
+            {
+                if ((double)value < Minimum)
+                {
+                    ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.MinInclusive);
+                }
+                if ((double)value > Maximum)
+                {
+                    ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.MaxInclusive);
+                }
+            }
         }
     }
 }

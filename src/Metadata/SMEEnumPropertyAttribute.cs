@@ -150,10 +150,9 @@ namespace Sage.Common.Metadata
         /// <returns>The XSD name of this property.</returns>
         protected override string GetSchemaXSDType( System.Collections.Generic.IDictionary<string, string> relatedTypes )
         {
-            // The name comes from the type that TypeInfoHelper.GetUnderlyingType returns for the
-            // property's declared type, not from the property name. Two properties of the same
-            // enum therefore share one XSD type name.
-            string name = TypeInfoHelper.GetUnderlyingType( _oProperty.PropertyType ).Name;
+            // The name comes from the enum type, not from the property name. Two properties of the
+            // same enum therefore share one XSD type name.
+            string name = EnumType.Name;
             return SMERuntimeObjectProperty.FormatSingleType( name, this.Suffix );
         }
         #endregion
@@ -179,7 +178,7 @@ namespace Sage.Common.Metadata
             // tags are appended in reverse order below.
             sb.AppendFormat( CultureInfo.InvariantCulture, "<{0} {1}=\"{2}\">", TypeInfoHelper.FormatXS( "simpleType" ), "name", xsdType );
 
-            Type propType = TypeInfoHelper.GetUnderlyingType( _oProperty.PropertyType );
+            Type propType = EnumType;
             // FlagsAttribute is checked on the underlying enum type. Its presence adds the list
             // wrapper so space-separated combinations of member names validate.
             bool flags = Attribute.IsDefined( propType, typeof( FlagsAttribute ) );
@@ -224,7 +223,7 @@ namespace Sage.Common.Metadata
         {
             base.OnGetSchemaFacets( builder );
 
-            Type type = TypeInfoHelper.GetUnderlyingType( _oProperty.PropertyType ) as Type;
+            Type type = EnumType;
 
             // The public static fields of an enum type are its members, so one facet is written
             // per member.
@@ -262,6 +261,22 @@ namespace Sage.Common.Metadata
             base.OnValidate( value, _oProperty.PropertyType );
         }
         #endregion
+
+        #endregion
+
+        #region EnumType
+
+        /// <summary>
+        /// The enum type of the property, or of its items when the property is an array or list.
+        /// </summary>
+        private Type EnumType
+        {
+            get
+            {
+                Type type = _oProperty.PropertyType;
+                return TypeInfoHelper.GetUnderlyingType( TypeInfoHelper.IsCollectionType( type ) ? TypeInfoHelper.GetItemType( type ) : type );
+            }
+        }
 
         #endregion
 

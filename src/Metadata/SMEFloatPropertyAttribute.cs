@@ -1,41 +1,135 @@
 /*
- * Default metadata of float properties: the XSD type float and the type's range.
+ * Default metadata of float properties: the XSD type float and an inclusive range, which validation
+ * checks and which is written to and read from the XSD minInclusive and maxInclusive facets.
  */
+using System.Text;
+using System.Xml;
+using System.Xml.Schema;
+
 using Sage.Common.Metadata.Model;
 
 namespace Sage.Common.Metadata
 {
+    /// <summary>
+    /// Describes a float property.
+    /// </summary>
     public class SMEFloatPropertyAttribute : SMEPropertyAttribute, ISMEFloatProperty
     {
+        /// <summary>
+        /// The default average length of the property.
+        /// </summary>
         public const int DefaultAverageLength = 12;
 
+        private int _iLength;
+        private int _iDecimalPlaces;
+        private float _dMinimum = float.MinValue;
+        private float _dMaximum = float.MaxValue;
+
+        /// <summary>
+        /// Creates a float property attribute.
+        /// </summary>
         public SMEFloatPropertyAttribute()
             : this(null)
         {
         }
 
+        /// <summary>
+        /// Creates a float property attribute with a label.
+        /// </summary>
+        /// <param name="label">The label of the property.</param>
         public SMEFloatPropertyAttribute(string label)
             : base(label)
         {
             DataType = "float";
         }
 
-        public int Length { get; set; }
+        /// <summary>
+        /// The length of the property; zero when not set.
+        /// </summary>
+        public int Length
+        {
+            get { return _iLength; }
+            set { _iLength = value; }
+        }
 
-        public int DecimalPlaces { get; set; } = SMEDecimalPropertyAttribute.DefaultDecimalPlaces;
+        /// <summary>
+        /// The number of decimal places the value is written with; zero when not set, and then it is
+        /// written with all its digits.
+        /// </summary>
+        public int DecimalPlaces
+        {
+            get { return _iDecimalPlaces; }
+            set { _iDecimalPlaces = value; }
+        }
 
-        public float Minimum { get; set; } = float.MinValue;
+        /// <summary>
+        /// The lowest value allowed, written as the minInclusive facet.
+        /// </summary>
+        public float Minimum
+        {
+            get { return _dMinimum; }
+            set { _dMinimum = value; }
+        }
 
-        public float Maximum { get; set; } = float.MaxValue;
+        /// <summary>
+        /// The highest value allowed, written as the maxInclusive facet.
+        /// </summary>
+        public float Maximum
+        {
+            get { return _dMaximum; }
+            set { _dMaximum = value; }
+        }
 
         protected override int GetDefaultAverageLength()
         {
             return DefaultAverageLength;
         }
 
+        protected override bool HasFacets
+        {
+            get { return base.HasFacets || Minimum != float.MinValue || Maximum != float.MaxValue; }
+        }
+
+        protected override void OnGetSchemaFacets(StringBuilder builder)
+        {
+            base.OnGetSchemaFacets(builder);
+            if (Minimum != float.MinValue)
+            {
+                AppendFacet(builder, SMERuntimeObjectProperty.XmlConstants.MinInclusive, XmlConvert.ToString(Minimum));
+            }
+            if (Maximum != float.MaxValue)
+            {
+                AppendFacet(builder, SMERuntimeObjectProperty.XmlConstants.MaxInclusive, XmlConvert.ToString(Maximum));
+            }
+        }
+
+        protected override void OnLoadFacet(XmlSchemaFacet facet)
+        {
+            base.OnLoadFacet(facet);
+            if (facet is XmlSchemaMinInclusiveFacet)
+            {
+                Minimum = XmlConvert.ToSingle(facet.Value);
+            }
+            else if (facet is XmlSchemaMaxInclusiveFacet)
+            {
+                Maximum = XmlConvert.ToSingle(facet.Value);
+            }
+        }
+
         protected override void OnValidate(object value)
         {
             OnValidate(value, typeof(float));
+            if (value != null)
+            {
+                if ((float)value < Minimum)
+                {
+                    ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.MinInclusive);
+                }
+                if ((float)value > Maximum)
+                {
+                    ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.MaxInclusive);
+                }
+            }
         }
     }
 }

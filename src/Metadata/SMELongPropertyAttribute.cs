@@ -1,39 +1,124 @@
 /*
- * Default metadata of long properties: the XSD type long and the type's range.
+ * Default metadata of long properties: the XSD type long and an inclusive range, which validation
+ * checks and which is written to and read from the XSD minInclusive and maxInclusive facets.
  */
+using System.Text;
+using System.Xml;
+using System.Xml.Schema;
+
 using Sage.Common.Metadata.Model;
 
 namespace Sage.Common.Metadata
 {
+    /// <summary>
+    /// Describes a long property.
+    /// </summary>
     public class SMELongPropertyAttribute : SMEPropertyAttribute, ISMELongProperty
     {
+        /// <summary>
+        /// The default average length of the property.
+        /// </summary>
         public const int DefaultAverageLength = 19;
 
+        private int _iLength;
+        private long _iMinimum = long.MinValue;
+        private long _iMaximum = long.MaxValue;
+
+        /// <summary>
+        /// Creates a long property attribute.
+        /// </summary>
         public SMELongPropertyAttribute()
             : this(null)
         {
         }
 
+        /// <summary>
+        /// Creates a long property attribute with a label.
+        /// </summary>
+        /// <param name="label">The label of the property.</param>
         public SMELongPropertyAttribute(string label)
             : base(label)
         {
             DataType = "long";
         }
 
-        public int Length { get; set; }
+        /// <summary>
+        /// The length of the property; zero when not set.
+        /// </summary>
+        public int Length
+        {
+            get { return _iLength; }
+            set { _iLength = value; }
+        }
 
-        public long Minimum { get; set; } = long.MinValue;
+        /// <summary>
+        /// The lowest value allowed, written as the minInclusive facet.
+        /// </summary>
+        public long Minimum
+        {
+            get { return _iMinimum; }
+            set { _iMinimum = value; }
+        }
 
-        public long Maximum { get; set; } = long.MaxValue;
+        /// <summary>
+        /// The highest value allowed, written as the maxInclusive facet.
+        /// </summary>
+        public long Maximum
+        {
+            get { return _iMaximum; }
+            set { _iMaximum = value; }
+        }
 
         protected override int GetDefaultAverageLength()
         {
             return DefaultAverageLength;
         }
 
+        protected override bool HasFacets
+        {
+            get { return base.HasFacets || Minimum != long.MinValue || Maximum != long.MaxValue; }
+        }
+
+        protected override void OnGetSchemaFacets(StringBuilder builder)
+        {
+            base.OnGetSchemaFacets(builder);
+            if (Minimum != long.MinValue)
+            {
+                AppendFacet(builder, SMERuntimeObjectProperty.XmlConstants.MinInclusive, Minimum);
+            }
+            if (Maximum != long.MaxValue)
+            {
+                AppendFacet(builder, SMERuntimeObjectProperty.XmlConstants.MaxInclusive, Maximum);
+            }
+        }
+
+        protected override void OnLoadFacet(XmlSchemaFacet facet)
+        {
+            base.OnLoadFacet(facet);
+            if (facet is XmlSchemaMinInclusiveFacet)
+            {
+                Minimum = XmlConvert.ToInt64(facet.Value);
+            }
+            else if (facet is XmlSchemaMaxInclusiveFacet)
+            {
+                Maximum = XmlConvert.ToInt64(facet.Value);
+            }
+        }
+
         protected override void OnValidate(object value)
         {
             OnValidate(value, typeof(long));
+            if (value != null)
+            {
+                if ((long)value < Minimum)
+                {
+                    ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.MinInclusive);
+                }
+                if ((long)value > Maximum)
+                {
+                    ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.MaxInclusive);
+                }
+            }
         }
     }
 }

@@ -359,9 +359,13 @@ namespace Sage.Common.Metadata
             get { return SMERuntimeObjectProperty.XmlConstants.SingleSuffix; }
         }
 
+        /// <summary>
+        /// The XSD type of the property: its own simple type when it has facets, else its data type,
+        /// anyType when that is not set.
+        /// </summary>
         protected virtual string GetXSDType()
         {
-            return HasFacets ? SMERuntimeObjectProperty.FormatSingleType(Name, Suffix) : TypeInfoHelper.FormatXS(DataType);
+            return HasFacets ? SMERuntimeObjectProperty.FormatSingleType(Name, Suffix) : TypeInfoHelper.FormatXS(DataType ?? "anyType");
         }
 
         protected virtual string GetSchemaXSDType(IDictionary<string, string> relatedTypes)

@@ -1307,11 +1307,19 @@ namespace Sage.Common.Metadata
 
             if (value != null)
             {
-                if (_oValidator == null && value != null)
+                // The metadata of a collection describes its items, so each item is validated.
+                IEnumerable items = _oRelationshipInformation != null && _oRelationshipInformation.IsCollection ? value as IEnumerable : null;
+                foreach (object item in items ?? new object[] { value })
                 {
-                    _oValidator = TypeValidator.CreateInstance(value.GetType(), this);
+                    if (item != null)
+                    {
+                        if (_oValidator == null)
+                        {
+                            _oValidator = TypeValidator.CreateInstance(item.GetType(), this);
+                        }
+                        _oValidator.Validate(item, this);
+                    }
                 }
-                _oValidator.Validate(value, this);
             }
 
             if (_oRelationshipInformation != null && _oRelationshipInformation.IsCollection)

@@ -1,39 +1,124 @@
 /*
- * Default metadata of short properties: the XSD type short and the type's range.
+ * Default metadata of short properties: the XSD type short and an inclusive range, which validation
+ * checks and which is written to and read from the XSD minInclusive and maxInclusive facets.
  */
+using System.Text;
+using System.Xml;
+using System.Xml.Schema;
+
 using Sage.Common.Metadata.Model;
 
 namespace Sage.Common.Metadata
 {
+    /// <summary>
+    /// Describes a short property.
+    /// </summary>
     public class SMEShortPropertyAttribute : SMEPropertyAttribute, ISMEShortProperty
     {
+        /// <summary>
+        /// The default average length of the property.
+        /// </summary>
         public const int DefaultAverageLength = 5;
 
+        private int _iLength;
+        private short _iMinimum = short.MinValue;
+        private short _iMaximum = short.MaxValue;
+
+        /// <summary>
+        /// Creates a short property attribute.
+        /// </summary>
         public SMEShortPropertyAttribute()
             : this(null)
         {
         }
 
+        /// <summary>
+        /// Creates a short property attribute with a label.
+        /// </summary>
+        /// <param name="label">The label of the property.</param>
         public SMEShortPropertyAttribute(string label)
             : base(label)
         {
             DataType = "short";
         }
 
-        public int Length { get; set; }
+        /// <summary>
+        /// The length of the property; zero when not set.
+        /// </summary>
+        public int Length
+        {
+            get { return _iLength; }
+            set { _iLength = value; }
+        }
 
-        public short Minimum { get; set; } = short.MinValue;
+        /// <summary>
+        /// The lowest value allowed, written as the minInclusive facet.
+        /// </summary>
+        public short Minimum
+        {
+            get { return _iMinimum; }
+            set { _iMinimum = value; }
+        }
 
-        public short Maximum { get; set; } = short.MaxValue;
+        /// <summary>
+        /// The highest value allowed, written as the maxInclusive facet.
+        /// </summary>
+        public short Maximum
+        {
+            get { return _iMaximum; }
+            set { _iMaximum = value; }
+        }
 
         protected override int GetDefaultAverageLength()
         {
             return DefaultAverageLength;
         }
 
+        protected override bool HasFacets
+        {
+            get { return base.HasFacets || Minimum != short.MinValue || Maximum != short.MaxValue; }
+        }
+
+        protected override void OnGetSchemaFacets(StringBuilder builder)
+        {
+            base.OnGetSchemaFacets(builder);
+            if (Minimum != short.MinValue)
+            {
+                AppendFacet(builder, SMERuntimeObjectProperty.XmlConstants.MinInclusive, Minimum);
+            }
+            if (Maximum != short.MaxValue)
+            {
+                AppendFacet(builder, SMERuntimeObjectProperty.XmlConstants.MaxInclusive, Maximum);
+            }
+        }
+
+        protected override void OnLoadFacet(XmlSchemaFacet facet)
+        {
+            base.OnLoadFacet(facet);
+            if (facet is XmlSchemaMinInclusiveFacet)
+            {
+                Minimum = XmlConvert.ToInt16(facet.Value);
+            }
+            else if (facet is XmlSchemaMaxInclusiveFacet)
+            {
+                Maximum = XmlConvert.ToInt16(facet.Value);
+            }
+        }
+
         protected override void OnValidate(object value)
         {
             OnValidate(value, typeof(short));
+            if (value != null)
+            {
+                if ((short)value < Minimum)
+                {
+                    ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.MinInclusive);
+                }
+                if ((short)value > Maximum)
+                {
+                    ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.MaxInclusive);
+                }
+            }
         }
     }
 }

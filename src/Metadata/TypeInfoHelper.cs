@@ -98,7 +98,7 @@ namespace Sage.Common.Metadata
 
         /// <summary>
         /// The parameterless constructor of the default metadata attribute for a CLR type (the item type of a
-        /// collection of simple values), or null for classes.
+        /// collection of simple values), or null for classes. A value type missing from the table is a string.
         /// </summary>
         public static ConstructorInfo GetMetaDataConstructorFromType(Type type)
         {
@@ -112,7 +112,11 @@ namespace Sage.Common.Metadata
                 type = typeof(Enum);
             }
             Type attributeClass;
-            return _oMetadataTypes.TryGetValue(type, out attributeClass) ? attributeClass.GetConstructor(Type.EmptyTypes) : null;
+            if (!_oMetadataTypes.TryGetValue(type, out attributeClass) && type.IsValueType)
+            {
+                attributeClass = typeof(SMEStringPropertyAttribute);
+            }
+            return attributeClass != null ? attributeClass.GetConstructor(Type.EmptyTypes) : null;
         }
 
         public static ConstructorInfo GetMetaDataConstructorFromXSDType(string xsdLocalName)
@@ -320,6 +324,9 @@ namespace Sage.Common.Metadata
             return property.PropertyType == typeof(DateTime?) && property.Property.DataType == "date";
         }
 
+        /// <summary>
+        /// The decimal places that the number metadata states; zero, all digits, when it states none.
+        /// </summary>
         public static int GetNumberOfDecimalPlaces(PropertyHolder property)
         {
             if (property.Property is ISMEDecimalProperty)
@@ -334,12 +341,7 @@ namespace Sage.Common.Metadata
             {
                 return ((ISMEFloatProperty)property.Property).DecimalPlaces;
             }
-            Type type = GetUnderlyingType(property.PropertyType);
-            if (IsCollectionType(type))
-            {
-                type = GetUnderlyingType(GetItemType(type));
-            }
-            return type == typeof(decimal) || type == typeof(double) || type == typeof(float) ? SMEDecimalPropertyAttribute.DefaultDecimalPlaces : 0;
+            return 0;
         }
         #endregion
     }

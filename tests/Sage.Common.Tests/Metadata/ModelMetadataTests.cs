@@ -40,6 +40,8 @@ namespace Sage.Common.Tests.Metadata
         [InlineData("not-a-guid", "id", "formatMask")]
         [InlineData(3, "blob", "length")]
         [InlineData("12345", "zip", "pattern")]
+        [InlineData(12.345, "price", "fractionDigits")]
+        [InlineData(123456.0, "price", "totalDigits")]
         public void ValidatingABadValueThrowsTheFacet(object value, string name, string facet)
         {
             ISMEProperty property = Property(name);
@@ -57,6 +59,7 @@ namespace Sage.Common.Tests.Metadata
         [InlineData("6f9619ff-8b86-d011-b42d-00cf4fc964ff", "id")]
         [InlineData(2, "blob")]
         [InlineData("SW1A 1AA", "zip")]
+        [InlineData(123.45, "price")]
         public void ValidatingAGoodValuePasses(object value, string name)
         {
             Property(name).Validate(value is int ? new byte[(int)value] : value);
@@ -69,6 +72,7 @@ namespace Sage.Common.Tests.Metadata
                 case "code": return new SMEStringPropertyAttribute(5) { Name = name, IsMandatory = true };
                 case "id": return new SMEGuidPropertyAttribute { Name = name };
                 case "blob": return new SMEByteArrayPropertyAttribute { Name = name, MaximumLength = 2 };
+                case "price": return new SMEDecimalPropertyAttribute(5, 2) { Name = name };
                 default: return new SMEPostCodePropertyAttribute { Name = name };
             }
         }
@@ -91,6 +95,69 @@ namespace Sage.Common.Tests.Metadata
             {
                 Assert.Equal(message, Assert.Throws<ArgumentException>(() => metadata.Validate(vip)).Message);
             }
+        }
+
+        public static IEnumerable<object[]> Ranges()
+        {
+            yield return new object[] { "int", "1", "10", 5, 0, 11 };
+            yield return new object[] { "long", "1", "10", 5L, 0L, 11L };
+            yield return new object[] { "short", "1", "10", (short)5, (short)0, (short)11 };
+            yield return new object[] { "double", "1", "10", 5d, 0.5d, 10.5d };
+            yield return new object[] { "float", "1", "10", 5f, 0.5f, 10.5f };
+            yield return new object[] { "dateTime", "2000-01-01T00:00:00", "2000-01-10T00:00:00", new DateTime(2000, 1, 5), new DateTime(1999, 12, 31), new DateTime(2000, 1, 11) };
+        }
+
+        [Theory]
+        [MemberData(nameof(Ranges))]
+        public void RangesAreLoadedCheckedAndWritten(string type, string minimum, string maximum, object good, object low, object high)
+        {
+            XmlSchemaSet set = Compile(
+                "<xs:complexType name='" + type + "-range'><xs:sequence><xs:element name='v' type='v-" + type + "'/></xs:sequence></xs:complexType>" +
+                "<xs:simpleType name='v-" + type + "'><xs:restriction base='xs:" + type + "'><xs:minInclusive value='" + minimum + "'/>" +
+                "<xs:maxInclusive value='" + maximum + "'/></xs:restriction></xs:simpleType>");
+            ISMEProperty property = MetadataManager.GetMetadata(new XmlQualifiedName(type + "-range", ModelTypes.Ns), set)["v"];
+            Dictionary<string, string> related = new Dictionary<string, string>();
+            property.GetSchema(related);
+
+            property.Validate(good);
+            Assert.Equal("Validation of 'v' failed on facet 'minInclusive'.", Assert.Throws<ArgumentException>(() => property.Validate(low)).Message);
+            Assert.Equal("Validation of 'v' failed on facet 'maxInclusive'.", Assert.Throws<ArgumentException>(() => property.Validate(high)).Message);
+            Assert.Contains("<xs:minInclusive value=\"" + minimum + "\"/><xs:maxInclusive value=\"" + maximum + "\"/>", related["v--type"]);
+        }
+
+        [Fact]
+        public void ValidatingAnObjectChecksEachItemOfItsCollections()
+        {
+            Customer customer = new Customer { Code = "ok", Lines = new List<Line> { new Line { Sku = "abc" } } };
+            ISMEProperty metadata = MetadataManager.GetMetadata(typeof(Customer));
+
+            metadata.Validate(customer);
+            customer.Lines.Add(new Line { Sku = "abcd" });
+            Assert.Equal("Validation of 'Sku' failed on facet 'maxLength'.", Assert.Throws<ArgumentException>(() => metadata.Validate(customer)).Message);
+        }
+
+        [Fact]
+        public void ValueTypeMissingFromTheTypeTableGetsStringMetadata()
+        {
+            Assert.IsType<SMEStringPropertyAttribute>(MetadataManager.GetMetadata(typeof(Moment))["When"]);
+        }
+
+        [Fact]
+        public void ObjectPropertyIsAnyTypeInTheSchema()
+        {
+            string element = MetadataManager.GetMetadata(typeof(Extras))["Payload"].GetSchema(new Dictionary<string, string>());
+
+            Assert.StartsWith("<xs:element name=\"Payload\" type=\"xs:anyType\"", element);
+        }
+
+        [Fact]
+        public void EnumArrayIsTypedByItsEnumInTheSchema()
+        {
+            Dictionary<string, string> related = new Dictionary<string, string>();
+            string element = MetadataManager.GetMetadata(typeof(Extras))["Colours"].GetSchema(related);
+
+            Assert.StartsWith("<xs:element name=\"Colours\" type=\"Colour--enum\"", element);
+            Assert.Contains("<xs:enumeration value=\"Green\" />", related["Colour--enum"]);
         }
 
         public static IEnumerable<object[]> Formats()

@@ -17,6 +17,22 @@ namespace Sage.Common.Tests.Metadata
     public class Line
     {
         public decimal Amount { get; set; }
+
+        [SMEStringProperty(3)]
+        public string Sku { get; set; }
+    }
+
+    public class Moment
+    {
+        public DateTimeOffset When { get; set; }
+    }
+
+    public class Extras
+    {
+        [SMEObjectProperty]
+        public object Payload { get; set; }
+
+        public Colour[] Colours { get; set; }
     }
 
     [XmlRoot("customer", Namespace = ModelTypes.Ns)]

@@ -176,5 +176,17 @@ namespace Sage.Common.Tests.Metadata
 
             Assert.Equal("c", Read<RSSXmlReader, XmlPart>(xml, new XmlPart()).Code);
         }
+
+        [Fact]
+        public void NumbersKeepTheirDigitsUnlessTheirMetadataStatesPlaces()
+        {
+            XmlNumbers numbers = new XmlNumbers { Price = 19.999m, Rate = 2.71828, Progress = 0.125m, Stated = 1.23456m };
+
+            string xml = Write<ObjectXmlWriter>(numbers);
+            XmlNumbers copy = Read<ObjectXmlReader, XmlNumbers>(xml, new XmlNumbers());
+
+            Assert.Contains("<Price>19.999</Price><Rate>2.71828</Rate><Progress>0.125</Progress><Stated>1.235</Stated>", xml);
+            Assert.Equal(new object[] { 19.999m, 2.71828, 0.125m }, new object[] { copy.Price, copy.Rate, copy.Progress });
+        }
     }
 }

@@ -98,4 +98,13 @@ namespace Sage.Common.Tests.Metadata
     public class XmlFeedEntry : FeedEntry
     {
     }
+
+    [XmlRoot("numbers", Namespace = XmlSample.Ns)]
+    public class XmlNumbers
+    {
+        public decimal Price { get; set; }
+        public double Rate { get; set; }
+        [SMEStringProperty] public decimal Progress { get; set; }
+        [SMEDecimalProperty(9, 3)] public decimal Stated { get; set; }
+    }
 }
