@@ -126,4 +126,13 @@ namespace Sage.Common.Tests.Metadata
     {
         [XmlArray("tones"), XmlArrayItem("tone")] public List<XmlColour?> Tones { get; set; }
     }
+
+    [XmlRoot("numbers", Namespace = XmlSample.Ns)]
+    public class XmlNumbers
+    {
+        public decimal Price { get; set; }
+        public double Rate { get; set; }
+        [SMEStringProperty] public decimal Progress { get; set; }
+        [SMEDecimalProperty(9, 3)] public decimal Stated { get; set; }
+    }
 }
