@@ -6,8 +6,9 @@ using Sage.Common.Syndication;
 namespace Sage.Common.Metadata
 {
 	/// <summary>
-	/// Generates Atom writers: the "content" member goes through RuntimeAtomXmlWriter.WriteContents, and after
-	/// a feed's links come its embedded schema and its list information (group and sort hints).
+	/// Generates Atom writers: the "content" member goes through RuntimeAtomXmlWriter.WriteContents, the "generator"
+	/// member through WriteGenerator, and after a feed's links come its embedded schema and its list information
+	/// (group and sort hints).
 	/// </summary>
 	public class AtomXmlWriter : ObjectXmlWriter
 	{
@@ -17,11 +18,13 @@ namespace Sage.Common.Metadata
 		private static MethodInfo _oWriteContents;
 		private static MethodInfo _oWriteSchema;
 		private static MethodInfo _oWriteListInfo;
+		private static MethodInfo _oWriteGenerator;
 
 		static AtomXmlWriter() {
 			_oWriteContents = typeof(RuntimeAtomXmlWriter).GetMethod("WriteContents", BindingFlags.NonPublic | BindingFlags.Instance);
 			_oWriteSchema = typeof(RuntimeAtomXmlWriter).GetMethod("WriteSchema", BindingFlags.NonPublic | BindingFlags.Instance);
 			_oWriteListInfo = typeof(RuntimeAtomXmlWriter).GetMethod("WriteListInfo", BindingFlags.NonPublic | BindingFlags.Instance);
+			_oWriteGenerator = typeof(RuntimeAtomXmlWriter).GetMethod("WriteGenerator", BindingFlags.NonPublic | BindingFlags.Instance);
 		}
 
 		public AtomXmlWriter() {
@@ -38,6 +41,12 @@ namespace Sage.Common.Metadata
 				PushValue(property);
 				ILGenerator.Emit(OpCodes.Call, _oWriteContents);
 			}
+			else if (property.Name == RuntimeAtomXmlWriter.Generator && property.PropertyType == typeof(FeedGenerator)) {
+				PushThis();
+				PushWriter();
+				PushValue(property);
+				ILGenerator.Emit(OpCodes.Call, _oWriteGenerator);
+			}
 			else {
 				base.WriteReference(property, settings, inclusionTreeLocal);
 			}
@@ -46,10 +55,12 @@ namespace Sage.Common.Metadata
 		protected override void WriteReferenceCollection(PropertyHolder property, ISerializationSettings settings, LocalBuilder inclusionTreeLocal) {
 			base.WriteReferenceCollection(property, settings, inclusionTreeLocal);
 			if (property.PropertyType == typeof(FeedLinkCollection)) {
-				PushThis();
-				PushWriter();
-				PushValue(property);
-				ILGenerator.Emit(OpCodes.Call, _oWriteSchema);
+				if (typeof(IFeed).IsAssignableFrom(Type)) {
+					PushThis();
+					PushWriter();
+					PushValue(property);
+					ILGenerator.Emit(OpCodes.Call, _oWriteSchema);
+				}
 
 				PropertyInfo groups = Type.GetProperty(Groups, typeof(FeedGroupCollection));
 				PropertyInfo sorts = Type.GetProperty(Sorts, typeof(FeedSortCollection));

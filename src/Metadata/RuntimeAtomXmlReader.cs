@@ -1,8 +1,10 @@
 /*
- * Reads an Atom content element back into Contents, mirroring the writer's text and HTML mapping.
+ * Reads an Atom content element back into Contents, mirroring the writer's text and HTML mapping,
+ * and a generator element into a FeedGenerator.
  * ReadContents expects the reader to sit on the content start element. For a non-empty element it
  * scans the type, src and xsi:nil attributes, takes the value of the first child node and advances
- * past the end element. It returns null when neither a source nor a value was found.
+ * past the end element. It returns null when neither a source nor a value was found. An empty
+ * element is stepped over and gives null.
  */
 using System;
 using System.Collections.Generic;
@@ -33,8 +35,7 @@ namespace Sage.Common.Metadata
       {
          Contents contents = null;
 
-         // An empty element returns null without moving the reader, so the caller must advance
-         // past it.
+         // An empty element gives null; the else below moves the reader past it.
          if (!reader.IsEmptyElement)
          {
             // Default is text/plain
@@ -84,6 +85,8 @@ namespace Sage.Common.Metadata
                      contents = new HTMLContents(content);
                      break;
                }
+               if (contents != null)
+                  contents.Source = src;
                // Example: for a text content element holding abc, this Read steps from the abc
                // text node onto the end tag, and the next Read consumes that tag.
                reader.Read();
@@ -91,7 +94,19 @@ namespace Sage.Common.Metadata
 
             reader.Read(); // Consume end element.
          }
+         else
+            reader.Read(); // Consume the empty element.
          return contents;
+      }
+
+      public FeedGenerator ReadGenerator(XmlReader reader)
+      {
+         FeedGenerator generator = new FeedGenerator();
+         generator.Uri = reader.GetAttribute(RuntimeAtomXmlWriter.GeneratorUri);
+         generator.Version = reader.GetAttribute(RuntimeAtomXmlWriter.GeneratorVersion);
+         // The name is the element's text; reading it moves the reader past the end element.
+         generator.Name = reader.ReadElementContentAsString();
+         return generator;
       }
    }
 

@@ -3,7 +3,8 @@
  * embedded from the feed's schema link, and an entry's content element. Each writer method returns
  * without writing anything when its input is missing, so callers can invoke them unconditionally.
  * Only text and HTML contents are written, through a media type map filled once per process. Nil
- * markers are dropped for Atom namespace members, while other members go to the base writer.
+ * markers are dropped for Atom namespace members, while other members go to the base writer. A
+ * feed's generator is written with its uri and version as attributes and its name as text.
  */
 using System;
 using System.Collections.Generic;
@@ -39,6 +40,9 @@ namespace Sage.Common.Metadata
       public const string ContentsHtml = "html";
       public const string ContentsText = "text";
       public const string Schema = "schema";
+      public const string Generator = "generator";
+      public const string GeneratorUri = "uri";
+      public const string GeneratorVersion = "version";
 
       #endregion
 
@@ -139,6 +143,19 @@ namespace Sage.Common.Metadata
 
          // The body is whatever the contents' ToString returns, wrapped in CDATA.
          writer.WriteCData(contents.ToString());
+         writer.WriteEndElement();
+      }
+
+      protected void WriteGenerator(XmlWriter writer, FeedGenerator generator)
+      {
+         if (generator == null)
+            return;
+
+         // As for contents, the element takes the Atom namespace from the enclosing feed.
+         writer.WriteStartElement(Generator);
+         if (!String.IsNullOrEmpty(generator.Uri)) writer.WriteAttributeString(GeneratorUri, generator.Uri);
+         if (!String.IsNullOrEmpty(generator.Version)) writer.WriteAttributeString(GeneratorVersion, generator.Version);
+         writer.WriteString(generator.Name);
          writer.WriteEndElement();
       }
 

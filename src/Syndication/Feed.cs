@@ -24,6 +24,7 @@ namespace Sage.Common.Syndication
         private List<T> _oEntries;
         private FeedGroupCollection _oGroups;
         private FeedSortCollection _oSorts;
+        private FeedGenerator _oGenerator;
 
         public Feed()
         {
@@ -59,6 +60,13 @@ namespace Sage.Common.Syndication
         {
             get { return _oAuthor; }
             set { _oAuthor = value; }
+        }
+
+        [XmlElement("generator")]
+        public FeedGenerator Generator
+        {
+            get { return _oGenerator; }
+            set { _oGenerator = value; }
         }
 
         [XmlElement("link")]

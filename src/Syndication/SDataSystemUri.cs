@@ -29,10 +29,6 @@ namespace Sage.Common.Syndication {
 
 		public SDataSystemUri(UriFormatter uri)
 			: base(uri) {
-			// When the source no longer needs a path parse, OnParsePath may not run for this copy,
-			// so the pair is split off here.
-			if (!uri.RequiresParsePath)
-				ParseServiceMethod();
 		}
 
 		public SDataSystemUri(Uri uri)

@@ -35,9 +35,12 @@ namespace Sage.Common.Syndication {
 				case TextEncoding.UTF8:
 					bytes = Encoding.UTF8.GetBytes(text);
 					break;
+				case TextEncoding.BigEndianUnicode:
+					bytes = Encoding.BigEndianUnicode.GetBytes(text);
+					break;
 				default:
-					// Any TextEncoding value without its own case falls back to ASCII here and in
-					// LoadFromStream, so both directions match.
+					// ASCII, and any value outside TextEncoding, is written as ASCII here and read
+					// as ASCII in LoadFromStream.
 					bytes = Encoding.ASCII.GetBytes(text);
 					break;
 			}
@@ -84,6 +87,8 @@ namespace Sage.Common.Syndication {
 					return Encoding.UTF7.GetString(bytes, 0, length);
 				case TextEncoding.UTF8:
 					return Encoding.UTF8.GetString(bytes, 0, length);
+				case TextEncoding.BigEndianUnicode:
+					return Encoding.BigEndianUnicode.GetString(bytes, 0, length);
 				default:
 					return Encoding.ASCII.GetString(bytes, 0, length);
 			}

@@ -49,7 +49,9 @@ namespace Sage.Common.Syndication
         /// <returns><see cref="ITracking"/> object.</returns>
         public ITracking LoadFromStream(Stream stream)
         {
-            XmlTextReader reader = new XmlTextReader(stream);
+            // Opened as a fragment, so a stream with no element reads to its end instead of
+            // failing for a missing root.
+            XmlTextReader reader = new XmlTextReader(stream, XmlNodeType.Element, null);
             IObjectXmlReader objReader = this.GetReader(reader);
             // A fresh Tracking is created before reading, so an empty stream still returns an
             // object, just with nothing filled in.

@@ -36,13 +36,14 @@ namespace Sage.Common.Syndication {
 			Host = uri.Host;
 			Port = uri.Port;
 			Server = uri.Server;
+			// The copy parses its parts from the source's path text (built first when the source's
+			// segments were changed), so a subclass's OnParsePath takes off what it took off there.
+			if (uri._bRequiresRebuildPath)
+				uri.OnBuildPath();
 			_strPath = uri._strPath;
 			_strQuery = uri._strQuery;
-			_segments = new UriPathSegment[uri._segments.Length];
-			for (int i=0;i<_segments.Length;i++)
-				_segments[i] = new UriPathSegment(uri._segments[i].Segment);
-			_bRequiresParsePath = uri._bRequiresParsePath;
-			_bRequiresRebuildPath = uri._bRequiresRebuildPath;
+			_segments = new UriPathSegment[0];
+			_bRequiresParsePath = true;
 		}
 
 		public bool UseSSL { get; set; }

@@ -297,5 +297,60 @@ namespace Sage.Common.Tests.Syndication
             Assert.Same(lines, links.Find("lines"));
             Assert.Null(links.Find("c"));
         }
+
+        [Fact]
+        public void ContentSourceIsReadBack()
+        {
+            HTMLContents content = new HTMLContents("<b>for Ann</b>");
+            content.Source = "http://example.com/src";
+            OrderEntry read = new OrderEntry();
+            new FeedSerializer(MediaType.AtomEntry).LoadFromStream(read, SaveEntry(NewOrder("http://example.com/orders/1", "Ann", 3, content), MediaType.AtomEntry));
+
+            Assert.Equal("http://example.com/src", read.Content.Source);
+        }
+
+        [Fact]
+        public void FeedGeneratorIsWrittenAsAtomGeneratorAndReadBack()
+        {
+            Feed<OrderEntry> feed = NewFeed();
+            feed.Generator = new FeedGenerator();
+            feed.Generator.Name = "Shop server";
+            feed.Generator.Uri = "http://example.com/server";
+            feed.Generator.Version = "2.1";
+            MemoryStream stream = Save(new FeedSerializer(), feed);
+
+            XmlElement generator = (XmlElement)Parse(stream).GetElementsByTagName("generator", NamespaceStrings.AtomNamespace)[0];
+            Assert.Equal(new[] { "Shop server", "http://example.com/server", "2.1" },
+                new[] { generator.InnerText, generator.GetAttribute("uri"), generator.GetAttribute("version") });
+
+            Feed<OrderEntry> read = new Feed<OrderEntry>();
+            new FeedSerializer().LoadFromStream(read, stream);
+            Assert.Equal(new[] { "Shop server", "http://example.com/server", "2.1" },
+                new[] { read.Generator.Name, read.Generator.Uri, read.Generator.Version });
+            Assert.Equal(2, read.Entries.Count);
+        }
+
+        [Fact]
+        public void EntryWithSchemaLinkIsSavedAloneWithoutTheSchema()
+        {
+            OrderEntry entry = NewOrder("http://example.com/orders/1", "Ann", 3, new TextContents("for Ann"));
+            entry.Links.Add(new SchemaFeedLink("http://example.com/orders/$schema", "<xs:schema xmlns:xs=\"http://www.w3.org/2001/XMLSchema\"/>"));
+
+            XmlDocument doc = Parse(SaveEntry(entry, MediaType.AtomEntry));
+            Assert.Equal(2, doc.GetElementsByTagName("link", NamespaceStrings.AtomNamespace).Count);
+            Assert.Equal(0, doc.GetElementsByTagName("schema", NamespaceStrings.SDataNamespace).Count);
+        }
+
+        [Fact]
+        public void EntryWithEmptyContentIsRead()
+        {
+            MemoryStream stream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(
+                "<entry xmlns=\"http://www.w3.org/2005/Atom\"><id>http://example.com/orders/1</id><content type=\"text\"/><author><name>Ann</name></author></entry>"));
+            OrderEntry read = new OrderEntry();
+            new FeedSerializer(MediaType.AtomEntry).LoadFromStream(read, stream);
+
+            Assert.Null(read.Content);
+            Assert.Equal("Ann", read.Author.Name);
+        }
     }
 }

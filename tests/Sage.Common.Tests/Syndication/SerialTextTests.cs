@@ -32,6 +32,7 @@ namespace Sage.Common.Tests.Syndication
         [InlineData(typeof(CSSSerializer), TextEncoding.Unicode)]
         [InlineData(typeof(JsonSerializer), TextEncoding.UTF32)]
         [InlineData(typeof(XSLTSerializer), TextEncoding.Default)]
+        [InlineData(typeof(TextSerializer), TextEncoding.BigEndianUnicode)]
         public void TextIsSavedAndLoadedInTheChosenEncoding(Type type, TextEncoding encoding)
         {
             // Longer than the reader's first buffer, so loading has to grow it.

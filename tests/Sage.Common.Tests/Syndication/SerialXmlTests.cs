@@ -86,5 +86,15 @@ namespace Sage.Common.Tests.Syndication
             Assert.Equal(new object[] { "run", "step 2", 42.5m, 1.25m, 3m, 500 },
                 new object[] { loaded.Phase, loaded.PhaseDetail, loaded.Progress, loaded.ElapsedSeconds, loaded.RemainingSeconds, loaded.PollingMillis });
         }
+
+        [Theory]
+        [InlineData("")]
+        [InlineData("<?xml version='1.0'?>")]
+        public void TrackingLoadedFromAStreamWithoutElementsIsEmpty(string text)
+        {
+            ITracking loaded = new TrackingSerializer().LoadFromStream(new MemoryStream(Encoding.UTF8.GetBytes(text)));
+
+            Assert.Null(loaded.Phase);
+        }
     }
 }

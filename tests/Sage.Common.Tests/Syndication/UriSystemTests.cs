@@ -46,5 +46,17 @@ namespace Sage.Common.Tests.Syndication
             Assert.Equal("myService", uri.Service);
             Assert.Equal("getStatus", uri.ServiceMethod);
         }
+
+        [Fact]
+        public void CopyOfAReadUriHasTheSameParts()
+        {
+            SDataSystemUri uri = new SDataSystemUri("http://localhost/sdata/myService('x')/$service/getStatus");
+            Assert.Equal("getStatus", uri.ServiceMethod);
+
+            SDataSystemUri copy = new SDataSystemUri(uri);
+
+            Assert.Equal(new[] { "myService", "'x'", "getStatus", uri.ToString() },
+                new[] { copy.Service, copy.ServicePredicate, copy.ServiceMethod, copy.ToString() });
+        }
     }
 }
