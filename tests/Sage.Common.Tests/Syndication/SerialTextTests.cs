@@ -28,6 +28,7 @@ namespace Sage.Common.Tests.Syndication
         [InlineData(TextEncoding.Unicode)]
         [InlineData(TextEncoding.UTF32)]
         [InlineData(TextEncoding.Default)]
+        [InlineData(TextEncoding.BigEndianUnicode)]
         public void TextIsSavedAndLoadedInTheChosenEncoding(TextEncoding encoding)
         {
             // Longer than the reader's first buffer, so loading has to grow it.
