@@ -73,14 +73,7 @@ namespace Sage.Common.Metadata
         protected override void OnGetSchemaFacets(StringBuilder builder)
         {
             base.OnGetSchemaFacets(builder);
-            if (Minimum != DateTime.MinValue)
-            {
-                AppendFacet(builder, SMERuntimeObjectProperty.XmlConstants.MinInclusive, ToFacetValue(Minimum));
-            }
-            if (Maximum != DateTime.MaxValue)
-            {
-                AppendFacet(builder, SMERuntimeObjectProperty.XmlConstants.MaxInclusive, ToFacetValue(Maximum));
-            }
+            AppendRangeFacets(builder, Minimum, Maximum, DateTime.MinValue, DateTime.MaxValue, ToFacetValue);
         }
 
         /// <summary>
@@ -94,14 +87,7 @@ namespace Sage.Common.Metadata
         protected override void OnLoadFacet(XmlSchemaFacet facet)
         {
             base.OnLoadFacet(facet);
-            if (facet is XmlSchemaMinInclusiveFacet)
-            {
-                Minimum = XmlConvert.ToDateTime(facet.Value, XmlDateTimeSerializationMode.RoundtripKind);
-            }
-            else if (facet is XmlSchemaMaxInclusiveFacet)
-            {
-                Maximum = XmlConvert.ToDateTime(facet.Value, XmlDateTimeSerializationMode.RoundtripKind);
-            }
+            LoadRangeFacet(facet, ref _dtMinimum, ref _dtMaximum, value => XmlConvert.ToDateTime(value, XmlDateTimeSerializationMode.RoundtripKind));
         }
 
         protected override void OnValidate(object value)
@@ -109,14 +95,7 @@ namespace Sage.Common.Metadata
             OnValidate(value, typeof(DateTime));
             if (value != null)
             {
-                if ((DateTime)value < Minimum)
-                {
-                    ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.MinInclusive);
-                }
-                if ((DateTime)value > Maximum)
-                {
-                    ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.MaxInclusive);
-                }
+                ValidateRange((DateTime)value, Minimum, Maximum);
             }
         }
     }

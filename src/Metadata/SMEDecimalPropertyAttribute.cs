@@ -105,14 +105,7 @@ namespace Sage.Common.Metadata
             {
                 AppendFacet(builder, SMERuntimeObjectProperty.XmlConstants.FractionDigits, DecimalPlaces);
             }
-            if (Minimum != decimal.MinValue)
-            {
-                AppendFacet(builder, SMERuntimeObjectProperty.XmlConstants.MinInclusive, Minimum);
-            }
-            if (Maximum != decimal.MaxValue)
-            {
-                AppendFacet(builder, SMERuntimeObjectProperty.XmlConstants.MaxInclusive, Maximum);
-            }
+            AppendRangeFacets(builder, Minimum, Maximum, decimal.MinValue, decimal.MaxValue, XmlConvert.ToString);
         }
 
         protected override void OnLoadFacet(XmlSchemaFacet facet)
@@ -126,14 +119,7 @@ namespace Sage.Common.Metadata
             {
                 DecimalPlaces = XmlConvert.ToInt32(facet.Value);
             }
-            else if (facet is XmlSchemaMinInclusiveFacet)
-            {
-                Minimum = XmlConvert.ToDecimal(facet.Value);
-            }
-            else if (facet is XmlSchemaMaxInclusiveFacet)
-            {
-                Maximum = XmlConvert.ToDecimal(facet.Value);
-            }
+            LoadRangeFacet(facet, ref _dMinimum, ref _dMaximum, XmlConvert.ToDecimal);
         }
 
         protected override void OnValidate(object value)
@@ -151,14 +137,7 @@ namespace Sage.Common.Metadata
                     ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.Type);
                     return;
                 }
-                if (number < Minimum)
-                {
-                    ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.MinInclusive);
-                }
-                if (number > Maximum)
-                {
-                    ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.MaxInclusive);
-                }
+                ValidateRange(number, Minimum, Maximum);
 
                 // The significant digits, as the facets count them: no sign, no leading zeros and
                 // no trailing zeros after the point.

@@ -93,27 +93,13 @@ namespace Sage.Common.Metadata
         protected override void OnGetSchemaFacets(StringBuilder builder)
         {
             base.OnGetSchemaFacets(builder);
-            if (Minimum != double.MinValue)
-            {
-                AppendFacet(builder, SMERuntimeObjectProperty.XmlConstants.MinInclusive, XmlConvert.ToString(Minimum));
-            }
-            if (Maximum != double.MaxValue)
-            {
-                AppendFacet(builder, SMERuntimeObjectProperty.XmlConstants.MaxInclusive, XmlConvert.ToString(Maximum));
-            }
+            AppendRangeFacets(builder, Minimum, Maximum, double.MinValue, double.MaxValue, XmlConvert.ToString);
         }
 
         protected override void OnLoadFacet(XmlSchemaFacet facet)
         {
             base.OnLoadFacet(facet);
-            if (facet is XmlSchemaMinInclusiveFacet)
-            {
-                Minimum = XmlConvert.ToDouble(facet.Value);
-            }
-            else if (facet is XmlSchemaMaxInclusiveFacet)
-            {
-                Maximum = XmlConvert.ToDouble(facet.Value);
-            }
+            LoadRangeFacet(facet, ref _dMinimum, ref _dMaximum, XmlConvert.ToDouble);
         }
 
         protected override void OnValidate(object value)
@@ -121,14 +107,7 @@ namespace Sage.Common.Metadata
             OnValidate(value, typeof(double));
             if (value != null)
             {
-                if ((double)value < Minimum)
-                {
-                    ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.MinInclusive);
-                }
-                if ((double)value > Maximum)
-                {
-                    ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.MaxInclusive);
-                }
+                ValidateRange((double)value, Minimum, Maximum);
             }
         }
     }

@@ -93,27 +93,13 @@ namespace Sage.Common.Metadata
         protected override void OnGetSchemaFacets(StringBuilder builder)
         {
             base.OnGetSchemaFacets(builder);
-            if (Minimum != float.MinValue)
-            {
-                AppendFacet(builder, SMERuntimeObjectProperty.XmlConstants.MinInclusive, XmlConvert.ToString(Minimum));
-            }
-            if (Maximum != float.MaxValue)
-            {
-                AppendFacet(builder, SMERuntimeObjectProperty.XmlConstants.MaxInclusive, XmlConvert.ToString(Maximum));
-            }
+            AppendRangeFacets(builder, Minimum, Maximum, float.MinValue, float.MaxValue, XmlConvert.ToString);
         }
 
         protected override void OnLoadFacet(XmlSchemaFacet facet)
         {
             base.OnLoadFacet(facet);
-            if (facet is XmlSchemaMinInclusiveFacet)
-            {
-                Minimum = XmlConvert.ToSingle(facet.Value);
-            }
-            else if (facet is XmlSchemaMaxInclusiveFacet)
-            {
-                Maximum = XmlConvert.ToSingle(facet.Value);
-            }
+            LoadRangeFacet(facet, ref _dMinimum, ref _dMaximum, XmlConvert.ToSingle);
         }
 
         protected override void OnValidate(object value)
@@ -121,14 +107,7 @@ namespace Sage.Common.Metadata
             OnValidate(value, typeof(float));
             if (value != null)
             {
-                if ((float)value < Minimum)
-                {
-                    ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.MinInclusive);
-                }
-                if ((float)value > Maximum)
-                {
-                    ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.MaxInclusive);
-                }
+                ValidateRange((float)value, Minimum, Maximum);
             }
         }
     }

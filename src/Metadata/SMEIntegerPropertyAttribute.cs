@@ -82,27 +82,13 @@ namespace Sage.Common.Metadata
         protected override void OnGetSchemaFacets(StringBuilder builder)
         {
             base.OnGetSchemaFacets(builder);
-            if (Minimum != int.MinValue)
-            {
-                AppendFacet(builder, SMERuntimeObjectProperty.XmlConstants.MinInclusive, Minimum);
-            }
-            if (Maximum != int.MaxValue)
-            {
-                AppendFacet(builder, SMERuntimeObjectProperty.XmlConstants.MaxInclusive, Maximum);
-            }
+            AppendRangeFacets(builder, Minimum, Maximum, int.MinValue, int.MaxValue, XmlConvert.ToString);
         }
 
         protected override void OnLoadFacet(XmlSchemaFacet facet)
         {
             base.OnLoadFacet(facet);
-            if (facet is XmlSchemaMinInclusiveFacet)
-            {
-                Minimum = XmlConvert.ToInt32(facet.Value);
-            }
-            else if (facet is XmlSchemaMaxInclusiveFacet)
-            {
-                Maximum = XmlConvert.ToInt32(facet.Value);
-            }
+            LoadRangeFacet(facet, ref _iMinimum, ref _iMaximum, XmlConvert.ToInt32);
         }
 
         protected override void OnValidate(object value)
@@ -110,14 +96,7 @@ namespace Sage.Common.Metadata
             OnValidate(value, typeof(int));
             if (value != null)
             {
-                if ((int)value < Minimum)
-                {
-                    ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.MinInclusive);
-                }
-                if ((int)value > Maximum)
-                {
-                    ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.MaxInclusive);
-                }
+                ValidateRange((int)value, Minimum, Maximum);
             }
         }
     }

@@ -82,27 +82,13 @@ namespace Sage.Common.Metadata
         protected override void OnGetSchemaFacets(StringBuilder builder)
         {
             base.OnGetSchemaFacets(builder);
-            if (Minimum != long.MinValue)
-            {
-                AppendFacet(builder, SMERuntimeObjectProperty.XmlConstants.MinInclusive, Minimum);
-            }
-            if (Maximum != long.MaxValue)
-            {
-                AppendFacet(builder, SMERuntimeObjectProperty.XmlConstants.MaxInclusive, Maximum);
-            }
+            AppendRangeFacets(builder, Minimum, Maximum, long.MinValue, long.MaxValue, XmlConvert.ToString);
         }
 
         protected override void OnLoadFacet(XmlSchemaFacet facet)
         {
             base.OnLoadFacet(facet);
-            if (facet is XmlSchemaMinInclusiveFacet)
-            {
-                Minimum = XmlConvert.ToInt64(facet.Value);
-            }
-            else if (facet is XmlSchemaMaxInclusiveFacet)
-            {
-                Maximum = XmlConvert.ToInt64(facet.Value);
-            }
+            LoadRangeFacet(facet, ref _iMinimum, ref _iMaximum, XmlConvert.ToInt64);
         }
 
         protected override void OnValidate(object value)
@@ -110,14 +96,7 @@ namespace Sage.Common.Metadata
             OnValidate(value, typeof(long));
             if (value != null)
             {
-                if ((long)value < Minimum)
-                {
-                    ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.MinInclusive);
-                }
-                if ((long)value > Maximum)
-                {
-                    ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.MaxInclusive);
-                }
+                ValidateRange((long)value, Minimum, Maximum);
             }
         }
     }

@@ -451,6 +451,51 @@ namespace Sage.Common.Metadata
             builder.AppendFormat(CultureInfo.InvariantCulture, "<{0} value=\"{1}\"/>", TypeInfoHelper.FormatXS(facet), value);
         }
 
+        /// <summary>
+        /// Appends the minInclusive and maxInclusive facets of the range ends that differ from the type's own.
+        /// </summary>
+        internal static void AppendRangeFacets<T>(StringBuilder builder, T minimum, T maximum, T lowest, T highest, Func<T, string> toFacetValue)
+        {
+            if (!minimum.Equals(lowest))
+            {
+                AppendFacet(builder, SMERuntimeObjectProperty.XmlConstants.MinInclusive, toFacetValue(minimum));
+            }
+            if (!maximum.Equals(highest))
+            {
+                AppendFacet(builder, SMERuntimeObjectProperty.XmlConstants.MaxInclusive, toFacetValue(maximum));
+            }
+        }
+
+        /// <summary>
+        /// Loads a minInclusive or maxInclusive facet into the range end it sets.
+        /// </summary>
+        internal static void LoadRangeFacet<T>(XmlSchemaFacet facet, ref T minimum, ref T maximum, Func<string, T> fromFacetValue)
+        {
+            if (facet is XmlSchemaMinInclusiveFacet)
+            {
+                minimum = fromFacetValue(facet.Value);
+            }
+            else if (facet is XmlSchemaMaxInclusiveFacet)
+            {
+                maximum = fromFacetValue(facet.Value);
+            }
+        }
+
+        /// <summary>
+        /// Fails a value outside the inclusive range on the facet it breaks.
+        /// </summary>
+        protected void ValidateRange<T>(T value, T minimum, T maximum) where T : IComparable<T>
+        {
+            if (value.CompareTo(minimum) < 0)
+            {
+                ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.MinInclusive);
+            }
+            if (value.CompareTo(maximum) > 0)
+            {
+                ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.MaxInclusive);
+            }
+        }
+
         protected virtual void OnLoadFacet(XmlSchemaFacet facet)
         {
             if (facet is XmlSchemaPatternFacet)

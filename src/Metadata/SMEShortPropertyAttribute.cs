@@ -82,27 +82,13 @@ namespace Sage.Common.Metadata
         protected override void OnGetSchemaFacets(StringBuilder builder)
         {
             base.OnGetSchemaFacets(builder);
-            if (Minimum != short.MinValue)
-            {
-                AppendFacet(builder, SMERuntimeObjectProperty.XmlConstants.MinInclusive, Minimum);
-            }
-            if (Maximum != short.MaxValue)
-            {
-                AppendFacet(builder, SMERuntimeObjectProperty.XmlConstants.MaxInclusive, Maximum);
-            }
+            AppendRangeFacets(builder, Minimum, Maximum, short.MinValue, short.MaxValue, XmlConvert.ToString);
         }
 
         protected override void OnLoadFacet(XmlSchemaFacet facet)
         {
             base.OnLoadFacet(facet);
-            if (facet is XmlSchemaMinInclusiveFacet)
-            {
-                Minimum = XmlConvert.ToInt16(facet.Value);
-            }
-            else if (facet is XmlSchemaMaxInclusiveFacet)
-            {
-                Maximum = XmlConvert.ToInt16(facet.Value);
-            }
+            LoadRangeFacet(facet, ref _iMinimum, ref _iMaximum, XmlConvert.ToInt16);
         }
 
         protected override void OnValidate(object value)
@@ -110,14 +96,7 @@ namespace Sage.Common.Metadata
             OnValidate(value, typeof(short));
             if (value != null)
             {
-                if ((short)value < Minimum)
-                {
-                    ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.MinInclusive);
-                }
-                if ((short)value > Maximum)
-                {
-                    ThrowValidationFailed(SMERuntimeObjectProperty.XmlConstants.MaxInclusive);
-                }
+                ValidateRange((short)value, Minimum, Maximum);
             }
         }
     }
