@@ -1303,8 +1303,9 @@ namespace Sage.Common.Metadata
 
             if (value != null)
             {
-                // The metadata of a collection describes its items, so each item is validated.
-                IEnumerable items = _oRelationshipInformation != null && _oRelationshipInformation.IsCollection ? value as IEnumerable : null;
+                // The metadata of a collection describes its items, as BuildRelationshipMetadata builds it,
+                // so each item is validated.
+                IEnumerable items = value as ICollection;
                 foreach (object item in items ?? new object[] { value })
                 {
                     if (item != null)

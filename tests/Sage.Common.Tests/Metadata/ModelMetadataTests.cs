@@ -134,6 +134,8 @@ namespace Sage.Common.Tests.Metadata
             metadata.Validate(customer);
             customer.Lines.Add(new Line { Sku = "abcd" });
             Assert.Equal("Validation of 'Sku' failed on facet 'maxLength'.", Assert.Throws<ArgumentException>(() => metadata.Validate(customer)).Message);
+            // Without a relationship attribute too.
+            Assert.Throws<ArgumentException>(() => MetadataManager.GetMetadata(typeof(Extras)).Validate(new Extras { Lines = customer.Lines }));
         }
 
         [Fact]

@@ -33,6 +33,8 @@ namespace Sage.Common.Tests.Metadata
         public object Payload { get; set; }
 
         public Colour[] Colours { get; set; }
+
+        public List<Line> Lines { get; set; }
     }
 
     [XmlRoot("customer", Namespace = ModelTypes.Ns)]
