@@ -721,7 +721,7 @@ namespace Sage.Common.Metadata
         protected virtual string GetFormat(PropertyHolder property)
         {
             int nrOfDigits = TypeInfoHelper.GetNumberOfDecimalPlaces(property);
-            return nrOfDigits > 0 ? string.Format("F{0}", nrOfDigits) : "G";
+            return nrOfDigits >= 0 ? string.Format("F{0}", nrOfDigits) : "G";
         }
 
         protected virtual void WriteFormattedValueCollection(PropertyHolder property, ISerializationSettings settings)

@@ -13,6 +13,9 @@ using Sage.Common.Metadata.Model;
 
 namespace Sage.Common.Metadata
 {
+    /// <summary>
+    /// Type tests and type mappings shared by the metadata loader and the generated XML writers and readers.
+    /// </summary>
     public static class TypeInfoHelper
     {
         private static readonly Dictionary<Type, Type> _oMetadataTypes = new Dictionary<Type, Type>
@@ -66,6 +69,9 @@ namespace Sage.Common.Metadata
         };
 
         #region Schema and metadata
+        /// <summary>
+        /// Returns the local XSD name with the xs prefix.
+        /// </summary>
         public static string FormatXS(string local)
         {
             return "xs:" + local;
@@ -86,11 +92,17 @@ namespace Sage.Common.Metadata
             return FormatXS("string");
         }
 
+        /// <summary>
+        /// Returns whether the qualified name is given and has a local name.
+        /// </summary>
         public static bool IsValidQualifiedName(XmlQualifiedName name)
         {
             return name != null && !string.IsNullOrEmpty(name.Name);
         }
 
+        /// <summary>
+        /// Returns whether the type ends a base type walk: none, object, ValueType, Enum or MarshalByRefObject.
+        /// </summary>
         public static bool IsEndBaseType(Type type)
         {
             return type == null || type == typeof(object) || type == typeof(ValueType) || type == typeof(Enum) || type == typeof(MarshalByRefObject);
@@ -119,6 +131,9 @@ namespace Sage.Common.Metadata
             return attributeClass != null ? attributeClass.GetConstructor(Type.EmptyTypes) : null;
         }
 
+        /// <summary>
+        /// Returns the parameterless constructor of the metadata attribute for a local XSD type name, or null when the table has none.
+        /// </summary>
         public static ConstructorInfo GetMetaDataConstructorFromXSDType(string xsdLocalName)
         {
             Type attributeClass;
@@ -155,16 +170,25 @@ namespace Sage.Common.Metadata
         #endregion
 
         #region Type tests
+        /// <summary>
+        /// Returns whether the type is a Nullable&lt;T&gt;.
+        /// </summary>
         public static bool IsNullableType(this Type type)
         {
             return type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Nullable<>);
         }
 
+        /// <summary>
+        /// Returns the T of a Nullable&lt;T&gt;, else the type itself.
+        /// </summary>
         public static Type GetUnderlyingType(this Type type)
         {
             return Nullable.GetUnderlyingType(type) ?? type;
         }
 
+        /// <summary>
+        /// Returns the item type of an array or IEnumerable&lt;T&gt;, else object.
+        /// </summary>
         public static Type GetItemType(this Type type)
         {
             if (type.IsArray)
@@ -181,36 +205,57 @@ namespace Sage.Common.Metadata
             return typeof(object);
         }
 
+        /// <summary>
+        /// Returns the item type of the property's type.
+        /// </summary>
         public static Type GetItemType(PropertyInfo property)
         {
             return GetItemType(property.PropertyType);
         }
 
+        /// <summary>
+        /// Returns whether the type is enumerable and not a string.
+        /// </summary>
         public static bool IsCollectionType(this Type type)
         {
             return type != typeof(string) && typeof(IEnumerable).IsAssignableFrom(type);
         }
 
+        /// <summary>
+        /// Returns whether the type is an IList that is not an array.
+        /// </summary>
         public static bool IsListType(this Type type)
         {
             return !type.IsArray && typeof(IList).IsAssignableFrom(type);
         }
 
+        /// <summary>
+        /// Returns whether the type is an array.
+        /// </summary>
         public static bool IsArrayType(this Type type)
         {
             return type.IsArray;
         }
 
+        /// <summary>
+        /// Returns whether the type is a byte array.
+        /// </summary>
         public static bool IsBlobType(this Type type)
         {
             return type == typeof(byte[]);
         }
 
+        /// <summary>
+        /// Returns whether the type is string.
+        /// </summary>
         public static bool IsStringType(this Type type)
         {
             return type == typeof(string);
         }
 
+        /// <summary>
+        /// Returns whether the type is a Uri.
+        /// </summary>
         public static bool IsUriType(this Type type)
         {
             return typeof(Uri).IsAssignableFrom(type);
@@ -224,36 +269,57 @@ namespace Sage.Common.Metadata
             return !type.IsValueType && !IsStringType(type) && !IsUriType(type) && !IsBlobType(type);
         }
 
+        /// <summary>
+        /// Returns whether the type, or the T of its Nullable&lt;T&gt;, is a number type.
+        /// </summary>
         public static bool IsNumericType(this Type type)
         {
             return Array.IndexOf(_oNumericTypes, GetUnderlyingType(type)) >= 0;
         }
 
+        /// <summary>
+        /// Returns whether the type is DateTime.
+        /// </summary>
         public static bool IsDateTimeType(this Type type)
         {
             return type == typeof(DateTime);
         }
 
+        /// <summary>
+        /// Returns whether the type is a nullable DateTime.
+        /// </summary>
         public static bool IsNullableDateTimeType(this Type type)
         {
             return type == typeof(DateTime?);
         }
 
+        /// <summary>
+        /// Returns whether the type is an enum.
+        /// </summary>
         public static bool IsEnumType(this Type type)
         {
             return type.IsEnum;
         }
 
+        /// <summary>
+        /// Returns whether the type is a nullable enum.
+        /// </summary>
         public static bool IsNullableEnumType(this Type type)
         {
             return IsNullableType(type) && GetUnderlyingType(type).IsEnum;
         }
 
+        /// <summary>
+        /// Returns whether the type is bool.
+        /// </summary>
         public static bool IsBooleanType(this Type type)
         {
             return type == typeof(bool);
         }
 
+        /// <summary>
+        /// Returns whether the type is a nullable bool.
+        /// </summary>
         public static bool IsNullableBooleanType(this Type type)
         {
             return type == typeof(bool?);
@@ -261,51 +327,81 @@ namespace Sage.Common.Metadata
         #endregion
 
         #region Property tests
+        /// <summary>
+        /// Returns whether the property's type is a Nullable&lt;T&gt;.
+        /// </summary>
         public static bool IsNullableType(this PropertyHolder property)
         {
             return IsNullableType(property.PropertyType);
         }
 
+        /// <summary>
+        /// Returns the T of the property's Nullable&lt;T&gt; type, else its type.
+        /// </summary>
         public static Type GetUnderlyingType(this PropertyHolder property)
         {
             return GetUnderlyingType(property.PropertyType);
         }
 
+        /// <summary>
+        /// Returns the item type of the property's collection type.
+        /// </summary>
         public static Type GetItemType(this PropertyHolder property)
         {
             return GetItemType(property.PropertyType);
         }
 
+        /// <summary>
+        /// Returns whether the property's type is a collection.
+        /// </summary>
         public static bool IsCollectionType(this PropertyHolder property)
         {
             return IsCollectionType(property.PropertyType);
         }
 
+        /// <summary>
+        /// Returns whether the property's type is a list.
+        /// </summary>
         public static bool IsListType(this PropertyHolder property)
         {
             return IsListType(property.PropertyType);
         }
 
+        /// <summary>
+        /// Returns whether the property's type is an array.
+        /// </summary>
         public static bool IsArrayType(this PropertyHolder property)
         {
             return IsArrayType(property.PropertyType);
         }
 
+        /// <summary>
+        /// Returns whether the property's type is a byte array.
+        /// </summary>
         public static bool IsBlobType(this PropertyHolder property)
         {
             return IsBlobType(property.PropertyType);
         }
 
+        /// <summary>
+        /// Returns whether the property's type is string.
+        /// </summary>
         public static bool IsStringType(this PropertyHolder property)
         {
             return IsStringType(property.PropertyType);
         }
 
+        /// <summary>
+        /// Returns whether the property's type is a Uri.
+        /// </summary>
         public static bool IsUriType(this PropertyHolder property)
         {
             return IsUriType(property.PropertyType);
         }
 
+        /// <summary>
+        /// Returns whether the property's type is a complex object.
+        /// </summary>
         public static bool IsReferenceType(this PropertyHolder property)
         {
             return IsReferenceType(property.PropertyType);
@@ -319,13 +415,17 @@ namespace Sage.Common.Metadata
             return property.PropertyType == typeof(DateTime) && property.Property.DataType == "date";
         }
 
+        /// <summary>
+        /// Returns whether the property is a nullable DateTime whose metadata says it holds a date only.
+        /// </summary>
         public static bool IsNullableDateType(this PropertyHolder property)
         {
             return property.PropertyType == typeof(DateTime?) && property.Property.DataType == "date";
         }
 
         /// <summary>
-        /// The decimal places that the number metadata states; zero, all digits, when it states none.
+        /// The decimal places that the number metadata states; SMEDecimalPropertyAttribute.DefaultDecimalPlaces,
+        /// all digits, when it states none. Double and float metadata state none with zero places.
         /// </summary>
         public static int GetNumberOfDecimalPlaces(PropertyHolder property)
         {
@@ -333,15 +433,15 @@ namespace Sage.Common.Metadata
             {
                 return ((ISMEDecimalProperty)property.Property).DecimalPlaces;
             }
-            if (property.Property is ISMEDoubleProperty)
+            if (property.Property is ISMEDoubleProperty && ((ISMEDoubleProperty)property.Property).DecimalPlaces > 0)
             {
                 return ((ISMEDoubleProperty)property.Property).DecimalPlaces;
             }
-            if (property.Property is ISMEFloatProperty)
+            if (property.Property is ISMEFloatProperty && ((ISMEFloatProperty)property.Property).DecimalPlaces > 0)
             {
                 return ((ISMEFloatProperty)property.Property).DecimalPlaces;
             }
-            return 0;
+            return SMEDecimalPropertyAttribute.DefaultDecimalPlaces;
         }
         #endregion
     }

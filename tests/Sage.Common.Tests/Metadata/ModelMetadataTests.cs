@@ -167,6 +167,7 @@ namespace Sage.Common.Tests.Metadata
             yield return new object[] { new SMECurrencyPropertyAttribute(), 12.345m, "12.35" };
             yield return new object[] { new SMECurrencyPropertyAttribute(), null, "" };
             yield return new object[] { new SMEDecimalPropertyAttribute(10, 3), 1.5, "1.500" };
+            yield return new object[] { new SMEDecimalPropertyAttribute(9, 0), 7.4m, "7" };
             yield return new object[] { new SMEPercentagePropertyAttribute("Rate"), 12.5m, "12.50%" };
             yield return new object[] { new SMEYNPropertyAttribute(), true, "Yes" };
             yield return new object[] { new SMEBoolPropertyAttribute(), false, "False" };
@@ -205,14 +206,15 @@ namespace Sage.Common.Tests.Metadata
             XmlSchemaSet set = Compile(
                 "<xs:complexType name='product'><xs:sequence>" +
                 "<xs:element name='code' type='code' sme:label='Code' sme:isMandatory='true' sme:averageLength='3'/>" +
-                "<xs:element name='price' type='price' sme:canSort='true'/>" +
+                "<xs:element name='price' type='price' sme:canSort='true'/><xs:element name='whole' type='whole'/>" +
                 "<xs:element name='supplier' type='supplier' sme:relationship='reference' sme:canGet='true'/>" +
                 "</xs:sequence><xs:attribute name='id' type='xs:int'/></xs:complexType>" +
                 "<xs:complexType name='special'><xs:complexContent><xs:extension base='product'><xs:sequence>" +
                 "<xs:element name='yn' type='xs:boolean'/></xs:sequence></xs:extension></xs:complexContent></xs:complexType>" +
                 "<xs:complexType name='supplier'><xs:sequence><xs:element name='name' type='xs:string'/></xs:sequence></xs:complexType>" +
                 "<xs:simpleType name='code'><xs:restriction base='xs:string'><xs:maxLength value='4'/><xs:pattern value='[A-Z]+'/></xs:restriction></xs:simpleType>" +
-                "<xs:simpleType name='price'><xs:restriction base='xs:decimal'><xs:totalDigits value='8'/><xs:fractionDigits value='3'/><xs:maxInclusive value='100'/></xs:restriction></xs:simpleType>");
+                "<xs:simpleType name='price'><xs:restriction base='xs:decimal'><xs:totalDigits value='8'/><xs:fractionDigits value='3'/><xs:maxInclusive value='100'/></xs:restriction></xs:simpleType>" +
+                "<xs:simpleType name='whole'><xs:restriction base='xs:decimal'><xs:totalDigits value='5'/><xs:fractionDigits value='0'/></xs:restriction></xs:simpleType>");
 
             ISMERuntimeObjectProperty special = MetadataManager.GetMetadata(new XmlQualifiedName("special", ModelTypes.Ns), set);
             ISMERuntimeObjectProperty product = (ISMERuntimeObjectProperty)special.BaseType;
@@ -221,7 +223,7 @@ namespace Sage.Common.Tests.Metadata
             ISMERuntimeObjectProperty supplier = (ISMERuntimeObjectProperty)product["supplier"];
 
             Assert.Equal(new[] { "yn" }, special.Properties.Select(p => p.Name));
-            Assert.Equal(new[] { "id", "code", "price", "supplier" }, product.Properties.Select(p => p.Name));
+            Assert.Equal(new[] { "id", "code", "price", "whole", "supplier" }, product.Properties.Select(p => p.Name));
             Assert.True(product["id"].IsAttribute);
             Assert.Equal(new object[] { 4, "[A-Z]+", "Code", true, 3 }, new object[] { code.MaximumLength, code.Pattern, code.Label, code.IsMandatory, code.AverageLength });
             Assert.Equal(new object[] { 8, 3, 100m, true }, new object[] { price.Length, price.DecimalPlaces, price.Maximum, price.CanSort });
@@ -230,6 +232,10 @@ namespace Sage.Common.Tests.Metadata
             Assert.IsType<SMEStringPropertyAttribute>(supplier["name"]);
             Assert.Equal("Validation of 'code' failed on facet 'pattern'.", Assert.Throws<ArgumentException>(() => code.Validate("ab")).Message);
             Assert.Equal("Validation of 'price' failed on facet 'maxInclusive'.", Assert.Throws<ArgumentException>(() => price.Validate(101m)).Message);
+            Assert.Equal("Validation of 'whole' failed on facet 'fractionDigits'.", Assert.Throws<ArgumentException>(() => product["whole"].Validate(7.4m)).Message);
+            Dictionary<string, string> related = new Dictionary<string, string>();
+            product["whole"].GetSchema(related);
+            Assert.Contains("<xs:fractionDigits value=\"0\"/>", related["whole--type"]);
         }
 
         private static XmlSchemaSet Compile(string body)

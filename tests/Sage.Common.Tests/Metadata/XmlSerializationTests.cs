@@ -242,12 +242,12 @@ namespace Sage.Common.Tests.Metadata
         [Fact]
         public void NumbersKeepTheirDigitsUnlessTheirMetadataStatesPlaces()
         {
-            XmlNumbers numbers = new XmlNumbers { Price = 19.999m, Rate = 2.71828, Progress = 0.125m, Stated = 1.23456m };
+            XmlNumbers numbers = new XmlNumbers { Price = 19.999m, Rate = 2.71828, Progress = 0.125m, Stated = 1.23456m, Whole = 7.4m };
 
             string xml = Write<ObjectXmlWriter>(numbers);
             XmlNumbers copy = Read<ObjectXmlReader, XmlNumbers>(xml, new XmlNumbers());
 
-            Assert.Contains("<Price>19.999</Price><Rate>2.71828</Rate><Progress>0.125</Progress><Stated>1.235</Stated>", xml);
+            Assert.Contains("<Price>19.999</Price><Rate>2.71828</Rate><Progress>0.125</Progress><Stated>1.235</Stated><Whole>7</Whole>", xml);
             Assert.Equal(new object[] { 19.999m, 2.71828, 0.125m }, new object[] { copy.Price, copy.Rate, copy.Progress });
         }
     }

@@ -134,5 +134,6 @@ namespace Sage.Common.Tests.Metadata
         public double Rate { get; set; }
         [SMEStringProperty] public decimal Progress { get; set; }
         [SMEDecimalProperty(9, 3)] public decimal Stated { get; set; }
+        [SMEDecimalProperty(9, 0)] public decimal Whole { get; set; }
     }
 }
