@@ -4,8 +4,14 @@
  */
 namespace Sage.Common.Metadata
 {
+    /// <summary>
+    /// An object whose property values are read and written by name.
+    /// </summary>
     public interface IDynamicObject
     {
+        /// <summary>
+        /// Gets or sets the value of the named property.
+        /// </summary>
         object this[string propertyName] { get; set; }
     }
 }

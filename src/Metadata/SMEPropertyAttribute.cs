@@ -19,6 +19,9 @@ using Sage.Common.Syndication.Properties;
 
 namespace Sage.Common.Metadata
 {
+    /// <summary>
+    /// The base class of the property metadata attributes; holds the settings every property shares.
+    /// </summary>
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false, Inherited = true)]
     public abstract class SMEPropertyAttribute : Attribute, ISMEProperty
     {
@@ -59,15 +62,26 @@ namespace Sage.Common.Metadata
 
         #region Constructors
 
+        /// <summary>
+        /// Initializes a new instance of the SMEPropertyAttribute class.
+        /// </summary>
         protected SMEPropertyAttribute()
         {
         }
 
+        /// <summary>
+        /// Initializes a new instance of the SMEPropertyAttribute class with a label.
+        /// </summary>
+        /// <param name="label">The label of the property.</param>
         protected SMEPropertyAttribute(string label)
         {
             _strLabel = label;
         }
 
+        /// <summary>
+        /// Initializes a new instance of the SMEPropertyAttribute class with the settings of another property.
+        /// </summary>
+        /// <param name="source">The property whose settings are copied.</param>
         protected SMEPropertyAttribute(ISMEProperty source)
         {
             _strLabel = source.Label;
@@ -100,24 +114,36 @@ namespace Sage.Common.Metadata
 
         #region ISMEProperty properties
 
+        /// <summary>
+        /// Gets or sets the label of the property.
+        /// </summary>
         public string Label
         {
             get { return _strLabel; }
             set { _strLabel = value; }
         }
 
+        /// <summary>
+        /// Gets or sets the default value of the property.
+        /// </summary>
         public object Default
         {
             get { return _oDefault; }
             set { _oDefault = value; }
         }
 
+        /// <summary>
+        /// Gets or sets a value indicating whether the property may carry a nil value.
+        /// </summary>
         public bool Nillable
         {
             get { return _bNillable; }
             set { _bNillable = value; }
         }
 
+        /// <summary>
+        /// Gets or sets the regular expression that the whole text of a value must match.
+        /// </summary>
         public string Pattern
         {
             get { return _strPattern; }
@@ -133,114 +159,171 @@ namespace Sage.Common.Metadata
             set { _iAverageLength = value; }
         }
 
+        /// <summary>
+        /// Gets or sets a value indicating whether the property is an XML attribute rather than an element.
+        /// </summary>
         public bool IsAttribute
         {
             get { return _bIsAttribute; }
             set { _bIsAttribute = value; }
         }
 
+        /// <summary>
+        /// Gets or sets the XML name of the property.
+        /// </summary>
         public string Name
         {
             get { return _strName; }
             set { _strName = value; }
         }
 
+        /// <summary>
+        /// Gets or sets the XML namespace of the property.
+        /// </summary>
         public string Namespace
         {
             get { return _strNamespace; }
             set { _strNamespace = value; }
         }
 
+        /// <summary>
+        /// Gets or sets the name of the XSD data type of the property.
+        /// </summary>
         public string DataType
         {
             get { return _strDataType; }
             set { _strDataType = value; }
         }
 
+        /// <summary>
+        /// Gets or sets a value indicating whether the property can be sorted on.
+        /// </summary>
         public bool CanSort
         {
             get { return _bCanSort; }
             set { _bCanSort = value; }
         }
 
+        /// <summary>
+        /// Gets or sets a value indicating whether the property can be filtered on.
+        /// </summary>
         public bool CanFilter
         {
             get { return _bCanFilter; }
             set { _bCanFilter = value; }
         }
 
+        /// <summary>
+        /// Gets or sets a value indicating whether the property can be grouped on.
+        /// </summary>
         public bool CanGroup
         {
             get { return _bCanGroup; }
             set { _bCanGroup = value; }
         }
 
+        /// <summary>
+        /// Gets or sets the grouping header of the property.
+        /// </summary>
         public string GroupName
         {
             get { return _strGroupName; }
             set { _strGroupName = value; }
         }
 
+        /// <summary>
+        /// Gets or sets the ordinal order of the property.
+        /// </summary>
         public int Precedence
         {
             get { return _iPrecedence; }
             set { _iPrecedence = value; }
         }
 
+        /// <summary>
+        /// Gets or sets a value indicating whether the property is mandatory.
+        /// </summary>
         public bool IsMandatory
         {
             get { return _bIsMandatory; }
             set { _bIsMandatory = value; }
         }
 
+        /// <summary>
+        /// Gets or sets a value indicating whether the property is part of the unique key.
+        /// </summary>
         public bool IsUniqueKey
         {
             get { return _bIsUniqueKey; }
             set { _bIsUniqueKey = value; }
         }
 
+        /// <summary>
+        /// Gets or sets a value indicating whether the property is one of the global identifiers.
+        /// </summary>
         public bool IsGlobalId
         {
             get { return _bIsGlobalId; }
             set { _bIsGlobalId = value; }
         }
 
+        /// <summary>
+        /// Gets or sets a value indicating whether the property is subject to localization.
+        /// </summary>
         public bool IsLocalized
         {
             get { return _bIsLocalized; }
             set { _bIsLocalized = value; }
         }
 
+        /// <summary>
+        /// Gets or sets a value indicating whether the property is one of the display identifiers.
+        /// </summary>
         public bool IsIdentifier
         {
             get { return _bIsIdentifier; }
             set { _bIsIdentifier = value; }
         }
 
+        /// <summary>
+        /// Gets or sets a value indicating whether the property is one of the display descriptors.
+        /// </summary>
         public bool IsDescriptor
         {
             get { return _bIsDescriptor; }
             set { _bIsDescriptor = value; }
         }
 
+        /// <summary>
+        /// Gets or sets a value indicating whether the property is read-only.
+        /// </summary>
         public bool IsReadOnly
         {
             get { return _bIsReadOnly; }
             set { _bIsReadOnly = value; }
         }
 
+        /// <summary>
+        /// Gets or sets the source that the property was copied from.
+        /// </summary>
         public string CopiedFrom
         {
             get { return _strCopiedFrom; }
             set { _strCopiedFrom = value; }
         }
 
+        /// <summary>
+        /// Gets or sets a value indicating whether the property is marked as unsupported.
+        /// </summary>
         public bool Unsupported
         {
             get { return _bUnsupported; }
             set { _bUnsupported = value; }
         }
 
+        /// <summary>
+        /// Gets or sets the format string that the default formatting passes to IFormattable values.
+        /// </summary>
         public string FormatMask
         {
             get { return _strFormatMask; }
@@ -251,6 +334,9 @@ namespace Sage.Common.Metadata
 
         #region ISMEProperty methods
 
+        /// <summary>
+        /// Returns the value as text, formatted with the current culture.
+        /// </summary>
         public string Format(object value)
         {
             return Format(value, CultureInfo.CurrentCulture);
@@ -265,21 +351,33 @@ namespace Sage.Common.Metadata
             return OnFormat(value, formatProvider) ?? FormatValue(value, formatProvider);
         }
 
+        /// <summary>
+        /// Checks a value against the settings of the property and throws when a check fails.
+        /// </summary>
         public void Validate(object value)
         {
             OnValidate(value);
         }
 
+        /// <summary>
+        /// Returns the XSD element of the property and adds the types it uses to relatedTypes.
+        /// </summary>
         public string GetSchema(IDictionary<string, string> relatedTypes)
         {
             return OnGetSchema(relatedTypes);
         }
 
+        /// <summary>
+        /// Loads a constraint from an XSD facet.
+        /// </summary>
         public void LoadFacet(XmlSchemaFacet facet)
         {
             OnLoadFacet(facet);
         }
 
+        /// <summary>
+        /// Loads a setting from an XML attribute that the schema loader did not handle itself.
+        /// </summary>
         public void LoadUnhandledAttribute(XmlAttribute attribute)
         {
             OnLoadUnhandledAttribute(attribute);
@@ -294,8 +392,15 @@ namespace Sage.Common.Metadata
 
         #region Overridables
 
+        /// <summary>
+        /// Returns the average length used when none has been set.
+        /// </summary>
         protected abstract int GetDefaultAverageLength();
 
+        /// <summary>
+        /// Returns the value as text; the base gives an empty string for null and formats IFormattable
+        /// values with FormatMask.
+        /// </summary>
         protected virtual string OnFormat(object value, IFormatProvider formatProvider)
         {
             return FormatValue(value, formatProvider);
@@ -314,6 +419,9 @@ namespace Sage.Common.Metadata
             return value.ToString();
         }
 
+        /// <summary>
+        /// Validates a value; the base checks the mandatory flag and the pattern, not the type.
+        /// </summary>
         protected virtual void OnValidate(object value)
         {
             OnValidate(value, null);
@@ -344,16 +452,26 @@ namespace Sage.Common.Metadata
             }
         }
 
+        /// <summary>
+        /// Throws an ArgumentException that names the failed facet and the property.
+        /// </summary>
         protected void ThrowValidationFailed(string facetName)
         {
             throw new ArgumentException(string.Format(Resources.ErrorValidationFailed, facetName, Name));
         }
 
+        /// <summary>
+        /// Gets a value indicating whether the property has facets and so its own simple type; the
+        /// base is true when Pattern is set.
+        /// </summary>
         protected virtual bool HasFacets
         {
             get { return !string.IsNullOrEmpty(Pattern); }
         }
 
+        /// <summary>
+        /// Gets the suffix added to the property name to name its own simple type; "--type" in the base.
+        /// </summary>
         protected virtual string Suffix
         {
             get { return SMERuntimeObjectProperty.XmlConstants.SingleSuffix; }
@@ -368,11 +486,17 @@ namespace Sage.Common.Metadata
             return HasFacets ? SMERuntimeObjectProperty.FormatSingleType(Name, Suffix) : TypeInfoHelper.FormatXS(DataType ?? "anyType");
         }
 
+        /// <summary>
+        /// Returns the XSD type written on the schema element; the base returns GetXSDType().
+        /// </summary>
         protected virtual string GetSchemaXSDType(IDictionary<string, string> relatedTypes)
         {
             return GetXSDType();
         }
 
+        /// <summary>
+        /// Returns the XSD element of the property with its SME attributes and adds its related types.
+        /// </summary>
         protected virtual string OnGetSchema(IDictionary<string, string> relatedTypes)
         {
             string xsdType = GetSchemaXSDType(relatedTypes);
@@ -422,6 +546,10 @@ namespace Sage.Common.Metadata
             xsd.AppendFormat(" {0}=\"{1}\"", SMERuntimeObjectProperty.FormatSME(name), SecurityElement.Escape(text));
         }
 
+        /// <summary>
+        /// Adds the own simple type of the property, a restriction of DataType with its facets, to
+        /// relatedTypes when the property has facets.
+        /// </summary>
         protected virtual void OnGetRelatedSchemaTypes(string xsdType, IDictionary<string, string> relatedTypes)
         {
             if (!HasFacets)
@@ -438,6 +566,9 @@ namespace Sage.Common.Metadata
             relatedTypes[xsdType] = xsd.ToString();
         }
 
+        /// <summary>
+        /// Appends the XSD facets of the property; the base appends the pattern facet when Pattern is set.
+        /// </summary>
         protected virtual void OnGetSchemaFacets(StringBuilder builder)
         {
             if (!string.IsNullOrEmpty(Pattern))
@@ -496,6 +627,9 @@ namespace Sage.Common.Metadata
             }
         }
 
+        /// <summary>
+        /// Loads an XSD facet; the base loads the pattern facet into Pattern.
+        /// </summary>
         protected virtual void OnLoadFacet(XmlSchemaFacet facet)
         {
             if (facet is XmlSchemaPatternFacet)
@@ -537,6 +671,9 @@ namespace Sage.Common.Metadata
             }
         }
 
+        /// <summary>
+        /// Loads settings from the CLR property that the metadata describes; the base does nothing.
+        /// </summary>
         protected virtual void OnLoadProperty(PropertyInfo property)
         {
         }

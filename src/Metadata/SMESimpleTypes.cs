@@ -11,6 +11,9 @@ using Sage.Common.Syndication.Properties;
 
 namespace Sage.Common.Metadata
 {
+    /// <summary>
+    /// Maps the simple types of the SME namespace to the attribute classes that describe them.
+    /// </summary>
     public static class SMESimpleTypes
     {
         private static readonly Dictionary<string, Type> _oTypes = new Dictionary<string, Type>
@@ -23,6 +26,9 @@ namespace Sage.Common.Metadata
             { Resources.YesNoType, typeof(SMEYNPropertyAttribute) },
         };
 
+        /// <summary>
+        /// Returns whether the qualified name is one of the simple types of the SME namespace.
+        /// </summary>
         public static bool IsSimpleType(XmlQualifiedName type)
         {
             return type.Namespace == SMEPropertyAttribute.SMENamespace && GetSMESimpleTypeFromXSDType(type.Name) != null;
