@@ -3,6 +3,9 @@
  */
 namespace Sage.Common.Syndication
 {
+    /// <summary>
+    /// A text serializer for CSS style sheets.
+    /// </summary>
     public interface ICSSSerializer : ITextSerializer
     {
     }

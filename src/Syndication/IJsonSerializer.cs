@@ -3,6 +3,9 @@
  */
 namespace Sage.Common.Syndication
 {
+    /// <summary>
+    /// A text serializer for JSON.
+    /// </summary>
     public interface IJsonSerializer : ITextSerializer
     {
     }

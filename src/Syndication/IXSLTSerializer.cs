@@ -3,6 +3,9 @@
  */
 namespace Sage.Common.Syndication
 {
+    /// <summary>
+    /// A text serializer for XSLT style sheets.
+    /// </summary>
     public interface IXSLTSerializer : ITextSerializer
     {
     }

@@ -7,7 +7,13 @@
 using System;
 
 namespace Sage.Common.Syndication {
+	/// <summary>
+	/// Holds an http or https address as scheme, host, port, server and path segments, and builds its text.
+	/// </summary>
 	public class UriFormatter {
+		/// <summary>
+		/// The host name of local addresses.
+		/// </summary>
 		protected const string LocalHost = "localhost";
 
 		string _strPath;
@@ -16,6 +22,9 @@ namespace Sage.Common.Syndication {
 		bool _bRequiresParsePath;
 		bool _bRequiresRebuildPath;
 
+		/// <summary>
+		/// Initializes a new instance of the UriFormatter class from the parts of the specified URI; a null URI leaves it empty.
+		/// </summary>
 		public UriFormatter(Uri uri) {
 			Empty();
 			if (uri == null)
@@ -31,6 +40,9 @@ namespace Sage.Common.Syndication {
 			_bRequiresParsePath = true;
 		}
 
+		/// <summary>
+		/// Initializes a new instance of the UriFormatter class as a copy of the specified address.
+		/// </summary>
 		public UriFormatter(UriFormatter uri) {
 			UseSSL = uri.UseSSL;
 			Host = uri.Host;
@@ -46,18 +58,36 @@ namespace Sage.Common.Syndication {
 			_bRequiresParsePath = true;
 		}
 
+		/// <summary>
+		/// Gets or sets whether the address uses https rather than http.
+		/// </summary>
 		public bool UseSSL { get; set; }
 
+		/// <summary>
+		/// Gets or sets the host name.
+		/// </summary>
 		public string Host { get; set; }
 
+		/// <summary>
+		/// Gets or sets the port; a port that is not positive or is the default of the scheme is left out of the text.
+		/// </summary>
 		public int Port { get; set; }
 
+		/// <summary>
+		/// Gets or sets the server, the first path segment (the virtual directory).
+		/// </summary>
 		public string Server { get; set; }
 
+		/// <summary>
+		/// Gets whether the path text has yet to be split into segments.
+		/// </summary>
 		public bool RequiresParsePath {
 			get { return _bRequiresParsePath; }
 		}
 
+		/// <summary>
+		/// Gets whether the segments were changed and the path text must be rebuilt from them.
+		/// </summary>
 		public bool RequiresRebuildPath {
 			get { return _bRequiresRebuildPath; }
 			protected set {
@@ -68,6 +98,9 @@ namespace Sage.Common.Syndication {
 			}
 		}
 
+		/// <summary>
+		/// Gets the segments of the path below the server, splitting the path text first if needed.
+		/// </summary>
 		public UriPathSegment[] PathSegments {
 			get {
 				CheckParsePath();
@@ -75,16 +108,25 @@ namespace Sage.Common.Syndication {
 			}
 		}
 
+		/// <summary>
+		/// Sets the path segments without marking the path text for rebuilding.
+		/// </summary>
 		protected UriPathSegment[] PathSegmentsInternal {
 			set { _oSegments = value; }
 		}
 
+		/// <summary>
+		/// Gets or sets the text of the path below the server.
+		/// </summary>
 		protected string PathInternal {
 			get { return _strPath; }
 			set { _strPath = value; }
 		}
 
 		// The segment is handed out to be changed, so the path is rebuilt when next read.
+		/// <summary>
+		/// Returns the segment at the specified index, adding empty segments up to it, and marks the path text for rebuilding.
+		/// </summary>
 		protected UriPathSegment GetPathSegment(int index) {
 			CheckParsePath();
 			if (index >= _oSegments.Length) {
@@ -98,6 +140,9 @@ namespace Sage.Common.Syndication {
 			return _oSegments[index];
 		}
 
+		/// <summary>
+		/// Splits the path text into segments if that has not been done yet.
+		/// </summary>
 		protected void CheckParsePath() {
 			if (_bRequiresParsePath) {
 				_bRequiresParsePath = false;
@@ -105,6 +150,9 @@ namespace Sage.Common.Syndication {
 			}
 		}
 
+		/// <summary>
+		/// Splits the path text into segments at each '/', skipping empty ones.
+		/// </summary>
 		protected virtual void OnParsePath() {
 			_oSegments = UriPathSegment.FromArray(_strPath.Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries));
 		}
@@ -112,6 +160,9 @@ namespace Sage.Common.Syndication {
 		internal virtual void OnRequiresRebuildPathChanged() {
 		}
 
+		/// <summary>
+		/// Rebuilds the path text by joining the segments with '/'.
+		/// </summary>
 		protected virtual void OnBuildPath() {
 			string strPath = String.Empty;
 			foreach (var segment in _oSegments)
@@ -119,6 +170,9 @@ namespace Sage.Common.Syndication {
 			_strPath = strPath;
 		}
 
+		/// <summary>
+		/// Clears the address: http, no host, port -1, and no server, path or query.
+		/// </summary>
 		public void Empty() {
 			UseSSL = false;
 			Host = null;
@@ -131,6 +185,9 @@ namespace Sage.Common.Syndication {
 			RequiresRebuildPath = false;
 		}
 
+		/// <summary>
+		/// Appends the specified segments to the path and marks the path text for rebuilding.
+		/// </summary>
 		public void AppendPath(UriPathSegment[] segments) {
 			CheckParsePath();
 			var result = new UriPathSegment[_oSegments.Length + segments.Length];
@@ -140,6 +197,9 @@ namespace Sage.Common.Syndication {
 			RequiresRebuildPath = true;
 		}
 
+		/// <summary>
+		/// Returns the address as text, rebuilding the path from the segments first if they were changed.
+		/// </summary>
 		public override string ToString() {
 			CheckParsePath();
 			if (RequiresRebuildPath) {
