@@ -15,6 +15,9 @@ using Sage.Common.Metadata.Model;
 
 namespace Sage.Common.Metadata
 {
+    /// <summary>
+    /// Builds and caches the metadata of CLR types and of schema types, and the type holders of CLR types.
+    /// </summary>
     public static class MetadataManager
     {
         private static readonly object _oLock = new object();
@@ -146,6 +149,9 @@ namespace Sage.Common.Metadata
             return chain;
         }
 
+        /// <summary>
+        /// Returns a new, uncached type holder for a class in the hierarchy of a derived type.
+        /// </summary>
         public static TypeHolder GetType(Type derivedType, Type type, ISMERuntimeObjectProperty metadata)
         {
             return new TypeHolder(derivedType, type, metadata);

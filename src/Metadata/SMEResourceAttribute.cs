@@ -11,6 +11,9 @@ using Sage.Common.Metadata.Model;
 
 namespace Sage.Common.Metadata
 {
+    /// <summary>
+    /// Marks a class as a resource and records the operations, paging and naming it supports.
+    /// </summary>
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = true)]
     public class SMEResourceAttribute : Attribute, ISMEResource
     {
@@ -30,10 +33,17 @@ namespace Sage.Common.Metadata
         private SyncModesType _eBatchingMode = SyncModesType.None;
         private RoleType _eRole = RoleType.resourceKind;
 
+        /// <summary>
+        /// Initializes a new instance of the <see cref="SMEResourceAttribute"/> class.
+        /// </summary>
         public SMEResourceAttribute()
         {
         }
 
+        /// <summary>
+        /// Initializes a new instance of the <see cref="SMEResourceAttribute"/> class with the settings of another resource.
+        /// </summary>
+        /// <param name="source">The resource whose settings are copied.</param>
         public SMEResourceAttribute(ISMEResource source)
         {
             _bCanGet = source.CanGet;
@@ -53,90 +63,135 @@ namespace Sage.Common.Metadata
             _eRole = source.Role;
         }
 
+        /// <summary>
+        /// Gets or sets a value indicating whether the resource can be read.
+        /// </summary>
         public bool CanGet
         {
             get { return _bCanGet; }
             set { _bCanGet = value; }
         }
 
+        /// <summary>
+        /// Gets or sets a value indicating whether new resources can be posted.
+        /// </summary>
         public bool CanPost
         {
             get { return _bCanPost; }
             set { _bCanPost = value; }
         }
 
+        /// <summary>
+        /// Gets or sets a value indicating whether the resource can be updated.
+        /// </summary>
         public bool CanPut
         {
             get { return _bCanPut; }
             set { _bCanPut = value; }
         }
 
+        /// <summary>
+        /// Gets or sets a value indicating whether the resource can be deleted.
+        /// </summary>
         public bool CanDelete
         {
             get { return _bCanDelete; }
             set { _bCanDelete = value; }
         }
 
+        /// <summary>
+        /// Gets or sets a value indicating whether the resource can be searched.
+        /// </summary>
         public bool CanSearch
         {
             get { return _bCanSearch; }
             set { _bCanSearch = value; }
         }
 
+        /// <summary>
+        /// Gets or sets the canonical application path to the resource.
+        /// </summary>
         public string Path
         {
             get { return _strPath; }
             set { _strPath = value; }
         }
 
+        /// <summary>
+        /// Gets or sets the plural name of the resource.
+        /// </summary>
         public string PluralName
         {
             get { return _strPluralName; }
             set { _strPluralName = value; }
         }
 
+        /// <summary>
+        /// Gets or sets the label of the resource.
+        /// </summary>
         public string Label
         {
             get { return _strLabel; }
             set { _strLabel = value; }
         }
 
+        /// <summary>
+        /// Gets or sets a value indicating whether previous paging is supported.
+        /// </summary>
         public bool CanPagePrevious
         {
             get { return _bCanPagePrevious; }
             set { _bCanPagePrevious = value; }
         }
 
+        /// <summary>
+        /// Gets or sets a value indicating whether next paging is supported.
+        /// </summary>
         public bool CanPageNext
         {
             get { return _bCanPageNext; }
             set { _bCanPageNext = value; }
         }
 
+        /// <summary>
+        /// Gets or sets a value indicating whether index paging is supported.
+        /// </summary>
         public bool CanPageIndex
         {
             get { return _bCanPageIndex; }
             set { _bCanPageIndex = value; }
         }
 
+        /// <summary>
+        /// Gets or sets a value indicating whether the resource supports ETags.
+        /// </summary>
         public bool SupportsETag
         {
             get { return _bSupportsETag; }
             set { _bSupportsETag = value; }
         }
 
+        /// <summary>
+        /// Gets or sets a value indicating whether the resource has a UUID.
+        /// </summary>
         public bool HasUuid
         {
             get { return _bHasUuid; }
             set { _bHasUuid = value; }
         }
 
+        /// <summary>
+        /// Gets or sets the batching modes of the resource; None by default.
+        /// </summary>
         public SyncModesType BatchingMode
         {
             get { return _eBatchingMode; }
             set { _eBatchingMode = value; }
         }
 
+        /// <summary>
+        /// Gets or sets the role of the resource; resourceKind by default.
+        /// </summary>
         public RoleType Role
         {
             get { return _eRole; }
@@ -170,6 +225,9 @@ namespace Sage.Common.Metadata
             return xsd.ToString().TrimStart();
         }
 
+        /// <summary>
+        /// Loads an SME attribute into the setting it names; other attributes are ignored.
+        /// </summary>
         public void LoadUnhandledAttribute(XmlAttribute attribute)
         {
             if (attribute.NamespaceURI != SMEPropertyAttribute.SMENamespace)
