@@ -199,7 +199,7 @@ namespace Sage.Common.Metadata
         }
 
         /// <summary>
-        /// The sme: attributes of a resource element, or an empty string.
+        /// The sme: attributes of a resource element: its role and the settings that are set.
         /// </summary>
         public static string GetSchemaAttributes(ISMEResource resource)
         {
