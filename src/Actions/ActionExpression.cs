@@ -140,10 +140,9 @@ namespace Sage.Common.Actions
 
             il.Emit(System.Reflection.Emit.OpCodes.Ldloc, tempValue);
             // string.Format consumes the format string pushed first plus the array, leaving the
-            // formatted string. The type returned is the one reported for the last property, not
-            // string.
+            // formatted string.
             il.Emit(System.Reflection.Emit.OpCodes.Call, _oString_Format);
-            return type;
+            return typeof(string);
         }
 
         /// <summary>

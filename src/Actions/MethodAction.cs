@@ -245,13 +245,13 @@ namespace Sage.Common.Actions
                 // Now call the method.
                 returnPushedOnStack = source.CallMethod(_strName, null, null);
             }
-            // With a target, the returned value is stored into it; without one, the value is
-            // popped so the generated stack stays balanced.
+            // With a target, the returned value is stored into it; without one, the value (if the
+            // method is not void) is popped so the generated stack stays balanced.
             if (usetarget)
                 targetobject.SetValue(this, returnPushedOnStack, _strTarget);
             else
             {
-                if (null != generator)
+                if (null != generator && returnPushedOnStack != typeof(void))
                     generator.Emit(OpCodes.Pop);
             }
         }

@@ -3,8 +3,8 @@
  * it and calling registered action methods. The static constructor caches reflection methods used
  * to emit a late-bound getter call when a property's declaring type is not public; public types
  * get a direct call of the getter instead. CallMethod pushes each argument either as a property
- * read or as a literal converted to the parameter type, then emits the call and boxes a non-class
- * result. The IL generator, local lookup and instance pushing come from the base builder.
+ * read or as a literal converted to the parameter type, then emits the call and boxes a non-class,
+ * non-void result. The IL generator, local lookup and instance pushing come from the base builder.
  */
 namespace Sage.Common.Actions
 {
@@ -128,8 +128,8 @@ namespace Sage.Common.Actions
             il.Emit(OpCodes.Call, info);
 
             // A result whose type is not a class is boxed, so the value left on the stack is an
-            // object reference.
-            if (!info.ReturnType.IsClass)
+            // object reference; a void method leaves nothing and reports void.
+            if (!info.ReturnType.IsClass && info.ReturnType != typeof(void))
             {
                 il.Emit(OpCodes.Box, info.ReturnType);
                 return typeof(object);
@@ -150,16 +150,27 @@ namespace Sage.Common.Actions
             if (!returnType.IsPublic)
             {
                 // The stack runs: Type from token, PropertyInfo by name, getter MethodInfo, then
-                // target and null arguments for Invoke, leaving the property value as an object.
+                // target and arguments for Invoke, leaving the property value as an object.
                 il.Emit(OpCodes.Ldtoken, returnType);
                 il.Emit(OpCodes.Call, _oType_GetTypeFromHandle);
                 il.Emit(OpCodes.Ldstr, property.LastName);
                 il.Emit(OpCodes.Call, _oType_GetProperty);
                 il.Emit(OpCodes.Call, _oPropertyInfo_GetGetMethod);
-                // This branch pushes the instance through the base overload and ignores the local
-                // and any index argument.
-                this.PushInstance();
-                il.Emit(OpCodes.Ldnull);
+                // The target is the local holding the parent (the instance for a single segment);
+                // an index goes to the getter inside the argument array.
+                this.PushParent(local, int.MaxValue);
+                if (property.LastArgument == int.MaxValue)
+                    il.Emit(OpCodes.Ldnull);
+                else
+                {
+                    il.Emit(OpCodes.Ldc_I4_1);
+                    il.Emit(OpCodes.Newarr, typeof(object));
+                    il.Emit(OpCodes.Dup);
+                    il.Emit(OpCodes.Ldc_I4_0);
+                    il.Emit(OpCodes.Ldc_I4, property.LastArgument);
+                    il.Emit(OpCodes.Box, typeof(int));
+                    il.Emit(OpCodes.Stelem_Ref);
+                }
                 il.Emit(OpCodes.Call, _oMethodInfo_Invoke);
 
                 // Invoke returns a boxed object, so value-type properties are unboxed back to
@@ -216,12 +227,22 @@ namespace Sage.Common.Actions
                 // 42 and is emitted with Ldc_I4; unparsable text throws here.
                 object value = Convert.ChangeType(arg, type);
 
-                // Each supported type gets its own constant opcode; any other type, bool included,
-                // throws ArgumentException.
+                // Each supported type gets its own constant opcode, a decimal its constructor from
+                // its parts; any other type, bool included, throws ArgumentException.
                 if (type == (typeof(float)))
                     il.Emit(OpCodes.Ldc_R4, (float)value);
-                else if (type == typeof(double) || type == typeof(decimal))
+                else if (type == typeof(double))
                     il.Emit(OpCodes.Ldc_R8, (double)value);
+                else if (type == typeof(decimal))
+                {
+                    int[] bits = decimal.GetBits((decimal)value);
+                    il.Emit(OpCodes.Ldc_I4, bits[0]);
+                    il.Emit(OpCodes.Ldc_I4, bits[1]);
+                    il.Emit(OpCodes.Ldc_I4, bits[2]);
+                    il.Emit(OpCodes.Ldc_I4, bits[3] < 0 ? 1 : 0);
+                    il.Emit(OpCodes.Ldc_I4, (bits[3] >> 16) & 0xFF);
+                    il.Emit(OpCodes.Newobj, typeof(decimal).GetConstructor(new Type[] { typeof(int), typeof(int), typeof(int), typeof(bool), typeof(byte) }));
+                }
                 else if (type == typeof(int))
                     il.Emit(OpCodes.Ldc_I4, (int)value);
                 else if (type == typeof(long))

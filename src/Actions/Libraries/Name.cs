@@ -43,12 +43,12 @@ namespace Sage.Common.Actions.Libraries
             if (parts.Length < 3)
                 return null;
 
-            // All inner parts are joined with no separator, so "A B C D" gives "BC"; fewer than
+            // All inner parts are joined with a space, so "A B C D" gives "B C"; fewer than
             // three parts has already returned null.
             string middle = string.Empty;
             for (int i = 1; i < parts.Length - 1; i++)
             {
-                middle += parts[i];
+                middle += (i == 1) ? parts[i] : " " + parts[i];
             }
 
             return middle;

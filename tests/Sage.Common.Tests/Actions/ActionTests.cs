@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Reflection.Emit;
 using System.Resources;
 using System.Xml;
 using Sage.Common.Actions;
 using Sage.Common.Actions.Libraries;
+using Sage.Utilities.DynamicCode;
 using Xunit;
 using Action = Sage.Common.Actions.Action;
 
@@ -15,6 +18,13 @@ namespace Sage.Common.Tests.Actions
     {
         public int Number { get; set; }
         public ActPerson Person { get; set; }
+        public Inner Detail { get; set; }
+        // Nested, so not IsPublic: its getters are called by reflection.
+        public class Inner
+        {
+            public string Code { get; set; }
+            public string this[int i] { get { return Code + i; } }
+        }
     }
     public class ActContact
     {
@@ -38,6 +48,7 @@ namespace Sage.Common.Tests.Actions
     {
         public static int Scale(short factor, int value) { return factor * value; }
         public static string Stamp() { return "stamped"; }
+        public static decimal Twice(decimal value) { return value * 2; }
     }
 
     public class ActEnvironment : Dictionary<string, object>, IActionBuilderEnvironment
@@ -147,11 +158,43 @@ namespace Sage.Common.Tests.Actions
         {
             MethodRegistration.Register(typeof(ActLibrary));
             MethodAction method = new MethodAction { Name = "Scale", Target = "Contact/Count", Args = new[] { "3", "Number" }, ArgIsProperty = new[] { false, true } };
+            MethodAction twice = new MethodAction { Name = "Twice", Target = "Title", Args = new[] { "1.25" }, ArgIsProperty = new[] { false } };
             ActTarget target = new ActTarget();
 
-            ActionProcessor.GetProcessor(new Action[] { method }, typeof(ActSource), target).Process(Source("x", 7), target, null);
+            ActionProcessor.GetProcessor(new Action[] { method, twice }, typeof(ActSource), target).Process(Source("x", 7), target, null);
 
             Assert.Equal(21, target.Contact.Count);
+            Assert.Equal("2.50", target.Title);
+        }
+
+        [Theory]
+        [InlineData("Detail/Code", "A")]
+        [InlineData("Detail/Item(1)", "A1")]
+        public void PathsIntoNestedTypesAreRead(string path, string expected)
+        {
+            AssignAction assign = new AssignAction { Source = path, Target = "Title" };
+            ActTarget target = new ActTarget();
+            ActSource source = new ActSource { Detail = new ActSource.Inner { Code = "A" } };
+
+            ActionProcessor.GetProcessor(new Action[] { assign }, typeof(ActSource), target).Process(source, target, null);
+
+            Assert.Equal(expected, target.Title);
+        }
+
+        [Fact]
+        public void ExpressionPushesAString()
+        {
+            TypeBuilder type = DynamicHelper.GetModuleBuilder(false).DefineType("ActExpression" + Guid.NewGuid().ToString("N"));
+            Type[] parameters = new[] { typeof(object), typeof(object), typeof(object) };
+            IILGenerator il = ILGeneratorFactory.GetIILGenerator(type.DefineMethod("Run", MethodAttributes.Public, typeof(string), parameters), parameters);
+            SourceObjectActionBuilder source = new SourceObjectActionBuilder();
+            TargetObjectActionBuilder target = new TargetObjectActionBuilder();
+            source.Initialise(il, typeof(ActSource));
+            target.Initialise(il, typeof(ActTarget));
+            string[] args;
+            ActionExpressionDetails details = new ActionExpressionDetails { Formatted = ActionExpression.Parse("n={Number}", out args), Properties = args };
+
+            Assert.Equal(typeof(string), ActionExpression.PushValue(source, target, details));
         }
 
         [Theory]
@@ -192,7 +235,7 @@ namespace Sage.Common.Tests.Actions
 
         [Theory]
         [InlineData("Ann Marie Lee", "Ann", "Marie", "Lee")]
-        [InlineData("A B C D", "A", "BC", "D")]
+        [InlineData("A B C D", "A", "B C", "D")]
         [InlineData("Ann", "Ann", null, null)]
         public void NameSplitsAFullName(string name, string first, string middle, string last)
         {
