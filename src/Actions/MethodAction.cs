@@ -227,20 +227,33 @@ namespace Sage.Common.Actions
             else
             {
                 ITargetExpressionBuilder expressionBuilder = target as ITargetExpressionBuilder;
+                System.Reflection.ParameterInfo[] parameters = MethodRegistration.GetMethod(_strName).GetParameters();
                 // Arguments are pushed in declaration order so they line up with the method's
-                // parameters; literal arguments go on as String constants.
+                // parameters; literal arguments go on as String constants, or as constants of a
+                // parameter type that takes no string, into which an expression's string is converted.
                 for (int i = 0; i < _oArgs.Length; ++i)
                 {
+                    Type parameterType = parameters[i].ParameterType;
+                    bool takesString = parameterType.IsAssignableFrom(typeof(String));
                     ActionExpressionDetails expression = _oArgExpressions[i];
                     if (expression == null)
                     {
                         if (!_oArgIsProperty[i])
-                            SourceObjectActionBuilder.PushValue(generator, typeof(String), _oArgs[i]);
+                            SourceObjectActionBuilder.PushValue(generator, takesString ? typeof(String) : parameterType, _oArgs[i]);
                         else
                             source.PushValue(_oArgs[i]);
                     }
                     else
+                    {
                         ActionExpression.PushValue(source, expressionBuilder, expression);
+                        if (!takesString)
+                        {
+                            generator.Emit(OpCodes.Ldtoken, parameterType);
+                            generator.Emit(OpCodes.Call, typeof(Type).GetMethod("GetTypeFromHandle"));
+                            generator.Emit(OpCodes.Call, typeof(Convert).GetMethod("ChangeType", new Type[] { typeof(object), typeof(Type) }));
+                            generator.Emit(OpCodes.Unbox_Any, parameterType);
+                        }
+                    }
                 }
                 // Now call the method.
                 returnPushedOnStack = source.CallMethod(_strName, null, null);

@@ -141,13 +141,16 @@ namespace Sage.Common.Tests.Actions
             const string xml = @"<actions>
   <method name='GetFirstName' target='First'><parameter source='{$User} {Person/FullName}'/></method>
   <assign source='{Person/FullName} ({$User}, {Number})' target='Contact/Last'/>
+  <method name='Scale' target='Contact/Count'><parameter>3</parameter><parameter source='Number'/></method>
 </actions>";
+            MethodRegistration.Register(typeof(ActLibrary));
             ActTarget3 target = new ActTarget3();
             IActionProcessor processor = ActionProcessor.GetProcessor(Reader(xml), typeof(ActSource), target);
 
             processor.Process(Source("Ann Lee", 3), target, new ActEnvironment { ["User"] = "bob" });
             Assert.Equal("bob", target.First);
             Assert.Equal("Ann Lee (bob, 3)", target.Contact.Last);
+            Assert.Equal(9, target.Contact.Count);
 
             processor.Process(Source("Tom", 4), target, new ActEnvironment { ["User"] = "sue" });
             Assert.Equal("Tom (sue, 4)", target.Contact.Last);
