@@ -95,9 +95,9 @@ namespace Sage.Common.Expressions
             }
             
 			// _oType is stored only after every check passes, and the method returns the
-			// right-hand type, not the target's type.
+			// target's type, the type of the converted value that Evaluate returns.
 			_oType = oType;
-			return rhs;
+			return oType;
 		}
 
         public IAssignableExpression Field

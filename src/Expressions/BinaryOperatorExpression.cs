@@ -132,7 +132,7 @@ namespace Sage.Common.Expressions {
 			if (rhs == 0 && (ExpressionLibrary.QuirksProcessing & QuirksProcessing.DivByZeroIsZero) != 0) {
 				return 0.0;
 			}
-			return new TimeSpan(lhs.Ticks).Days / rhs;
+			return new TimeSpan(lhs.Ticks).Days / (double)rhs;
 		}
 		protected override void AcceptCore(ExpressionVisitor visitor) {
 			if (visitor.OnVisiting(this) && ChildrenCount > 0) {

@@ -21,7 +21,7 @@ namespace Sage.Common.Expressions
 					break;
 				default:
 					if ( argIndex < short.MaxValue )
-						il.Emit(OpCodes.Ldarg_S, (short)argIndex);
+						il.Emit(OpCodes.Ldarg, (short)argIndex);
 					else
 						il.Emit(OpCodes.Ldarg, argIndex);
 					break;

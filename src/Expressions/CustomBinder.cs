@@ -148,7 +148,7 @@ namespace Sage.Common.Expressions
 				return type1;
 
 			// Only value type values will be converted prior to an operation being called on them; reference
-			// types will always be compared using ==
+			// types are handed to the operation as they are
 			if ( type1.IsValueType && type2.IsValueType ) {
 				if ( type1.IsPrimitive && type2.IsPrimitive ) {
 					int iType1Index = Array.IndexOf(_oSignedPrimitiveTypes, type1);

@@ -89,7 +89,7 @@ namespace Sage.Common.Expressions
 
         public static bool DefPrimitiveOperator( object lhs, object rhs )
         {
-            return ( lhs == rhs );
+            return object.Equals( lhs, rhs );
         }
 
         /// <summary>

@@ -202,15 +202,15 @@ namespace Sage.Common.Expressions
             Type calcType = value.GetType();
             if (calcType == typeof(string))
                 return GetLiteralExpression((string)value);
-            // All integer types pass through Convert.ToInt32, so long or ulong values outside the
-            // int range raise OverflowException.
+            // Integer types pass through Convert.ToInt32; values outside the int range, which an
+            // integer literal cannot hold, are written as double literals.
             if ((calcType == typeof(int)) ||
                 (calcType == typeof(uint)) ||
                 (calcType == typeof(short)) ||
                 (calcType == typeof(ushort)) ||
                 (calcType == typeof(long)) ||
                 (calcType == typeof(ulong)))
-                return GetLiteralExpression(Convert.ToInt32(value));
+                return (Convert.ToDouble(value) < int.MinValue || Convert.ToDouble(value) > int.MaxValue) ? GetLiteralExpression(Convert.ToDouble(value)) : GetLiteralExpression(Convert.ToInt32(value));
             // Float and decimal are widened to double and printed with the double format.
             if ((calcType == typeof(double)) ||
                 (calcType == typeof(float)) ||

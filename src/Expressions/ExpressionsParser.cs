@@ -508,6 +508,7 @@ namespace  Sage.Common.Expressions {
 		{    // ( ... )*
 			for (;;) {
 				if ((LA(1)==LIKE || LA(1)==IN || LA(1)==NOT2)) {
+					not = null;
 					{
 						switch ( LA(1) ) {
 						case NOT2:
@@ -1148,6 +1149,8 @@ namespace  Sage.Common.Expressions {
 		{    // ( ... )*
 			for (;;) {
 				if ((LA(1)==ARROW||LA(1)==DOLLAR)) {
+					pa1_AST = null;
+					pd1_AST = null;
 					{
 						switch ( LA(1) ) {
 						case ARROW:

@@ -107,9 +107,9 @@ namespace Sage.Common.Expressions
         /// <param name="environment">The environment to set the field on.</param>
         public void SetValue(object value, IExpressionEnvironment environment)
         {
-            // Resolves only when no field is cached at all, so a field cached from an earlier
-            // environment is used even if another environment is passed in.
-            if (null == this._oField)
+            // Resolves again when nothing is cached, or when the environment differs from the one
+            // the field was resolved against.
+            if ((null == this._oField) || (environment != this._oEnvironment))
                 CheckTypes(environment);
 
             try
@@ -129,7 +129,7 @@ namespace Sage.Common.Expressions
         /// </summary>
         public bool CheckReadOnly(IExpressionEnvironment env)
         {
-            if (null == this._oField)
+            if ((null == this._oField) || (env != this._oEnvironment))
                 CheckTypes(env);
 
             try

@@ -65,6 +65,8 @@ namespace Sage.Common.Tests.Expressions
         [InlineData("Age eq 42.0", true)]
         [InlineData("Age <> 41", true)]
         [InlineData("Name ne null", true)]
+        [InlineData("Tag = 42", true)]
+        [InlineData("Tag <> 42", false)]
         [InlineData("Rate < 2", true)]
         [InlineData("Age lt 42", false)]
         [InlineData("Age <= 42", true)]
@@ -101,6 +103,7 @@ namespace Sage.Common.Tests.Expressions
         [InlineData("Name->Substring(4, 1)", "O")]
         [InlineData("Address->City", "Leeds")]
         [InlineData("Address$[City]->Length", 5)]
+        [InlineData("Address$[City]->Substring(1, 2)", "ee")]
         public void Evaluate_OperatorFamilies(string text, object expected)
         {
             Assert.Equal(expected, Eval(text));
@@ -129,6 +132,10 @@ namespace Sage.Common.Tests.Expressions
             Assert.Equal("York", Eval("Address->City := 'York'", customer));
             Assert.Equal(50, customer.Age);
             Assert.Equal("York", customer.Address.City);
+
+            ExprCustomer other = ExprCustomer.Create();
+            ExpressionLibrary.Parse("Age := 7", new InstanceExpressionEnvironment(customer)).Evaluate(new InstanceExpressionEnvironment(other));
+            Assert.Equal(new[] { 50, 7 }, new[] { customer.Age, other.Age });
         }
 
         [Theory]

@@ -26,6 +26,7 @@ namespace Sage.Common.Tests.Expressions
         public ExprCustomer Boss { get; set; }
         public Euro Price { get; set; }
         public IDisposable Lib { get; set; }
+        public object Tag { get; set; }
         public string Code { get { return "C1"; } }
 
         public static ExprCustomer Create()
@@ -33,7 +34,7 @@ namespace Sage.Common.Tests.Expressions
             return new ExprCustomer
             {
                 Name = "Ann O'Neil", Age = 42, Rate = 1.5, Born = new DateTime(1980, 5, 6),
-                Address = new ExprAddress { City = "Leeds" }, Price = new Euro { Value = 2.5m }
+                Address = new ExprAddress { City = "Leeds" }, Price = new Euro { Value = 2.5m }, Tag = 42
             };
         }
     }
