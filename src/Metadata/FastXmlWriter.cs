@@ -91,6 +91,7 @@ namespace Sage.Common.Metadata {
 			PushWriter();
 			_il.Emit(OpCodes.Ldstr, ns);
 			_il.Emit(OpCodes.Callvirt, _oLookupPrefix);
+			_il.Emit(OpCodes.Pop);
 			return string.Empty;
 		}
 

@@ -340,12 +340,15 @@ namespace Sage.Common.Metadata
 
     internal static void InvalidateCachedReader(Type type)
     {
-      foreach (TypeKey key in new List<TypeKey>(_oTypeToReader.Keys))
+      lock (_oTypeToReader)
       {
-        if (key.Type == type)
+        foreach (TypeKey key in new List<TypeKey>(_oTypeToReader.Keys))
         {
-          // Remove the key. This is safe since it is a new list above.
-          _oTypeToReader.Remove(key);
+          if (key.Type == type)
+          {
+            // Remove the key. This is safe since it is a new list above.
+            _oTypeToReader.Remove(key);
+          }
         }
       }
     }
@@ -1082,7 +1085,7 @@ namespace Sage.Common.Metadata
 
         if (!needDirectSetValue)
         {
-          Type localType = typeof(object);
+          Type localType = property.PropertyType;
           LocalBuilder local;
 
           if (!locals.TryGetValue(localType, out local))

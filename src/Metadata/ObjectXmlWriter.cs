@@ -435,11 +435,14 @@ namespace Sage.Common.Metadata
 
         internal static void InvalidateCachedWriter(Type type)
         {
-            foreach (TypeKey typeKey in new List<TypeKey>(_oTypeToWriter.Keys))
+            lock (_oTypeToWriter)
             {
-                if (typeKey.Type == type)
+                foreach (TypeKey typeKey in new List<TypeKey>(_oTypeToWriter.Keys))
                 {
-                    _oTypeToWriter.Remove(typeKey);
+                    if (typeKey.Type == type)
+                    {
+                        _oTypeToWriter.Remove(typeKey);
+                    }
                 }
             }
         }

@@ -69,9 +69,9 @@ namespace Sage.Common.Metadata
                while (reader.MoveToNextAttribute());
             }
 
-            // Read moves from the last attribute to the element's first child; for a nil element
-            // no content is read.
-            if (!(isNil) && reader.Read())
+            // Read moves from the last attribute to the element's first child; for a nil element,
+            // or one whose end tag follows at once, no content is read.
+            if (!(isNil) && reader.Read() && reader.NodeType != XmlNodeType.EndElement)
                content = reader.Value;
 
             if (src != null || content != null)
@@ -88,8 +88,10 @@ namespace Sage.Common.Metadata
                if (contents != null)
                   contents.Source = src;
                // Example: for a text content element holding abc, this Read steps from the abc
-               // text node onto the end tag, and the next Read consumes that tag.
-               reader.Read();
+               // text node onto the end tag, and the next Read consumes that tag. With no content
+               // the reader already sits on the end tag.
+               if (content != null)
+                  reader.Read();
             }
 
             reader.Read(); // Consume end element.

@@ -384,9 +384,9 @@ namespace Sage.Common.Metadata
 				// Go through each required element ...
 				for (int i = 0; i < internalCount; i++)
 				{
-					oName = new XmlQualifiedName(reader.LocalName, reader.LookupNamespace(reader.Prefix));
-
 					SkipWhitespace(reader);
+
+					oName = new XmlQualifiedName(reader.LocalName, reader.LookupNamespace(reader.Prefix));
 
 					// Check this one and move to the next one in line ...
 					if (!reader.Read())
@@ -837,6 +837,7 @@ namespace Sage.Common.Metadata
 				do
 				{
 					items.Add(ReadBlobElement(reader));
+					SkipWhitespace(reader);
 				} while (reader.LocalName == itemName && reader.Depth >= depth);
 
 				if ((state & ListState.IsContainer) > 0)
@@ -1158,9 +1159,9 @@ namespace Sage.Common.Metadata
 		protected Uri ReadUriAttribute(XmlReader reader)
 		{
 			if (string.IsNullOrEmpty(reader.Value))
-				return new Uri("http://");
+				return new Uri(string.Empty, UriKind.Relative);
 
-			return new Uri(reader.Value);
+			return new Uri(reader.Value, UriKind.RelativeOrAbsolute);
 		}
 
 		protected Uri ReadUriElement(XmlReader reader)
@@ -1176,11 +1177,11 @@ namespace Sage.Common.Metadata
 			{
 				if ((state & (ElementState.IsEmpty)) > 0)
 				{
-					value = new Uri("http://");
+					value = new Uri(string.Empty, UriKind.Relative);
 				}
 				else
 				{
-					value = new Uri(reader.Value);
+					value = new Uri(reader.Value, UriKind.RelativeOrAbsolute);
 					reader.Read();
 					reader.Read();
 				}

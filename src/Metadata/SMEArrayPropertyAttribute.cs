@@ -1,7 +1,7 @@
 /*
  * Base for array-valued properties with one maximum length, read from an XSD maxLength or length
  * facet or from a length or maxLength attribute in the SME namespace, and written back as an xs
- * length facet. Subclasses check values against MaximumLength; zero means no limit and no facet.
+ * maxLength facet. Subclasses check values against MaximumLength; zero means no limit and no facet.
  */
 using System;
 using System.Linq;
@@ -81,11 +81,11 @@ namespace Sage.Common.Metadata
     {
       base.OnGetSchemaFacets(builder);
 
-      // The limit is always emitted as a length facet, even when it was loaded from maxLength.
+      // The limit is an upper bound, as the subclasses check it, so it is emitted as a maxLength facet.
       if (MaximumLength > 0)
       {
         builder.AppendFormat("<{0} {1}=\"{2}\"/>", 
-          TypeInfoHelper.FormatXS("length"),
+          TypeInfoHelper.FormatXS("maxLength"),
           "value",
           MaximumLength.ToString());
       }

@@ -15,7 +15,8 @@ namespace Sage.Common.Metadata
   public class SMEPostCodePropertyAttribute : SMEStringPropertyAttribute, ISMEPostCodeProperty
   {
     public const int DefaultMaxLength = 9;
-    public const int DefaultAverageLength = 32;
+    // DefaultPattern matches 6 to 8 characters.
+    public const int DefaultAverageLength = 7;
     /// <summary>
     /// Needs exactly one space between the outward and inward parts, so "A1 1AA" matches and
     /// "A11AA" does not.

@@ -433,7 +433,8 @@ namespace Sage.Common.Metadata
                         oRelationship.Name = oMetadata.Name;
                         oRelationship.Namespace = oMetadata.Namespace;
 
-                        foreach (XmlAttribute attribute in originalElement.UnhandledAttributes)
+                        // A referring element with no attributes of its own takes those of the element it refers to.
+                        foreach (XmlAttribute attribute in originalElement.UnhandledAttributes ?? element.UnhandledAttributes)
                         {
                             oRelationship.LoadUnhandledAttribute(attribute);
                         }

@@ -208,9 +208,12 @@ namespace Sage.Common.Tests.Metadata
                 "<xs:element name='code' type='code' sme:label='Code' sme:isMandatory='true' sme:averageLength='3'/>" +
                 "<xs:element name='price' type='price' sme:canSort='true'/><xs:element name='whole' type='whole'/>" +
                 "<xs:element name='supplier' type='supplier' sme:relationship='reference' sme:canGet='true'/>" +
+                "<xs:element ref='maker'/><xs:element name='blob' type='blob'/>" +
                 "</xs:sequence><xs:attribute name='id' type='xs:int'/></xs:complexType>" +
                 "<xs:complexType name='special'><xs:complexContent><xs:extension base='product'><xs:sequence>" +
                 "<xs:element name='yn' type='xs:boolean'/></xs:sequence></xs:extension></xs:complexContent></xs:complexType>" +
+                "<xs:element name='maker' type='supplier' sme:relationship='reference'/>" +
+                "<xs:simpleType name='blob'><xs:restriction base='xs:hexBinary'><xs:maxLength value='2'/></xs:restriction></xs:simpleType>" +
                 "<xs:complexType name='supplier'><xs:sequence><xs:element name='name' type='xs:string'/></xs:sequence></xs:complexType>" +
                 "<xs:simpleType name='code'><xs:restriction base='xs:string'><xs:maxLength value='4'/><xs:pattern value='[A-Z]+'/></xs:restriction></xs:simpleType>" +
                 "<xs:simpleType name='price'><xs:restriction base='xs:decimal'><xs:totalDigits value='8'/><xs:fractionDigits value='3'/><xs:maxInclusive value='100'/></xs:restriction></xs:simpleType>" +
@@ -223,12 +226,13 @@ namespace Sage.Common.Tests.Metadata
             ISMERuntimeObjectProperty supplier = (ISMERuntimeObjectProperty)product["supplier"];
 
             Assert.Equal(new[] { "yn" }, special.Properties.Select(p => p.Name));
-            Assert.Equal(new[] { "id", "code", "price", "whole", "supplier" }, product.Properties.Select(p => p.Name));
+            Assert.Equal(new[] { "id", "code", "price", "whole", "supplier", "maker", "blob" }, product.Properties.Select(p => p.Name));
             Assert.True(product["id"].IsAttribute);
             Assert.Equal(new object[] { 4, "[A-Z]+", "Code", true, 3 }, new object[] { code.MaximumLength, code.Pattern, code.Label, code.IsMandatory, code.AverageLength });
             Assert.Equal(new object[] { 8, 3, 100m, true }, new object[] { price.Length, price.DecimalPlaces, price.Maximum, price.CanSort });
             Assert.Equal(RelationshipType.Reference, supplier.RelationshipInformation.Relationship);
             Assert.True(supplier.RelationshipInformation.CanGet);
+            Assert.Equal(RelationshipType.Reference, ((ISMERuntimeObjectProperty)product["maker"]).RelationshipInformation.Relationship);
             Assert.IsType<SMEStringPropertyAttribute>(supplier["name"]);
             Assert.Equal("Validation of 'code' failed on facet 'pattern'.", Assert.Throws<ArgumentException>(() => code.Validate("ab")).Message);
             Assert.Equal("Validation of 'price' failed on facet 'maxInclusive'.", Assert.Throws<ArgumentException>(() => price.Validate(101m)).Message);
@@ -236,6 +240,8 @@ namespace Sage.Common.Tests.Metadata
             Dictionary<string, string> related = new Dictionary<string, string>();
             product["whole"].GetSchema(related);
             Assert.Contains("<xs:fractionDigits value=\"0\"/>", related["whole--type"]);
+            product["blob"].GetSchema(related);
+            Assert.Contains("<xs:maxLength value=\"2\"/>", related["blob--type"]);
         }
 
         private static XmlSchemaSet Compile(string body)

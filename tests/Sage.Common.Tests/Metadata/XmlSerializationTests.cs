@@ -2,9 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
+using System.Reflection.Emit;
 using System.Xml;
 using Sage.Common.Metadata;
 using Sage.Common.Syndication;
+using Sage.Utilities.DynamicCode;
 using Xunit;
 
 namespace Sage.Common.Tests.Metadata
@@ -101,6 +104,11 @@ namespace Sage.Common.Tests.Metadata
             Assert.Contains("<Name>n</Name><payload><derived><Extra>e</Extra></derived></payload>", xml);
             Assert.Equal("e", copy.Extra);
             Assert.Equal("n", copy.Name);
+
+            // A group with two elements inside it, indented.
+            XmlWrapped wrapped = Read<ObjectXmlReader, XmlWrapped>(
+                "<wrapped xmlns='urn:test:xml'>\n <Name>n</Name>\n <payload>\n  <wrap>\n   <wrapped>\n    <Extra>e</Extra>\n   </wrapped>\n  </wrap>\n </payload>\n</wrapped>", new XmlWrapped());
+            Assert.Equal(new[] { "n", "e" }, new[] { wrapped.Name, wrapped.Extra });
         }
 
         [Fact]
@@ -166,6 +174,9 @@ namespace Sage.Common.Tests.Metadata
             Assert.Equal("hi", Assert.IsType<TextContents>(copy.Content).Text);
             Assert.Equal("t", copy.Title);
             Assert.DoesNotContain("nil", Write<AtomXmlWriter>(new XmlAtomEntry()));
+
+            copy = Read<AtomXmlReader, XmlAtomEntry>("<entry xmlns='http://www.w3.org/2005/Atom'><content src='c'></content><title>t</title></entry>", new XmlAtomEntry());
+            Assert.Equal(new[] { "c", "t" }, new[] { copy.Content.Source, copy.Title });
         }
 
         [Fact]
@@ -237,6 +248,34 @@ namespace Sage.Common.Tests.Metadata
             Assert.Contains("<Name></Name><Count>5</Count>", xml);
             Assert.Equal("", copy.Name);
             Assert.Equal(5, copy.Count);
+        }
+
+        [Fact]
+        public void EmptyAndRelativeUrisAndIndentedBlobListsAreRead()
+        {
+            XmlLinks links = Read<ObjectXmlReader, XmlLinks>(
+                "<links t:href='' xmlns='urn:test:xml' xmlns:t='urn:test:xml'>\n <Link />\n <blobs xmlns=''>\n  <b xmlns='urn:test:xml'>AQI=</b>\n  <b xmlns='urn:test:xml'>Aw==</b>\n </blobs>\n</links>", new XmlLinks());
+            XmlLinks relative = Read<ObjectXmlReader, XmlLinks>(Write<ObjectXmlWriter>(new XmlLinks { Href = new Uri("a/1", UriKind.Relative), Link = new Uri("b/2", UriKind.Relative) }), new XmlLinks());
+
+            Assert.Equal(new[] { "", "", "a/1", "b/2" }, new[] { links.Href.OriginalString, links.Link.OriginalString, relative.Href.OriginalString, relative.Link.OriginalString });
+            Assert.Equal(new[] { new byte[] { 1, 2 }, new byte[] { 3 } }, links.Blobs);
+        }
+
+        [Fact]
+        public void GeneratedLookupPrefixLeavesTheStackBalanced()
+        {
+            TypeBuilder type = DynamicHelper.GetModuleBuilder(false).DefineType("LookupPrefix" + Guid.NewGuid().ToString("N"));
+            Type[] parameters = { typeof(object), typeof(XmlWriter) };
+            MethodBuilder method = type.DefineMethod("Write", MethodAttributes.Public | MethodAttributes.Static, null, parameters);
+            FastXmlWriter writer = new IlWriter { ILGenerator = ILGeneratorFactory.GetIILGenerator(method, parameters) };
+            writer.LookupPrefix("urn:test:xml");
+            writer.ILGenerator.Emit(OpCodes.Ret);
+
+            type.CreateType().GetMethod("Write").Invoke(null, new object[] { null, new XmlTextWriter(new StringWriter()) });
+        }
+
+        private class IlWriter : FastXmlWriter
+        {
         }
 
         [Fact]

@@ -136,4 +136,38 @@ namespace Sage.Common.Tests.Metadata
         [SMEDecimalProperty(9, 3)] public decimal Stated { get; set; }
         [SMEDecimalProperty(9, 0)] public decimal Whole { get; set; }
     }
+
+    [XmlRoot("links", Namespace = XmlSample.Ns)]
+    public class XmlLinks
+    {
+        [XmlAttribute("href")] public Uri Href { get; set; }
+        public Uri Link { get; set; }
+        [XmlArray("blobs"), XmlArrayItem("b")] public byte[][] Blobs { get; set; }
+    }
+
+    // Reads one more element inside the group than XmlGroupDerived: payload, then wrap, then the payload type.
+    public class XmlGroupWrappedAttribute : XmlGroupDerivedAttribute
+    {
+        public XmlGroupWrappedAttribute(string groupName, string groupNamespace, Type baseType) : base(groupName, groupNamespace, baseType) { }
+
+        public override string GetReadGroupName(out int internalCount)
+        {
+            string name = base.GetReadGroupName(out internalCount);
+            internalCount++;
+            return name;
+        }
+    }
+
+    [XmlRoot("wrapbase", Namespace = XmlSample.Ns)]
+    [XmlGroupWrapped("payload", XmlSample.Ns, typeof(XmlWrappedBase))]
+    public class XmlWrappedBase
+    {
+        public string Name { get; set; }
+    }
+
+    [XmlRoot("wrapped", Namespace = XmlSample.Ns)]
+    public class XmlWrapped : XmlWrappedBase
+    {
+        public string Extra { get; set; }
+    }
 }
