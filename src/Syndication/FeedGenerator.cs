@@ -7,12 +7,14 @@ using System;
 using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
+using Sage.Common.Metadata;
 namespace Sage.Common.Syndication
 {
     /// <summary>
     /// An element which identifies the software used to generate an Atom feed.
     /// </summary>
 	[XmlSchemaProvider("_sf_GetSchema")]
+	[XmlValue("Name")]
 	public class FeedGenerator
 	{
 		#region Public members
@@ -24,7 +26,7 @@ namespace Sage.Common.Syndication
 		public string Name 
 		{ 
 			// XmlIgnore keeps the name out of attribute serialization; only uri and version are
-			// written as attributes.
+			// written as attributes, and the class's XmlValue writes the name as the element's text.
 			get { return _strName; }
 			set { _strName = value; }
 		}

@@ -2,8 +2,8 @@
  * A serializable progress record for an asynchronous request, written with XML root "tracking" in
  * the namespace given by the attribute. Each property is a plain field-backed get/set with no
  * range checks. The XmlElement attributes map the properties to element names, and each property
- * also carries SMEStringProperty schema metadata. XmlSerializer needs a public parameterless
- * constructor, and the implicit default constructor supplies it.
+ * also carries SME schema metadata of its own type under the same name. XmlSerializer needs a
+ * public parameterless constructor, and the implicit default constructor supplies it.
  */
 using System;
 using System.Xml.Serialization;
@@ -50,7 +50,7 @@ namespace Sage.Common.Syndication
         /// Gets or sets the phase detail of the AsyncResult.
         /// </summary>
         [XmlElement( "phaseDetail" )]
-        [SMEStringProperty( Name = "phase", Namespace = "http://schemas.vendor.example/sdata/2008/1" )]
+        [SMEStringProperty( Name = "phaseDetail", Namespace = "http://schemas.vendor.example/sdata/2008/1" )]
         public string PhaseDetail
         {
             get { return _PhaseDetail; }
@@ -70,7 +70,7 @@ namespace Sage.Common.Syndication
         /// Gets or sets the progress of the AsyncResult.
         /// </summary>
         [XmlElement( "progress" )]
-        [SMEStringProperty( Name = "phase", Namespace = "http://schemas.vendor.example/sdata/2008/1" )]
+        [SMEDecimalProperty( Name = "progress", Namespace = "http://schemas.vendor.example/sdata/2008/1" )]
         public decimal Progress
         {
             get { return _Progress; }
@@ -87,7 +87,7 @@ namespace Sage.Common.Syndication
         /// <summary>
         /// Gets or sets the elapsed time of the AsyncResult.
         /// </summary>
-        [SMEStringProperty( Name = "phase", Namespace = "http://schemas.vendor.example/sdata/2008/1" )]
+        [SMEDecimalProperty( Name = "elapsedSeconds", Namespace = "http://schemas.vendor.example/sdata/2008/1" )]
         [XmlElement( "elapsedSeconds" )]
         public decimal ElapsedSeconds
         {
@@ -107,7 +107,7 @@ namespace Sage.Common.Syndication
         /// Gets or sets the remaining time of the AsyncResult.
         /// </summary>
         [XmlElement( "remainingSeconds" )]
-        [SMEStringProperty( Name = "phase", Namespace = "http://schemas.vendor.example/sdata/2008/1" )]
+        [SMEDecimalProperty( Name = "remainingSeconds", Namespace = "http://schemas.vendor.example/sdata/2008/1" )]
         public decimal RemainingSeconds
         {
             get { return _RemainingSeconds; }
@@ -125,7 +125,7 @@ namespace Sage.Common.Syndication
         /// <summary>
         /// Gets or sets polling milliseconds of the AsyncResult.
         /// </summary>
-        [SMEStringProperty( Name = "phase", Namespace = "http://schemas.vendor.example/sdata/2008/1" )]
+        [SMEIntegerProperty( Name = "pollingMillis", Namespace = "http://schemas.vendor.example/sdata/2008/1" )]
         [XmlElement( "pollingMillis" )]
         public int PollingMillis
         {

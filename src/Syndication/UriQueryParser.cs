@@ -193,9 +193,11 @@ namespace Sage.Common.Syndication
             {
                 foreach( string arg in complexArgs )
                 {
-                    // This is a plain case-insensitive substring search for the name followed by
-                    // '='. It does not check what comes before the match.
+                    // This is a case-insensitive search for the name followed by '='. A match counts
+                    // only at the start of the query or after the separator, not inside a longer name.
                     int index = query.IndexOf( arg + "=", StringComparison.InvariantCultureIgnoreCase );
+                    while( index > 0 && query[ index - 1 ] != separator[ 0 ] )
+                        index = query.IndexOf( arg + "=", index + 1, StringComparison.InvariantCultureIgnoreCase );
 
                     // Found a match, is it earlier than the previous one?
                     if( index != -1 )
@@ -275,6 +277,13 @@ namespace Sage.Common.Syndication
                 }
 
 
+                // Un-escape quotes
+                string complexArgValue = query.Substring( indexStart, nextIndex - indexStart );
+                complexArgValue = complexArgValue.Replace( "\\\"", "\"" );
+
+                // save the argument before the remainder is parsed, so a later occurrence overwrites it
+                args[ currentMatch ] = complexArgValue;
+
                 // Then the terminating character
                 int size = ( quotedArg ? 1 : 0 );
                 // The remainder is parsed only when at least one character follows the quote or
@@ -285,13 +294,6 @@ namespace Sage.Common.Syndication
                     // Remove the trailing '&' from the parsed complex argument
                     ParserWorker( args, query.Substring( nextIndex + ( size + 1 ) ), complexArgs, separator );
                 }
-
-                // Un-escape quotes
-                string complexArgValue = query.Substring( indexStart, nextIndex - indexStart );
-                complexArgValue = complexArgValue.Replace( "\\\"", "\"" );
-
-                // save the argument
-                args[ currentMatch ] = complexArgValue;
             }
 
             // No complex args were found, so simply do a Split on the query and return the arguments

@@ -1,8 +1,10 @@
+using System;
 using System.IO;
 using System.Text;
 using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
+using Sage.Common.Metadata;
 using Sage.Common.Syndication;
 using Sage.Common.Syndication.Discovery;
 using Xunit;
@@ -85,6 +87,8 @@ namespace Sage.Common.Tests.Syndication
 
             Assert.Equal(new object[] { "run", "step 2", 42.5m, 1.25m, 3m, 500 },
                 new object[] { loaded.Phase, loaded.PhaseDetail, loaded.Progress, loaded.ElapsedSeconds, loaded.RemainingSeconds, loaded.PollingMillis });
+            Assert.Equal(new[] { "string", "string", "decimal", "decimal", "decimal", "int" },
+                Array.ConvertAll(MetadataManager.GetMetadata(typeof(Tracking)).Properties, property => property.DataType));
         }
 
         [Theory]

@@ -29,6 +29,10 @@ namespace Sage.Common.Tests.Syndication
             Assert.Equal("a&b=\"c\"", args["file"]);
             Assert.Equal("2", args["start"]);
             Assert.Equal("open", args["end"]);
+
+            args = UriQueryParser.Parse("profile=x&file=y", new string[] { "file" });
+            Assert.Equal(new[] { "x", "y" }, new[] { args["profile"], args["file"] });
+            Assert.Equal(2, args.Count);
         }
 
         [Fact]
