@@ -321,7 +321,9 @@ namespace Sage.Common.Tests.Syndication
             XmlElement generator = (XmlElement)Parse(stream).GetElementsByTagName("generator", NamespaceStrings.AtomNamespace)[0];
             Assert.Equal(new[] { "Shop server", "http://example.com/server", "2.1" },
                 new[] { generator.InnerText, generator.GetAttribute("uri"), generator.GetAttribute("version") });
-            Assert.Equal("Shop server", Parse(Save(new FeedSerializer(MediaType.RSS), feed)).GetElementsByTagName("generator", NamespaceStrings.AtomNamespace)[0].InnerText);
+            Feed<OrderEntry> rss = new Feed<OrderEntry>();
+            new FeedSerializer(MediaType.RSS).LoadFromStream(rss, Save(new FeedSerializer(MediaType.RSS), feed));
+            Assert.Equal("Shop server", rss.Generator.Name);
 
             Feed<OrderEntry> read = new Feed<OrderEntry>();
             new FeedSerializer().LoadFromStream(read, stream);
