@@ -44,10 +44,10 @@ namespace Sage.Common.Actions
       int count = parts.Length;
       for (int i = 0; i < count; ++i)
       {
-        string n = parts[i];
-        string s;
-        args.Add(PropertyDetails.GetArgument(n, out s));
-        names.Add(s);
+        string part = parts[i];
+        string propertyName;
+        args.Add(PropertyDetails.GetArgument(part, out propertyName));
+        names.Add(propertyName);
 
         // ObjectName gathers every segment but the last, so a single-segment path leaves it empty.
         if ( i != (count - 1) ) // Is not last?
@@ -56,10 +56,10 @@ namespace Sage.Common.Actions
           {
             _strObjectName += "/";
           }
-          _strObjectName += s;
+          _strObjectName += propertyName;
         }
 
-        PropertyInfo p = GetProperty(last, s);
+        PropertyInfo p = GetProperty(last, propertyName);
         // An unknown segment throws ArgumentException naming the segment and the type it was
         // sought on. This includes the empty name produced by an empty path or a doubled slash.
         if ( p == null )
@@ -156,20 +156,20 @@ namespace Sage.Common.Actions
       // avoids the AmbiguousMatchException that Type.GetProperty can throw when a derived class
       // hides a base property with new. Interfaces have no BaseType, so properties inherited from
       // other interfaces are not found.
-      PropertyInfo i = type.GetProperty(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
-      if ( i == null )
+      PropertyInfo property = type.GetProperty(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
+      if ( property == null )
       {
         for ( Type b = type.BaseType; b != null; b = b.BaseType )
         {
-          i = b.GetProperty(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
-          if ( i != null )
+          property = b.GetProperty(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
+          if ( property != null )
           {
             break;
           }
         }
       }
 
-      return i;
+      return property;
     }
   }
 
