@@ -69,8 +69,8 @@ namespace Sage.Common.Actions
             // The property path is resolved against this builder's Type, and the returned type is
             // that of the last property in the path.
             PropertyDetails details = new PropertyDetails(this.Type, property);
-            LocalBuilder builder = this.GetLocal(details);
-            this.PushValue(builder, details);
+            LocalBuilder local = this.GetLocal(details);
+            this.PushValue(local, details);
             return details.LastInfo.PropertyType;
         }
 
@@ -103,8 +103,8 @@ namespace Sage.Common.Actions
                     if (argIsProperty[i])
                     {
                         PropertyDetails details = new PropertyDetails(this.Type, arg);
-                        LocalBuilder builder = this.GetLocal(details);
-                        this.PushValue(builder, details);
+                        LocalBuilder local = this.GetLocal(details);
+                        this.PushValue(local, details);
                     }
                     else
                     {
@@ -143,15 +143,15 @@ namespace Sage.Common.Actions
         {
             IILGenerator il = IL;
             // Handle Internal types
-            Type returnType = property.LastInfo.DeclaringType;
+            Type declaringType = property.LastInfo.DeclaringType;
 
             // A non-public declaring type gets a reflective call at run time instead of a direct
             // call to the getter.
-            if (!returnType.IsPublic)
+            if (!declaringType.IsPublic)
             {
                 // The stack runs: Type from token, PropertyInfo by name, getter MethodInfo, then
                 // target and arguments for Invoke, leaving the property value as an object.
-                il.Emit(OpCodes.Ldtoken, returnType);
+                il.Emit(OpCodes.Ldtoken, declaringType);
                 il.Emit(OpCodes.Call, _oType_GetTypeFromHandle);
                 il.Emit(OpCodes.Ldstr, property.LastName);
                 il.Emit(OpCodes.Call, _oType_GetProperty);
