@@ -106,19 +106,19 @@ namespace Sage.Common.Actions
             // The array is kept in a local because each element store consumes the array
             // reference. It is reloaded for every property, while the format string stays beneath
             // it on the stack for the final call.
-            var tempValue = il.DeclareLocal(typeof(object[]), "formatArgs");
+            var formatArgs = il.DeclareLocal(typeof(object[]), "formatArgs");
 
             il.Emit(System.Reflection.Emit.OpCodes.Ldc_I4, expression.Properties.Length);
             il.Emit(System.Reflection.Emit.OpCodes.Newarr, typeof(object));
 
-            il.Emit(System.Reflection.Emit.OpCodes.Stloc, tempValue);
+            il.Emit(System.Reflection.Emit.OpCodes.Stloc, formatArgs);
 
             Type type = typeof(void);
             for (int i = 0; i < expression.Properties.Length; i++)
             {
                 // Stelem needs the array, the index and the value on the stack in that order, so
                 // the array and index are pushed before the property value.
-                il.Emit(System.Reflection.Emit.OpCodes.Ldloc, tempValue);
+                il.Emit(System.Reflection.Emit.OpCodes.Ldloc, formatArgs);
                 il.Emit(System.Reflection.Emit.OpCodes.Ldc_I4, i);
 
                 string property = expression.Properties[i];
@@ -138,7 +138,7 @@ namespace Sage.Common.Actions
                 il.Emit(System.Reflection.Emit.OpCodes.Stelem, typeof(object));
             }
 
-            il.Emit(System.Reflection.Emit.OpCodes.Ldloc, tempValue);
+            il.Emit(System.Reflection.Emit.OpCodes.Ldloc, formatArgs);
             // string.Format consumes the format string pushed first plus the array, leaving the
             // formatted string.
             il.Emit(System.Reflection.Emit.OpCodes.Call, _oString_Format);
