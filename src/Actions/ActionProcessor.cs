@@ -262,7 +262,7 @@ namespace Sage.Common.Actions
             Type[] parameterTypes = new Type[] { typeof(object), typeof(object), typeof(object) };
             string[] names = new string[] { "source", "target", "context" };
             MethodBuilder oMethod = oActionProcessorImpl.DefineMethod("Process", 
-                MethodAttributes.FamANDAssem | MethodAttributes.Family | MethodAttributes.Virtual, 
+                MethodAttributes.Public | MethodAttributes.Virtual, 
                 typeof(void), parameterTypes);
             IILGenerator generator = ILGeneratorFactory.GetIILGenerator(oMethod, parameterTypes, names);
             ISourceObjectActionBuilder oSourceActionBuilder = new SourceObjectActionBuilder();
