@@ -61,11 +61,10 @@ namespace Sage.Common.Expressions
 
 			// Compatibility is tested from the right-hand type to the target type; a failure
 			// throws before _oType is set, so a later Evaluate repeats the whole check.
-			Type lhs = oType;
 			Type rhs = RValue.CheckTypes(env);
-            if (CustomBinder.CanChangeType(lhs, rhs) == false)
+            if (CustomBinder.CanChangeType(oType, rhs) == false)
             {
-                throw new ExpressionTypeException("Cannot assign a value of type '" + rhs.FullName + "' to a field of type '" + lhs.FullName + "'.", this);
+                throw new ExpressionTypeException("Cannot assign a value of type '" + rhs.FullName + "' to a field of type '" + oType.FullName + "'.", this);
             }
 
             // Read-only targets are rejected with a message that names a field, then a property,

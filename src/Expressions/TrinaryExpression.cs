@@ -62,8 +62,7 @@ namespace Sage.Common.Expressions
                 // type.
                 return CustomBinder.Current.ChangeType(TrueExpression.Evaluate(env), this._oReturnType, null);
             }
-            object obj = FalseExpression.Evaluate(env);
-            return CustomBinder.Current.ChangeType(obj, this._oReturnType, null);
+            return CustomBinder.Current.ChangeType(FalseExpression.Evaluate(env), this._oReturnType, null);
         }
 
         public override Type CheckTypes(IExpressionEnvironment env)
