@@ -60,7 +60,7 @@ namespace Sage.Common.Expressions
         {
             // The allowed statement kinds are matched by interface, so any class implementing one
             // of these interfaces is accepted.
-            Type[] _oValidTypes = new Type[]
+            Type[] validTypes = new Type[]
 			{
 				typeof( IIfExpression ),
 				typeof( ISwitchExpression ),
@@ -71,7 +71,7 @@ namespace Sage.Common.Expressions
             {
                 Type t = expression.GetType();
                 bool found = false;
-                foreach( Type validType in _oValidTypes )
+                foreach( Type validType in validTypes )
                 {
                     // IsAssignableFrom is tested against the child's runtime type. An expression
                     // such as `a = b` built as an equality node is rejected even though it returns

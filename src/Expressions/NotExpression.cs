@@ -31,10 +31,10 @@ namespace Sage.Common.Expressions
         public override object Evaluate( IExpressionEnvironment env )
         {
             // Must be a Boolean... get it's value
-            bool hsOperand = (bool)( Operand.Evaluate( env ) );
+            bool operandValue = (bool)( Operand.Evaluate( env ) );
 
             // Now return the oposite
-            return !hsOperand;
+            return !operandValue;
         }
 
         /// <summary>
