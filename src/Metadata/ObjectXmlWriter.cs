@@ -1321,7 +1321,7 @@ namespace Sage.Common.Metadata
             
             ILGenerator.MarkLabel(useNames);
             
-            bool named = settings != null && settings.IsNestedType(_oType);
+            bool isNested = settings != null && settings.IsNestedType(_oType);
             if (metaData.IsAttribute)
             {
                 WriteStartAttribute(new ReflectionPropertyHolder(metaData));
@@ -1350,7 +1350,7 @@ namespace Sage.Common.Metadata
                 ILGenerator.MarkLabel(nameProcessed);
             
                 // Calculate the namespace - Do not include namespaces for recursive settings
-                if (named)
+                if (isNested)
                 {
                     if (metaData.Namespace == null)
                     {                            
@@ -1391,7 +1391,7 @@ namespace Sage.Common.Metadata
             ILGenerator.MarkLabel(skipNames);
 
             // Write properties
-            WriteProperties(types, named, settings);
+            WriteProperties(types, isNested, settings);
 
             // End the element if not only properties
             ILGenerator.Emit(OpCodes.Ldloc, propertiesOnlyLocal);
@@ -1421,8 +1421,8 @@ namespace Sage.Common.Metadata
             }
 
             PropertyInfo detachedPayloadProperty = null;
-            object[] oDetatchedPayloadAtts = _oType.GetCustomAttributes(typeof(XmlDetachedPayloadAttribute), true);
-            foreach (XmlDetachedPayloadAttribute oDetachedPayloadAtt in oDetatchedPayloadAtts)
+            object[] oDetachedPayloadAtts = _oType.GetCustomAttributes(typeof(XmlDetachedPayloadAttribute), true);
+            foreach (XmlDetachedPayloadAttribute oDetachedPayloadAtt in oDetachedPayloadAtts)
             {
                 detachedPayloadProperty = _oType.GetProperty(oDetachedPayloadAtt.Property);
                 break;
@@ -1436,9 +1436,9 @@ namespace Sage.Common.Metadata
             TypeHolder lastType = null;
             
             // Process the properties
-            for (int c1 = 0; c1 < 2; c1 ++)
+            for (int pass = 0; pass < 2; pass ++)
             {
-                bool processingAttributes = (c1 == 0);
+                bool processingAttributes = (pass == 0);
                 // Save in variables to avoid problems because this thing changes so often
                 IXmlPropertyGroup group = null;
                 IXmlPropertyGroup lastGroup = null;
@@ -1589,8 +1589,8 @@ namespace Sage.Common.Metadata
 
                                 if (!isNested && !processingAttributes && group != null)
                                 {
-                                    ReflectionPropertyHolder reflectionProerty = property as ReflectionPropertyHolder;
-                                    bool inGroup = group.IsInGroup(reflectionProerty != null ? reflectionProerty.PropertyInfo : null);
+                                    ReflectionPropertyHolder reflectionProperty = property as ReflectionPropertyHolder;
+                                    bool inGroup = group.IsInGroup(reflectionProperty != null ? reflectionProperty.PropertyInfo : null);
                                     if (inGroup)
                                     {
                                         if (group != lastGroup)
