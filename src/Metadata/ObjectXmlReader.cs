@@ -176,11 +176,11 @@ namespace Sage.Common.Metadata
 
       #region Constructor
 
-      public TypeKey(Type containerType, Type type, Type XmlReader, ISerializationSettings settings)
+      public TypeKey(Type containerType, Type type, Type xmlReader, ISerializationSettings settings)
       {
         _oContainerType = containerType;
         _oType = type;
-        _oXmlReader = XmlReader;
+        _oXmlReader = xmlReader;
         _bIsNested = (settings != null) && settings.IsNestedType(type);
       }
 
@@ -715,15 +715,15 @@ namespace Sage.Common.Metadata
       ILGenerator = ILGeneratorFactory.GetIILGenerator(constructorBuilder, constructorArgs);
       GenerateConstructor(types, settings, attributes, elements);
 
-      Type[] xmlWriteArgs = { typeof(XmlReader), typeof(object), typeof(int), typeof(ISerializationSettings) };
+      Type[] readArgs = { typeof(XmlReader), typeof(object), typeof(int), typeof(ISerializationSettings) };
       string[] argNames = { "reader", "component", "index", "settings" };
 
-      MethodBuilder readAttributeBuilder = _oTypeBuilder.DefineMethod("ReadAttribute", MethodAttributes.FamANDAssem | MethodAttributes.Family | MethodAttributes.Virtual, typeof(void), xmlWriteArgs);
-      ILGenerator = ILGeneratorFactory.GetIILGenerator(readAttributeBuilder, xmlWriteArgs, argNames);
+      MethodBuilder readAttributeBuilder = _oTypeBuilder.DefineMethod("ReadAttribute", MethodAttributes.FamANDAssem | MethodAttributes.Family | MethodAttributes.Virtual, typeof(void), readArgs);
+      ILGenerator = ILGeneratorFactory.GetIILGenerator(readAttributeBuilder, readArgs, argNames);
       GenerateReadAttribute(attributes, settings);
 
-      MethodBuilder readElementBuilder = _oTypeBuilder.DefineMethod("ReadElement", MethodAttributes.FamANDAssem | MethodAttributes.Family | MethodAttributes.Virtual, typeof(void), xmlWriteArgs);
-      ILGenerator = ILGeneratorFactory.GetIILGenerator(readElementBuilder, xmlWriteArgs, argNames);
+      MethodBuilder readElementBuilder = _oTypeBuilder.DefineMethod("ReadElement", MethodAttributes.FamANDAssem | MethodAttributes.Family | MethodAttributes.Virtual, typeof(void), readArgs);
+      ILGenerator = ILGeneratorFactory.GetIILGenerator(readElementBuilder, readArgs, argNames);
       GenerateReadElement(elements, settings);
     }
 
