@@ -117,11 +117,11 @@ namespace Sage.Common.Metadata
 			private PropertyInfo _oDetachedProperty;
 			private object _oDetachedPayload;
 
-			public XmlAttributeReader(XmlReader xmlReader, object/*T*/ component, PropertyInfo detachedPayload, RuntimeObjectXmlReader objectReader)
+			public XmlAttributeReader(XmlReader xmlReader, object/*T*/ component, PropertyInfo detachedProperty, RuntimeObjectXmlReader objectReader)
 			{
 				_oXmlReader = xmlReader;
 				_oComponent = component;
-				_oDetachedProperty = detachedPayload;
+				_oDetachedProperty = detachedProperty;
 				_oObjectReader = objectReader;
 			}
 
@@ -762,11 +762,11 @@ namespace Sage.Common.Metadata
 
 			Type objType = (component == null) ? typeof(T) : component.GetType();
 
-			IObjectXmlReader po = (settings != null)
+			IObjectXmlReader childReader = (settings != null)
 				? settings.GetChildReader<S>(objType)
 				: ObjectXmlReader.GetReader<S>(objType);
 
-			return (T)po.Deserialize(reader, component, reader.LocalName, settings);
+			return (T)childReader.Deserialize(reader, component, reader.LocalName, settings);
 		}
 
 		protected T[/**/] ReadReferenceList<S, T>(XmlReader reader, string containerName, string itemName, Sage.Common.Syndication.ISerializationSettings settings)
@@ -1244,12 +1244,11 @@ namespace Sage.Common.Metadata
 					}
 				}
 
-				string normalized_string = value;
 				string normalized_value;
 
-				if (!values.TryGetValue(normalized_string, out normalized_value))
+				if (!values.TryGetValue(value, out normalized_value))
 				{
-					normalized_value = normalized_string;
+					normalized_value = value;
 				}
 
 				T result = (T)Enum.Parse(typeof(T), normalized_value, true);
