@@ -81,7 +81,7 @@ namespace Sage.Common.Metadata
         protected override int GetDefaultAverageLength()
         {
             // Returns 32 even when a constructor set a maximum length other than 64.
-            return (int)DefaultAverageLength;
+            return DefaultAverageLength;
         }
         #region GetSchemaXSDType
 

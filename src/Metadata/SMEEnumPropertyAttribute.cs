@@ -82,7 +82,7 @@ namespace Sage.Common.Metadata
         /// <returns>The default average length property value.</returns>
         protected override int GetDefaultAverageLength()
         {
-            return (int)SMEEnumPropertyAttribute.DefaultAverageLength;
+            return SMEEnumPropertyAttribute.DefaultAverageLength;
         }
         #endregion
         #region HasFacets
