@@ -52,7 +52,7 @@ namespace Sage.Common.Metadata
         /// <param name="label">If not null, defines an alias to use at runtime.</param>
 		public SMECurrencyPropertyAttribute(string label)
 			: this(11,
-			2,
+			DefaultDecimalPlaces,
 			label)
 		{
 		}
