@@ -56,7 +56,7 @@ namespace Sage.Common.Metadata
     {
       base.OnLoadUnhandledAttribute(attribute);
 
-      if (attribute.NamespaceURI == "http://schemas.sage.com/sdata/sme/2007")
+      if (attribute.NamespaceURI == SMENamespace)
       {
         switch (attribute.LocalName)
         {
