@@ -97,31 +97,31 @@ namespace Sage.Common.Metadata
 				AddProperty(properties, property.Name, property);
 
 				//Now look up the serializationtypes
-				XmlElementAttribute[] XmlAttributeElement = (XmlElementAttribute[])property.GetCustomAttributes(typeof(XmlElementAttribute), true);
-				if (XmlAttributeElement.Length > 0 && !string.IsNullOrEmpty(XmlAttributeElement[0].ElementName))
+				XmlElementAttribute[] elementAttributes = (XmlElementAttribute[])property.GetCustomAttributes(typeof(XmlElementAttribute), true);
+				if (elementAttributes.Length > 0 && !string.IsNullOrEmpty(elementAttributes[0].ElementName))
 				{
-                    AddProperty(properties, XmlAttributeElement[0].ElementName, property);
+                    AddProperty(properties, elementAttributes[0].ElementName, property);
 				}
-				XmlArrayItemAttribute[] XmlArrayItemElement = (XmlArrayItemAttribute[])property.GetCustomAttributes(typeof(XmlArrayItemAttribute), true);
-				if (XmlArrayItemElement.Length > 0 && !string.IsNullOrEmpty(XmlArrayItemElement[0].ElementName))
+				XmlArrayItemAttribute[] arrayItemAttributes = (XmlArrayItemAttribute[])property.GetCustomAttributes(typeof(XmlArrayItemAttribute), true);
+				if (arrayItemAttributes.Length > 0 && !string.IsNullOrEmpty(arrayItemAttributes[0].ElementName))
 				{
-                    AddProperty(properties, XmlArrayItemElement[0].ElementName, property);
+                    AddProperty(properties, arrayItemAttributes[0].ElementName, property);
 				}
-				XmlArrayAttribute[] XmlArrayElement = (XmlArrayAttribute[])property.GetCustomAttributes(typeof(XmlArrayAttribute), true);
-				if (XmlArrayElement.Length > 0 && !string.IsNullOrEmpty(XmlArrayElement[0].ElementName))
+				XmlArrayAttribute[] arrayAttributes = (XmlArrayAttribute[])property.GetCustomAttributes(typeof(XmlArrayAttribute), true);
+				if (arrayAttributes.Length > 0 && !string.IsNullOrEmpty(arrayAttributes[0].ElementName))
 				{
-                    AddProperty(properties, XmlArrayElement[0].ElementName, property);
+                    AddProperty(properties, arrayAttributes[0].ElementName, property);
 				}
-				XmlAttributeAttribute[] XmlAttributeAttributeElement = (XmlAttributeAttribute[])property.GetCustomAttributes(typeof(XmlAttributeAttribute), true);
-				if (XmlAttributeAttributeElement.Length > 0 && !string.IsNullOrEmpty(XmlAttributeAttributeElement[0].AttributeName))
+				XmlAttributeAttribute[] attributeAttributes = (XmlAttributeAttribute[])property.GetCustomAttributes(typeof(XmlAttributeAttribute), true);
+				if (attributeAttributes.Length > 0 && !string.IsNullOrEmpty(attributeAttributes[0].AttributeName))
 				{
-                    AddProperty(properties, XmlAttributeAttributeElement[0].AttributeName, property);
+                    AddProperty(properties, attributeAttributes[0].AttributeName, property);
 				}
 			}
 
 			//Now that all the property info pieces are done we can create the holders in metadata order.
 			this._oProperties = new Dictionary<string, PropertyHolder>(StringComparer.InvariantCultureIgnoreCase);
-            PropertyInfo property2;
+            PropertyInfo clrProperty;
 			// Holders exist only for metadata entries. A reflected property with no metadata entry
 			// gets no holder, and a metadata entry with no match gets a holder with a null
 			// PropertyInfo.
@@ -130,19 +130,19 @@ namespace Sage.Common.Metadata
 			    string name = metadataProperty.Name;
 				bool isOverride = false;
 				// lookup the property
-				if (!properties.TryGetValue(name, out property2)) property2 = null;
+				if (!properties.TryGetValue(name, out clrProperty)) clrProperty = null;
 				// if we can find the property, we have a derived type definition is passing, and the property is defined on the derived type
-				if (property2 != null && DerivedType != null)
+				if (clrProperty != null && DerivedType != null)
 				{
 				    // The walk starts at DerivedType and climbs through BaseType until it runs
 				    // past the root, or until one of the breaks below ends it.
-				    Type derivedType = DerivedType;
+				    Type currentType = DerivedType;
 				    PropertyInfo theBase = null;
                     // walk the inheritance chain, from derived type to ancestors.
-				    while (derivedType != null)
+				    while (currentType != null)
 				    {
 				        // find this property on the current type of the inheritance chain using only declaredOnly
-				        PropertyInfo derived = derivedType.GetProperty(property2.Name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+				        PropertyInfo derived = currentType.GetProperty(clrProperty.Name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
 				        // Only types that declare the property themselves are considered; theBase
 				        // keeps the first such declaration found, which is the one nearest
 				        // DerivedType.
@@ -153,33 +153,33 @@ namespace Sage.Common.Metadata
 				            // Reaching Type itself changes nothing, so the walk continues to its
 				            // ancestors. For example, suppose B declares a virtual Name, Type
 				            // overrides it, and DerivedType overrides it again. At DerivedType
-				            // both getters share B as their base definition, so property2 becomes
+				            // both getters share B as their base definition, so clrProperty becomes
 				            // DerivedType's Name. Because B is not Type, isOverride is then set.
-				            if (derivedType != Type)
+				            if (currentType != Type)
 				            {
 				                // we are looking for a common definition among the inheritance chains so we don't continue past a change in
 				                // DeclaringType.
-				                if (derived.GetGetMethod().GetBaseDefinition().DeclaringType != property2.GetGetMethod().GetBaseDefinition().DeclaringType)
+				                if (derived.GetGetMethod().GetBaseDefinition().DeclaringType != clrProperty.GetGetMethod().GetBaseDefinition().DeclaringType)
 				                    break;
                                 // ensure the base definition is always used
-                                property2 = theBase;
+                                clrProperty = theBase;
                                 // finish walking the inheritance chain once we reach the root type defining this metadata
                                 if (derived.GetGetMethod().GetBaseDefinition().DeclaringType == Type) 
                                     break;
 				                // isOverride is set only when the shared base definition lies
 				                // above Type. If Type itself introduced the virtual property, the
-				                // break just above leaves it false, although property2 still moves
+				                // break just above leaves it false, although clrProperty still moves
 				                // to the derived declaration.
 				                isOverride = true;
 				                break;
 				            }
 				        }
-				        derivedType = derivedType.BaseType;
+				        currentType = currentType.BaseType;
 				    }
 				}
 				// Assigning through the indexer means that a repeated metadata name silently
 				// replaces the earlier holder.
-				_oProperties[name] = new ReflectionPropertyHolder(metadataProperty, property2, isOverride);
+				_oProperties[name] = new ReflectionPropertyHolder(metadataProperty, clrProperty, isOverride);
 			}
 		}
 
