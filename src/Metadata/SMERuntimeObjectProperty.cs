@@ -251,14 +251,14 @@ namespace Sage.Common.Metadata
                 XmlQualifiedName[] oNamespaces = MetadataManager.GetTypeNamespaces(type);
                 if (oNamespaces.Length > 0)
                 {
-                    foreach (XmlQualifiedName Q in oNamespaces)
+                    foreach (XmlQualifiedName qName in oNamespaces)
                     {
-                        if (string.IsNullOrEmpty(Q.Name))
+                        if (string.IsNullOrEmpty(qName.Name))
                         {
                             continue;
                         }
 
-                        _oNamespaces.AddNamespace(Q.Name, Q.Namespace);
+                        _oNamespaces.AddNamespace(qName.Name, qName.Namespace);
                     }
                 }
                 else if (!string.IsNullOrEmpty(name.Namespace))
@@ -278,8 +278,8 @@ namespace Sage.Common.Metadata
                 _strTypeName = type.Name;
             }
 
-            XmlSchemaObject oObject = GetSchemaObject(name, schemaSet);
-            XmlSchemaComplexType complexType = oObject as XmlSchemaComplexType;
+            XmlSchemaObject oSchemaObject = GetSchemaObject(name, schemaSet);
+            XmlSchemaComplexType complexType = oSchemaObject as XmlSchemaComplexType;
             XmlSchemaParticle particle;
             List<ISMEProperty> properties = new List<ISMEProperty>();
 
@@ -318,9 +318,9 @@ namespace Sage.Common.Metadata
                 XmlSchemaGroupBase group = particle as XmlSchemaGroupBase;
                 if (group != null)
                 {
-                    foreach (XmlSchemaObject groupO in group.Items)
+                    foreach (XmlSchemaObject groupItem in group.Items)
                     {
-                        XmlSchemaElement element = groupO as XmlSchemaElement;
+                        XmlSchemaElement element = groupItem as XmlSchemaElement;
                         if (element != null)
                         {
                             XmlSchemaElement originalElement = element;
@@ -1174,12 +1174,12 @@ namespace Sage.Common.Metadata
             string name = this.Name;
             if (_oSource != null)
             {
-                string seName = _oSource.Name;
+                string sourceName = _oSource.Name;
                 if (_oSource.BaseType != null && !Sage.Common.Syndication.Common.IsFrameworkNamespace(_oSource.BaseType.Namespace))
                 {
                     if (_oSource._oSource == null || _oSource.Name != _oSource.BaseType.Name)
                     {
-                        name = seName;
+                        name = sourceName;
                     }
                 }
             }
@@ -1365,7 +1365,7 @@ namespace Sage.Common.Metadata
         internal static class TypeValidator
         {
             private static MethodInfo _oISMERuntimeObjectProperty_BaseType;
-            private static MethodInfo _oISMERuntimeObjectproperty_Properties;
+            private static MethodInfo _oISMERuntimeObjectProperty_Properties;
             private static MethodInfo _oISMEProperty_Validate;
 
             static TypeValidator()
@@ -1374,7 +1374,7 @@ namespace Sage.Common.Metadata
 
                 Type oRuntimePropertyType = typeof(ISMERuntimeObjectProperty);
                 _oISMERuntimeObjectProperty_BaseType = oRuntimePropertyType.GetProperty("BaseType").GetGetMethod();
-                _oISMERuntimeObjectproperty_Properties = oRuntimePropertyType.GetProperty("Properties").GetGetMethod();
+                _oISMERuntimeObjectProperty_Properties = oRuntimePropertyType.GetProperty("Properties").GetGetMethod();
 
                 Type oPropertyType = typeof(ISMEProperty);
                 _oISMEProperty_Validate = oPropertyType.GetMethod("Validate", flags);
@@ -1414,7 +1414,7 @@ namespace Sage.Common.Metadata
 
                 // Load Properties
                 generator.Emit(OpCodes.Ldarg_2);
-                generator.Emit(OpCodes.Callvirt, _oISMERuntimeObjectproperty_Properties);
+                generator.Emit(OpCodes.Callvirt, _oISMERuntimeObjectProperty_Properties);
                 generator.Emit(OpCodes.Stloc, locMetadata);
 
                 // Load Typed Instance
