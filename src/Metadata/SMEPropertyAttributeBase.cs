@@ -185,10 +185,10 @@ namespace Sage.Common.Metadata
 
 		public override string GetReadGroupName(out int internalCount)
 		{
-			int nNumberOfParameters;
-			string strGroupName = base.GetReadGroupName(out nNumberOfParameters);
+			int nBaseInternalCount;
+			string strGroupName = base.GetReadGroupName(out nBaseInternalCount);
 			// Example: the base reports 0, so this group reports 1 for its extra inner element.
-			internalCount = nNumberOfParameters + 1;
+			internalCount = nBaseInternalCount + 1;
 			return strGroupName;
 		}
 
