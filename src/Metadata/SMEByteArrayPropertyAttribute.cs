@@ -27,9 +27,9 @@ namespace Sage.Common.Metadata
       // with "length".
       if (value != null && MaximumLength != 0)
       {
-        byte[] ac = (byte[])value;
+        byte[] bytes = (byte[])value;
 
-        if (ac.Length > MaximumLength)
+        if (bytes.Length > MaximumLength)
           ThrowValidationFailed("length");
       }
     }
