@@ -38,7 +38,7 @@ namespace Sage.Common.Syndication
      #endregion
 
      /// <summary>Initializes an instance of FeedLink.</summary>
-     public FeedLink() : this((String) null) { }
+     public FeedLink() : this(null) { }
 
      /// <summary>Initializes an instance of FeedLink using the specified URI.</summary>
      public FeedLink(string uri) : this(uri, Syndication.LinkType.Alternate) { }
@@ -139,11 +139,11 @@ namespace Sage.Common.Syndication
       #endregion
 
       /// <summary>Initializes a new instance of the <see cref="SchemaFeedLink"/> class.</summary>
-      public SchemaFeedLink() : this((string)null) { }
+      public SchemaFeedLink() : this(null) { }
 
       /// <summary>Initializes a new instance of the <see cref="SchemaFeedLink"/> class.</summary>
       public SchemaFeedLink(String uri)
-         : this(uri, (string)null)
+         : this(uri, null)
       {
       }
 
