@@ -35,7 +35,7 @@ namespace Sage.Common.Syndication
         private Contents _oContents;
         private FeedAuthor _oAuthor;
         private FeedLinkCollection _oLinks;
-        private string _oSource;
+        private string _strSource;
         private FeedCategory[] _oCategories;
         private UpdateOperationType? _eUpdateOperation;
 
@@ -153,8 +153,8 @@ namespace Sage.Common.Syndication
         [DefaultValue(null)]
         public string Source
         {
-			get { return _oSource; }
-			set { _oSource = value; }
+			get { return _strSource; }
+			set { _strSource = value; }
 		}
 
 		[XmlElement("category")]

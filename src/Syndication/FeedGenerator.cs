@@ -37,8 +37,8 @@ namespace Sage.Common.Syndication
 		[XmlAttribute("uri")]
 		public string Uri 
 		{ 
-			get { return _oUri; }
-			set { _oUri = value; }
+			get { return _strUri; }
+			set { _strUri = value; }
 		}
 
 		/// <summary>
@@ -77,7 +77,7 @@ namespace Sage.Common.Syndication
 		#region Fields
 		string _strName;
 		string _strVersion;
-		string _oUri;
+		string _strUri;
 		#endregion // fields
 
 		#region Constructors

@@ -30,7 +30,7 @@ namespace Sage.Common.Syndication
      /// <summary>
      /// Held as a string and never validated or parsed.
      /// </summary>
-     private string _oUri;
+     private string _strUri;
      private LinkType _eLinkType;
      private MediaType _eType;
      private String _strTitle;
@@ -59,7 +59,7 @@ namespace Sage.Common.Syndication
      {
        // All constructors end here; no argument is checked, so a null uri and a null title are
        // allowed.
-       _oUri = uri;
+       _strUri = uri;
        _eLinkType = linkType;
        _eType = type;
        _strTitle = title;
@@ -73,8 +73,8 @@ namespace Sage.Common.Syndication
      [XmlAttribute("href")]
      public String Uri
      {
-       get { return _oUri; }
-       set { _oUri = value; }
+       get { return _strUri; }
+       set { _strUri = value; }
      }
 
      /// <summary>
