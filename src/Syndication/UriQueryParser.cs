@@ -306,19 +306,19 @@ namespace Sage.Common.Syndication
                 {
                     // The text is split on every '=' but only the first two parts are used. For
                     // example, "a=b=c" stores "b" under "a".
-                    string[] tmp = argument.Split( "="[ 0 ] );
+                    string[] parts = argument.Split( '=' );
                     // Empty names come from a leading separator, from doubled separators, or from
                     // a part that starts with '='. They are skipped rather than stored.
-                    if( tmp[ 0 ].Length == 0 )  //Ignore leading &
+                    if( parts[ 0 ].Length == 0 )  //Ignore leading &
                         continue;
 
-                    string name = tmp[ 0 ].Trim();
+                    string name = parts[ 0 ].Trim();
 
                     // A name with no '=' is stored with an empty string value.
-                    if( tmp.Length == 1 )
+                    if( parts.Length == 1 )
                         args[ name ] = String.Empty;
                     else
-                        args[ name ] = Uri.UnescapeDataString( tmp[ 1 ] );
+                        args[ name ] = Uri.UnescapeDataString( parts[ 1 ] );
                 }
             }
 
