@@ -41,7 +41,7 @@ namespace Sage.Common.Syndication {
 				// With no segments, the service reads as an empty string, not null.
 				if (segments.Length <= 0)
 					return String.Empty;
-				return segments[0].Text;
+				return segments[ServicePathIndex].Text;
 			}
 			set {
 				GetPathSegment(ServicePathIndex).Text = value;
@@ -51,7 +51,7 @@ namespace Sage.Common.Syndication {
 		public string ServicePredicate {
 			get {
 				var segments = PathSegments;
-				string strPredicate = (segments.Length > 0) ? segments[0].Predicate : null;
+				string strPredicate = (segments.Length > 0) ? segments[ServicePathIndex].Predicate : null;
 				// A missing or empty predicate both read as null.
 				if (!String.IsNullOrEmpty(strPredicate))
 					return strPredicate;
