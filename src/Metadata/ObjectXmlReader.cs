@@ -703,7 +703,7 @@ namespace Sage.Common.Metadata
       // create the full dynamic type. 
       Type[] deserializeArgs = { typeof(XmlReader), typeof(object), typeof(string), typeof(ISerializationSettings) };
 
-      MethodBuilder deserializeBuilder = _oTypeBuilder.DefineMethod("Deserialize", MethodAttributes.FamANDAssem | MethodAttributes.Family | MethodAttributes.Virtual, typeof(object), deserializeArgs);
+      MethodBuilder deserializeBuilder = _oTypeBuilder.DefineMethod("Deserialize", MethodAttributes.Public | MethodAttributes.Virtual, typeof(object), deserializeArgs);
       ILGenerator = ILGeneratorFactory.GetIILGenerator(deserializeBuilder, deserializeArgs);
       GenerateDeserialize(types, name);
 
@@ -718,11 +718,11 @@ namespace Sage.Common.Metadata
       Type[] readArgs = { typeof(XmlReader), typeof(object), typeof(int), typeof(ISerializationSettings) };
       string[] argNames = { "reader", "component", "index", "settings" };
 
-      MethodBuilder readAttributeBuilder = _oTypeBuilder.DefineMethod("ReadAttribute", MethodAttributes.FamANDAssem | MethodAttributes.Family | MethodAttributes.Virtual, typeof(void), readArgs);
+      MethodBuilder readAttributeBuilder = _oTypeBuilder.DefineMethod("ReadAttribute", MethodAttributes.Public | MethodAttributes.Virtual, typeof(void), readArgs);
       ILGenerator = ILGeneratorFactory.GetIILGenerator(readAttributeBuilder, readArgs, argNames);
       GenerateReadAttribute(attributes, settings);
 
-      MethodBuilder readElementBuilder = _oTypeBuilder.DefineMethod("ReadElement", MethodAttributes.FamANDAssem | MethodAttributes.Family | MethodAttributes.Virtual, typeof(void), readArgs);
+      MethodBuilder readElementBuilder = _oTypeBuilder.DefineMethod("ReadElement", MethodAttributes.Public | MethodAttributes.Virtual, typeof(void), readArgs);
       ILGenerator = ILGeneratorFactory.GetIILGenerator(readElementBuilder, readArgs, argNames);
       GenerateReadElement(elements, settings);
     }

@@ -272,7 +272,7 @@ namespace Sage.Common.Metadata
                                                "inclusionTree"
             };
             MethodBuilder serializeProduct = typeBuilder.DefineMethod("Serialize",
-                                                                    MethodAttributes.FamANDAssem | MethodAttributes.Family | MethodAttributes.Virtual,  // Can only be used to implement a virtual method of the parent class
+                                                                    MethodAttributes.Public | MethodAttributes.Virtual,  // Can only be used to implement a virtual method of the parent class
                                                                     typeof(void),                                                                       // void return
                                                                     methodArgs
                                                                     );
@@ -336,7 +336,7 @@ namespace Sage.Common.Metadata
             {
                 Type[] writeNamespacesArgs = new Type[] { typeof(XmlWriter) };          // 0 - Output writer
                 MethodBuilder writeNamespaces = typeBuilder.DefineMethod(ObjectXmlWriter.WriteNamespacesMethod,
-                                                                        MethodAttributes.FamANDAssem | MethodAttributes.Family | MethodAttributes.Virtual,  // Can only be used to implement a virtual method of the parent class
+                                                                        MethodAttributes.Public | MethodAttributes.Virtual,  // Can only be used to implement a virtual method of the parent class
                                                                         typeof(void),                                                                       // void return
                                                                         writeNamespacesArgs
                                                                         );
