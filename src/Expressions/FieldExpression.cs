@@ -74,7 +74,7 @@ namespace Sage.Common.Expressions
         {
             // A missing field is reported before any lookup, with the field name in quotes.
             if (!env.Fields.Contains(this.FieldName))
-                throw new ExpressionUndefinedException("The field " + '\u0027' + this.FieldName + '\u0027' + " does not exist.", this);
+                throw new ExpressionUndefinedException("The field '" + this.FieldName + "' does not exist.", this);
 
             try
             {

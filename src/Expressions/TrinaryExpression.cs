@@ -71,7 +71,7 @@ namespace Sage.Common.Expressions
             // The message names the ? clause and the actual type, for example a test of type
             // System.Int32.
             if (testReturnType != typeof(bool))
-                throw new ExpressionTypeException("Only expressions of type 'System.Boolean' can be used in an " + '\u0027' + '?' + '\u0027' + " clause. Supplied expression was of type " + '\u0027' + testReturnType.FullName + '\u0027' + '.', this);
+                throw new ExpressionTypeException("Only expressions of type 'System.Boolean' can be used in an '?' clause. Supplied expression was of type '" + testReturnType.FullName + "'.", this);
             Type trueReturnType = TrueExpression.CheckTypes(env);
             Type falseReturnType = FalseExpression.CheckTypes(env);
             this._oReturnType = CustomBinder.FindCommonType(trueReturnType, falseReturnType);
