@@ -554,6 +554,15 @@ namespace Sage.Common.Metadata
                 }
             }
         }
+
+        // A collection is marked nil only on its container element; without one there is nothing to mark.
+        private void WriteCollectionNil(PropertyHolder property)
+        {
+            if (ObjectXmlWriter.GetCollectionContainerName(property) != null)
+            {
+                WriteNil(property);
+            }
+        }
         #endregion
 
         #region WriteValueElement        
@@ -619,10 +628,7 @@ namespace Sage.Common.Metadata
             if (WriteStartCollection(property))
             {
                 // Write nils & namespace
-                if (ObjectXmlWriter.GetCollectionContainerName(property) != null)
-                {
-                    WriteNil(property);
-                }            
+                WriteCollectionNil(property);
                 
                 PushThis();
                 PushWriter();
@@ -732,10 +738,7 @@ namespace Sage.Common.Metadata
             if (WriteStartCollection(property))
             {
                 // Write nils & namespace
-                if (ObjectXmlWriter.GetCollectionContainerName(property) != null)
-                {
-                    WriteNil(property);
-                }            
+                WriteCollectionNil(property);
                 
                 PushThis();
                 PushWriter();
@@ -811,10 +814,7 @@ namespace Sage.Common.Metadata
             if (WriteStartCollection(property))
             {
                 // Write nils & namespace
-                if (ObjectXmlWriter.GetCollectionContainerName(property) != null)
-                {
-                    WriteNil(property);
-                }            
+                WriteCollectionNil(property);
                 
                 PushThis();
                 PushWriter();
@@ -884,10 +884,7 @@ namespace Sage.Common.Metadata
         {
             if (WriteStartCollection(property))
             {
-                if (ObjectXmlWriter.GetCollectionContainerName(property) != null)
-                {
-                    WriteNil(property);
-                }
+                WriteCollectionNil(property);
                 PushThis();
                 PushWriter();
                 PushValue(property);
@@ -957,10 +954,7 @@ namespace Sage.Common.Metadata
         {
             if (WriteStartCollection(property))
             {
-                if (ObjectXmlWriter.GetCollectionContainerName(property) != null)
-                {
-                    WriteNil(property);
-                }
+                WriteCollectionNil(property);
                 PushThis();
                 PushWriter();
                 PushValue(property);
@@ -1031,10 +1025,7 @@ namespace Sage.Common.Metadata
         {
             if (WriteStartCollection(property))
             {
-                if (ObjectXmlWriter.GetCollectionContainerName(property) != null)
-                {
-                    WriteNil(property);
-                }
+                WriteCollectionNil(property);
                 PushThis();
                 PushWriter();
                 PushValue(property);
@@ -1105,10 +1096,7 @@ namespace Sage.Common.Metadata
         {
             if (WriteStartCollection(property))
             {
-                if (ObjectXmlWriter.GetCollectionContainerName(property) != null)
-                {
-                    WriteNil(property);
-                }
+                WriteCollectionNil(property);
                 PushThis();
                 PushWriter();
                 PushValue(property);
