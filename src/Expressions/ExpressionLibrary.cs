@@ -210,7 +210,10 @@ namespace Sage.Common.Expressions
                 (calcType == typeof(ushort)) ||
                 (calcType == typeof(long)) ||
                 (calcType == typeof(ulong)))
-                return (Convert.ToDouble(value) < int.MinValue || Convert.ToDouble(value) > int.MaxValue) ? GetLiteralExpression(Convert.ToDouble(value)) : GetLiteralExpression(Convert.ToInt32(value));
+            {
+                double number = Convert.ToDouble(value);
+                return (number < int.MinValue || number > int.MaxValue) ? GetLiteralExpression(number) : GetLiteralExpression(Convert.ToInt32(value));
+            }
             // Float and decimal are widened to double and printed with the double format.
             if ((calcType == typeof(double)) ||
                 (calcType == typeof(float)) ||
